@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NetworkMessages;
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// Adds the rewarded quantity for matching items. A null or empty list matches any item.
+/// </summary>
+public class AchievementConditionItemReward : BaseAchievementConditionScriptable
+{
+    [SerializeField] private int targetAmount = 1;
+
+    [SerializeField] private List<ItemScriptableObject> items;
+
+    private Achievement achievement;
+    
+    private object[] paramList;
+
+    private IDisposable subscription;
+
+    public override void Initialize(IAchievement achievement)
+    {
+        this.achievement = (Achievement) achievement;
+        // Drops the previous subscription so re-initializing never counts a reward twice.
+        subscription?.Dispose();
+        subscription = Singleton<Boot>.Instance.GameStore.AchievementCollection.OnItemReward.AsObservable()
+            .Subscribe(evt => OnItemReceive(evt.Item1, evt.Item2));
+
+        paramList = new object[]{targetAmount};
+    }
+
+    private void OnItemReceive(ItemScriptableObject itemObject, int qty) {
+        // Rewards are ignored while the achievement is NONE, LOCKED or EXPIRED.
+        if (achievement.StatusProperty.Value == AchievementStatusEnum.NONE
+            || achievement.StatusProperty.Value == AchievementStatusEnum.LOCKED
+            || achievement.StatusProperty.Value == AchievementStatusEnum.EXPIRED
+        ) {
+            return;
+        }
+
+        var isItemMatched = true;
+        if (items != null && items.Count > 0) {
+            isItemMatched = items.FirstOrDefault(item => item.ItemId == itemObject.ItemId) != null;
+        }
+
+        if (isItemMatched) {
+            // Adds the quantity, so a reward of 3 units counts as 3.
+            achievement.ProgressProperty.Value += qty;
+            achievement.CheckCompletionAndUpdate();
+        }
+    }
+
+    public override bool IsSuccessful()
+    {
+        return achievement.StatusProperty.Value == AchievementStatusEnum.STARTED
+               && achievement.Progress >= targetAmount;
+    }
+
+    public override int Target()
+    {
+        return targetAmount;
+    }
+
+    public override object[] DescriptionParams()
+    {
+        return paramList;
+    }
+}

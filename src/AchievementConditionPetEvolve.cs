@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NetworkMessages;
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// Counts one per evolution of a pet that passes the pet and rarity filters. A null or empty list
+/// disables that filter.
+/// </summary>
+public class AchievementConditionPetEvolve : BaseAchievementConditionScriptable
+{
+    [SerializeField] private int targetAmount = 1;
+
+    [SerializeField] private List<PlayerObject> pets;
+
+    [SerializeField] private List<RarityTypeComponent> rarities;
+
+    private Achievement achievement;
+    
+    private object[] paramList;
+
+    private IDisposable subscription;
+
+    public override void Initialize(IAchievement achievement)
+    {
+        this.achievement = (Achievement) achievement;
+        // Drops the previous subscription so re-initializing never counts an evolution twice.
+        subscription?.Dispose();
+        subscription = Singleton<Boot>.Instance.GameStore.AchievementCollection.OnPetEvolve.AsObservable()
+            .Subscribe(OnEvolve);
+
+        paramList = new object[]{targetAmount};
+    }
+
+    private void OnEvolve(string petId) {
+        // Evolutions are ignored while the achievement is NONE, LOCKED or EXPIRED.
+        if (achievement.StatusProperty.Value == AchievementStatusEnum.NONE
+            || achievement.StatusProperty.Value == AchievementStatusEnum.LOCKED
+            || achievement.StatusProperty.Value == AchievementStatusEnum.EXPIRED
+        ) {
+            return;
+        }
+
+        // Ids not present in PlayerEntities are ignored.
+        if (!PlayerEntityState.PlayerEntities.TryGetValue(petId, out var petEntity)) {
+            return;
+        }
+
+        var isPetMatched = true;
+        var isRarityMatched = true;
+        if (pets != null && pets.Count > 0) {
+            isPetMatched = pets.FirstOrDefault(pet => pet.Guid == petEntity.PlayerObject.Guid) != null;
+        }
+
+        if (rarities != null && rarities.Count > 0) {
+            isRarityMatched = rarities.FirstOrDefault(rarity => rarity.Rarity == petEntity.PlayerObject.Rarity) != null;
+        }
+
+        if (isPetMatched && isRarityMatched) {
+            achievement.ProgressProperty.Value += 1;
+            achievement.CheckCompletionAndUpdate();
+        }
+    }
+
+    public override bool IsSuccessful()
+    {
+        return achievement.StatusProperty.Value == AchievementStatusEnum.STARTED
+               && achievement.Progress >= targetAmount;
+    }
+
+    public override int Target()
+    {
+        return targetAmount;
+    }
+
+    public override object[] DescriptionParams()
+    {
+        return paramList;
+    }
+}

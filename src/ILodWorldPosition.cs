@@ -1,0 +1,11 @@
+using System;
+using Smooth;
+using UnityEngine;
+
+public interface ILodWorldPosition
+{
+    /// <summary>
+    /// Can be null; reading Value without checking HasValue throws InvalidOperationException.
+    /// </summary>
+    Nullable<Vector3> GetWorldPosition();
+}

@@ -1,0 +1,7 @@
+public interface ITappable
+{
+    /// <summary>
+    /// Single-method contract for objects that respond to a tap.
+    /// </summary>
+    void Tap();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Adds no fields. The type alone marks this board effect.
+/// </summary>
+public class IncreaseHealthEffectAction : BoardEffectAction
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base type for every action aimed at a player.
+/// </summary>
+public abstract class PlayerAction : IAction
+{
+}

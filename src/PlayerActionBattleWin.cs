@@ -1,0 +1,9 @@
+using JetBrains.Annotations;
+
+/// <summary>
+/// Marks a battle as won and carries the battle summary.
+/// </summary>
+public class PlayerActionBattleWin : PlayerActionBattle
+{
+
+}
