@@ -29,7 +29,7 @@ public class AchievementConditionPetLevel : BaseAchievementConditionScriptable
         var gameStore = Singleton<Boot>.Instance.GameStore;
         gameStore.Pet1.OnLevelChanged.AsObservable().Subscribe(OnPlayerLevelup).AddTo(compositeDisposable);
         gameStore.Pet2.OnLevelChanged.AsObservable().Subscribe(OnPlayerLevelup).AddTo(compositeDisposable);
-        gameStore.Pet2.OnLevelChanged.AsObservable().Subscribe(OnPlayerLevelup).AddTo(compositeDisposable);
+        gameStore.Pet3.OnLevelChanged.AsObservable().Subscribe(OnPlayerLevelup).AddTo(compositeDisposable);
         
         paramList = new object[]{targetAmount};
     }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NetworkMessages;
 using Networking;
-using Redux;
 using UniRx;
 using UnityEngine;
 

@@ -365,7 +365,7 @@ public class Board : MonoBehaviour
     /// Without consumesTurn, only the resolve runs. The same sequence appears in SwapActionState
     /// and ActivateGemActionState and must be kept in step with them.
     /// </summary>
-    public void MakeMove(Action move, bool consumesTurn)
+    public void MakeMove(Action move, bool consumesTurn = true)
     {
         Dispatcher.Dispatch(Boot.Instance.GameStore.rootSimulationState, new BlockActionStart
         {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets._Project.Scripts.Characters;
 using JetBrains.Annotations;
 using Sirenix.OdinInspector;
-using TigerForge;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
 using UnityEngine.Playables;
-using Utility;
 using UniRx;
 
 /// <summary>
@@ -998,7 +995,7 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
     {
         // An item whose source and target are the same player plays the self animation; any other
         // target plays the ally animation.
-        var state = itemAction.SourcePlayerId == itemAction.TargetPlayerId ? AnimationState.BattleUseItemOnSelf : AnimationState.BattleUseItemOnAlly;
+        var state = itemAction.SourcePlayerId == itemAction.TargetPlayerId ? AnimationState.BattleUseItemOnSelf : AnimationState.BattleUseItemOnTarget;
         if (characterAnimationDictionary.AnimationDictionary.TryGetValue(state, out var timelineData))
         {
             var targetPlayerEntity = characters.Get(itemAction.TargetPlayerId);

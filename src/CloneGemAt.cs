@@ -25,7 +25,7 @@ public class CloneGemAt : TargetedEffect
         });
         
         // A neighbour must exist and hold a gem, because its Id is read for the tag.
-        var selectedPosition = Board.GetSurroundingGems(position).Random();
+        var selectedPosition = Board.GetSurroundingGems(new[] {position}).Random();
         var selectedGemSimulation = Singleton<Boot>.Instance.GameStore.gemSimulationState[selectedPosition.x,
             selectedPosition.y];
 
@@ -36,7 +36,7 @@ public class CloneGemAt : TargetedEffect
         });
         
         // The copy takes the source gem's own level, not the level passed in.
-        Singleton<Boot>.Instance.GameStore.board.CreateGemsImmediately(gemSimulation.GemScript, gemSimulation.Level, selectedPosition);
+        Singleton<Boot>.Instance.GameStore.board.CreateGemsImmediately(gemSimulation.GemScript, gemSimulation.Level, new[] {selectedPosition});
     }
 
     public override void ApplyAbilityEffect(IGemSimulation gemSimulation, int level, EffectModifiers modifiers = null) {

@@ -30,11 +30,11 @@ public class CollectCollectible : MonoBehaviour
 
     private void OnCollectCollectible(Collectible collectedCollectible)
     {
-        // Local state changes only when the server reports ErrorCode.None. On an error the
+        // Local state changes only when the server reports ErrorCode.Success. On an error the
         // collectible stays.
         GameServer.GetPlayerService().RequestCollectCollectible(ZoneId, collectedCollectible.CollectibleId).Subscribe(response =>
         {
-            if (response.ErrorCode==ErrorCode.None)
+            if (response.ErrorCode==ErrorCode.Success)
             {
                 spawnedCollectibles.Remove(collectedCollectible);
                 itemCollection.Refresh();

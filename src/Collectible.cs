@@ -17,7 +17,3 @@ public class Collectible
 
     public int AreaId;
 }
-
-public class CollectibleEvent : UnityEvent<Collectible>
-{
-}

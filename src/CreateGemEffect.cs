@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
-using MyBox;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using static SRF.SRFIListExtensions;
@@ -380,7 +379,7 @@ public class CreateGemEffect : NonTargetedEffect {
         int count = boardWidth - 1;
         
         var shuffle = new List<int>();
-        shuffle.Add(count - 1);
+        shuffle.Add(count);
         for (; count > 0; count--) {
             var next = (int)(UnityEngine.Random.value * shuffle.Count);
 
@@ -413,7 +412,7 @@ public class CreateGemEffect : NonTargetedEffect {
         var count = boardHeight - 1;
 
         var shuffle = new List<int>();
-        shuffle.Add(count - 1);
+        shuffle.Add(count);
         for (; count > 0; count--) {
             var next = (int)(UnityEngine.Random.value * shuffle.Count);
 

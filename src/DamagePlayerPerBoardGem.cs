@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using SRF;
-using SRF.Service;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Calls to these methods, including their argument evaluation, are compiled out unless DEBUGLOG is

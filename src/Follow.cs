@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utility;
 
 public abstract class Follow : MonoBehaviour
 {

@@ -24,4 +24,9 @@ public class FtueConditionEmpty : BaseFtueConditionScriptable
         base.Initialize(callback);
         isSuccessful = true;
     }
+
+    public override string GetDescription()
+    {
+        return Singleton<LocalizationManager>.Instance.GetLocalizedText(LocalizedDescID);
+    }
 }

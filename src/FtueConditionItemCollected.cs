@@ -2,7 +2,6 @@ using System;
 using JetBrains.Annotations;
 using UnityEngine;
 using UniRx;
-using UnityEngine.Analytics;
 using Sirenix.OdinInspector;
 
 public class FtueConditionItemCollected : BaseFtueConditionScriptable

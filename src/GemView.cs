@@ -292,7 +292,7 @@ public class GemView : MonoBehaviour
 
     private void OnTagAdded(GemTag gemTag)
     {
-        if (gemTag == GemTag.Burning)
+        if (gemTag == GemTag.BurningNormal)
         {
             // Spawned once per view as a child centred on the gem. Later Burning tags reuse it.
             if (burningFx == null)
@@ -353,7 +353,7 @@ public class GemView : MonoBehaviour
             // cleared here.
             HideBurning(intenseBurningFx.gameObject);
         }
-        else if (gemTag == GemTag.Burning)
+        else if (gemTag == GemTag.BurningNormal)
         {
             HideBurning(burningFx.gameObject);
         }

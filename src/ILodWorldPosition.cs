@@ -1,5 +1,4 @@
 using System;
-using Smooth;
 using UnityEngine;
 
 public interface ILodWorldPosition

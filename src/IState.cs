@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Smooth.Dispose;
 
 /// <summary>
 /// Variance lets a state typed for IAction stand in where a narrower action type is expected.

@@ -6,7 +6,6 @@ using TMPro;
 using JetBrains.Annotations;
 using Sirenix.OdinInspector;
 using UniRx;
-using BitStrap;
 
 /// <summary>
 /// Tile for one item, with a quantity label and a new-item badge. Drags are forwarded to a parent

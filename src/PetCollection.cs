@@ -176,7 +176,7 @@ public class PetCollection : SerializedScriptableObject
 
       // ToDictionary throws ArgumentException if two entries share a PetId.
       petDataDictionary = petDataResponse.PetDataList.ToDictionary(entry => entry.PetId, entry => entry);
-      var playerEntity = PlayerEntityFactory.CreatePlayerEntity(petData.PetId, playerObject, petData.Level);
+      var playerEntity = PlayerEntityFactory.CreatePlayerEntity(petData.PetId, playerObject, petData.Level, false);
       playerEntity.ProgressionPoints = petData.ProgressionPoints;
       var traits = petData.Traits.Select(petDataTrait =>
                                          {
@@ -440,6 +440,11 @@ public class PetCollection : SerializedScriptableObject
                                                  PlayerScriptId = petData.PlayerObjectId
                                                });
                            itemCollection.Refresh();
+                           Dispatcher.Dispatch(Boot.Instance.GameStore.notificationSimulationState,
+                                               new NotificationPetLevelUp
+                                               {
+                                                 PetObject = petEntity.PlayerObject
+                                               });
                            Refresh(() =>
                                    {
                                      gameEventPetLevelUp.Raise(petData.PetId);

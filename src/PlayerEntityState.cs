@@ -139,7 +139,21 @@ public class PlayerEntityState : IState<IEnumerable<PlayerEntity>, PlayerEntity,
     private static IEnumerable<PlayerEntity>
         PlayerActionTakeDamage(PlayerActionTakeDamage playerActionTakeDamage) {
         var playerEntity = PlayerEntities[playerActionTakeDamage.Id];
+        var wasAlive = playerEntity.CurrentHealth > 0;
         playerEntity.TakeDamage(playerActionTakeDamage.Damage);
+
+        // The hit that takes the player to 0 loses the battle. The current enemy's switches to the
+        // next enemy, or wins the battle with none left.
+        if (wasAlive && playerEntity.CurrentHealth <= 0) {
+            var gameStore = Singleton<Boot>.Instance.GameStore;
+            if (gameStore.Player.Reference.Value == playerEntity) {
+                gameStore.board.EndGame(false);
+            }
+            else if (gameStore.Enemy.Reference.Value == playerEntity) {
+                if (gameStore.EnemyList.Count > 1) gameStore.board.SwitchEnemy();
+                else gameStore.board.EndGame(true);
+            }
+        }
 
         return new[] {playerEntity};
     }

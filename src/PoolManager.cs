@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using MIVENOR.MPP.Managers;
 using UniRx;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Doozy.Engine.UI.Settings;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;

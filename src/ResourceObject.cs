@@ -1,4 +1,3 @@
-using MenuItemResources;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Reward/ResourceObject")]

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Scripting;
 
 
 public class ShopCategoryUi : MonoBehaviour

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using Utility;
 using ErrorCode = NetworkMessages.ErrorCode;
 
 [CreateAssetMenu(menuName = "Shop/ShopItemCollection")]

@@ -55,7 +55,7 @@ public class SpawnContextManager : MonoBehaviour
         }
 
         // Only bosses start a battle by id. Other character types are ignored.
-        if (characterVisual.CharacterType == CharacterType.Boss)
+        if (characterVisual.CharacterType == CharacterType.Enemy)
         {
             OnBattle(characterVisual);   
         }

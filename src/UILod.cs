@@ -1,4 +1,3 @@
-using UISystem;
 using UnityEngine;
 using UnityEngine.Events;
 using JetBrains.Annotations;

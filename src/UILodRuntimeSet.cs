@@ -1,5 +1,4 @@
 using UnityEngine;
-using UISystem;
 
 /// <summary>
 /// Shared asset where each UILod registers itself so that UILodSystem can scan it.

@@ -35,3 +35,23 @@ public class UnityEventGemTag : UnityEvent<GemTag>
 public class UnityEventAttack : UnityEvent<string, HashSet<BuffTag>>
 {
 }
+
+[Serializable]
+public class UnityEventInt : UnityEvent<int>
+{
+}
+
+[Serializable]
+public class UnityEventBool : UnityEvent<bool>
+{
+}
+
+[Serializable]
+public class UnityEventString : UnityEvent<string>
+{
+}
+
+[Serializable]
+public class UnityEventFloat : UnityEvent<float>
+{
+}

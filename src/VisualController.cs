@@ -5,7 +5,6 @@ using PuzzleMMO;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.Events;
 
 /// <summary>
@@ -121,7 +120,7 @@ public class VisualController : MonoBehaviour
             else
             {
                 // Short circuit to not queue actions without Start End tags
-                blockStateMachine.ProcessAction(action);
+                blockStateMachine.ProcessAction(new[] {action});
             }
         }
 

@@ -13,7 +13,7 @@ public class VisualSystem : ScriptableObject {
     /// <summary>
     /// Non-blocking means a blocking add with Lane.None as the blocked lane.
     /// </summary>
-    public void AddNonBlocking(CommandLibrary.CommandDelegate command, CommandPlayback.Lane executingLane) {
+    public void AddNonBlocking(CommandLibrary.CommandDelegate command, CommandPlayback.Lane executingLane = CommandPlayback.Lane.Any) {
         playback.AddBlocking(command, executingLane, CommandPlayback.Lane.None);
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NetworkMessages;
-using Smooth.Pools;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
@@ -188,6 +187,7 @@ namespace NetworkMessages
     public enum AchievementStatusEnum
     {
         UNKNOWN = 0,
+        NONE = UNKNOWN,
         LOCKED = 1,
         STARTED = 2,
         COMPLETED = 3,

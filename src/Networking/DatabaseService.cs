@@ -1,3 +1,4 @@
+using System;
 using NetworkMessages;
 using UniRx;
 

@@ -26,7 +26,7 @@ namespace PuzzleMMO {
             // On a win, waits for the length returned by the enemy's death animation before
             // undimming and reporting the result.
             if (blockEndGame.IsWin) {
-                yield return new WaitForSeconds(characterVisual.ChangeState(CharacterState.Dead));
+                yield return new WaitForSeconds((float) characterVisual.ChangeState(CharacterState.Dead));
             }
 
             yield return blockContext.BoardVisual.DoUndim();

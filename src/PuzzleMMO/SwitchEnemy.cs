@@ -17,14 +17,14 @@ namespace PuzzleMMO {
                 var oldEnemyVisual = Boot.Instance.GameStore.characters.Get(blockSwitchEnemy.OldEnemyId);
                 // Waits for the old enemy's death duration, then resets the enemy view and moves
                 // the new enemy to the battle spot facing left.
-                yield return new WaitForSeconds(oldEnemyVisual.ChangeState(CharacterState.Dead));
+                yield return new WaitForSeconds((float) oldEnemyVisual.ChangeState(CharacterState.Dead));
                 blockContext.VisualController.ResetEnemy();
                 
                 var characterVisual = Boot.Instance.GameStore.characters.Get(blockSwitchEnemy.NewEnemyId);
                 characterVisual.MoveToBattlePosition(
                     SpawnManager.Instance.SpawnPoint.EnemyBattlePosition.position,
                     BattleOrientation.FacingLeft,
-                    shouldMove: true);
+                    spawnPetInBattle: true);
             }
             
             yield return blockContext.BoardVisual.DoUndim();

@@ -1,0 +1,7 @@
+/// <summary>
+/// Removes an ability.
+/// </summary>
+public class AbilityActionRemove : AbilityAction
+{
+    public string Id;
+}

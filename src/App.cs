@@ -1,0 +1,39 @@
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// The start of the game: clears obsolete files, moves an old save to protobuf, then logs in and
+/// loads every collection.
+/// </summary>
+[CreateAssetMenu(menuName = "Systems/App")]
+public class App : ScriptableObject
+{
+    [System.NonSerialized]
+    private readonly BoolReactiveProperty isLoaded = new BoolReactiveProperty(false);
+
+    /// <summary>
+    /// Turns true once the login and every load have finished.
+    /// </summary>
+    public IReadOnlyReactiveProperty<bool> IsLoaded => isLoaded;
+
+    public void Init()
+    {
+        ObsoleteFileDeleter.Cleanup();
+        // The old save must be converted before the login loads the protobuf save.
+        ProtobufDataConverter.CheckAndConvert();
+
+        // Boot wakes first: the login waits one frame, so that the rest of the boot scene (the
+        // SpawnManager, whose spawn data is loaded with the collections) is awake.
+        Observable.TimerFrame(1)
+            .ContinueWith(_ => Boot.Instance.GameStore.LoginAndLoadDb())
+            .Subscribe(_ => isLoaded.Value = true, Debug.LogException);
+    }
+
+    /// <summary>
+    /// Writes the options kept in PlayerPrefs to disk.
+    /// </summary>
+    public void OnApplicationQuit()
+    {
+        PlayerPrefs.Save();
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[System.Serializable]
+[CreateAssetMenu(menuName = "GameEvent/GameEventInt")]
+public class GameEventInt : GameEventGeneric<int, GameEventInt, UnityEventInt> { }

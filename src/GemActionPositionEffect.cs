@@ -1,0 +1,7 @@
+/// <summary>
+/// Runs a gem's position effects.
+/// </summary>
+public class GemActionPositionEffect : GemAction
+{
+    public string Id;
+}

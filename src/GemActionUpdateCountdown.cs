@@ -1,0 +1,8 @@
+/// <summary>
+/// Sets a gem's countdown.
+/// </summary>
+public class GemActionUpdateCountdown : GemAction
+{
+    public string Id;
+    public int Countdown;
+}

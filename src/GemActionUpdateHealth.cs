@@ -1,0 +1,8 @@
+/// <summary>
+/// Sets a gem's health.
+/// </summary>
+public class GemActionUpdateHealth : GemAction
+{
+    public string Id;
+    public int Health;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base type for every action sent to the notification state.
+/// </summary>
+public abstract class NotificationAction : IAction
+{
+}

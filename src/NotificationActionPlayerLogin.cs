@@ -1,0 +1,6 @@
+/// <summary>
+/// The player is logging in.
+/// </summary>
+public class NotificationActionPlayerLogin : NotificationAction
+{
+}

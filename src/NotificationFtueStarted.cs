@@ -1,0 +1,7 @@
+/// <summary>
+/// A tutorial step has started.
+/// </summary>
+public class NotificationFtueStarted : NotificationAction
+{
+    public string FtueId;
+}

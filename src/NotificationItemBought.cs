@@ -1,0 +1,8 @@
+/// <summary>
+/// A shop bundle was bought or redeemed.
+/// </summary>
+public class NotificationItemBought : NotificationAction
+{
+    public ItemScriptableObject ObtainedItemObject;
+    public string BundleId;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A pet has evolved.
+/// </summary>
+public class NotificationPetEvolve : NotificationAction
+{
+    public string PetId;
+}

@@ -1,0 +1,75 @@
+// Stand-in for Sirenix.OdinInspector's inspector attributes: plain markers that only Odin's editor reads.
+using System;
+
+namespace Sirenix.OdinInspector
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+    public abstract class OdinInspectorAttribute : Attribute { }
+
+    public sealed class ShowInInspectorAttribute : OdinInspectorAttribute { }
+    public sealed class ReadOnlyAttribute : OdinInspectorAttribute { }
+    public sealed class RequiredAttribute : OdinInspectorAttribute { }
+    public sealed class AssetsOnlyAttribute : OdinInspectorAttribute { }
+    public sealed class HideReferenceObjectPickerAttribute : OdinInspectorAttribute { }
+    public sealed class ShowOdinSerializedPropertiesInInspectorAttribute : OdinInspectorAttribute { }
+
+    public sealed class ButtonAttribute : OdinInspectorAttribute
+    {
+        public ButtonAttribute() { }
+        public ButtonAttribute(string name) => Name = name;
+        public string Name { get; set; }
+    }
+
+    public sealed class ValueDropdownAttribute : OdinInspectorAttribute
+    {
+        public ValueDropdownAttribute(string valuesGetter) => ValuesGetter = valuesGetter;
+        public string ValuesGetter { get; }
+    }
+
+    public sealed class OnValueChangedAttribute : OdinInspectorAttribute
+    {
+        public OnValueChangedAttribute(string action, bool includeChildren = false) { Action = action; IncludeChildren = includeChildren; }
+        public string Action { get; }
+        public bool IncludeChildren { get; }
+    }
+
+    public sealed class HideIfAttribute : OdinInspectorAttribute
+    {
+        public HideIfAttribute(string condition) => Condition = condition;
+        public string Condition { get; }
+    }
+
+    public sealed class InfoBoxAttribute : OdinInspectorAttribute
+    {
+        public InfoBoxAttribute(string message) => Message = message;
+        public string Message { get; }
+    }
+
+    public sealed class MinValueAttribute : OdinInspectorAttribute
+    {
+        public MinValueAttribute(double minValue) => MinValue = minValue;
+        public double MinValue { get; }
+    }
+
+    public sealed class WrapAttribute : OdinInspectorAttribute
+    {
+        public WrapAttribute(double min, double max) { Min = min; Max = max; }
+        public double Min { get; }
+        public double Max { get; }
+    }
+
+    public sealed class MinMaxSliderAttribute : OdinInspectorAttribute
+    {
+        public MinMaxSliderAttribute(float minValue, float maxValue, bool showFields = false) { MinValue = minValue; MaxValue = maxValue; ShowFields = showFields; }
+        public float MinValue { get; }
+        public float MaxValue { get; }
+        public bool ShowFields { get; }
+    }
+
+    public sealed class TableMatrixAttribute : OdinInspectorAttribute
+    {
+        public string HorizontalTitle { get; set; }
+        public string DrawElementMethod { get; set; }
+        public bool SquareCells { get; set; }
+    }
+}

@@ -1,0 +1,129 @@
+// Stand-in for UniRx's ReactiveDictionary<TKey, TValue>: a dictionary that reports adds, removes, replaces, resets and count changes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UniRx
+{
+    public struct DictionaryAddEvent<TKey, TValue>
+    {
+        public TKey Key { get; }
+        public TValue Value { get; }
+        public DictionaryAddEvent(TKey key, TValue value) { Key = key; Value = value; }
+    }
+
+    public struct DictionaryRemoveEvent<TKey, TValue>
+    {
+        public TKey Key { get; }
+        public TValue Value { get; }
+        public DictionaryRemoveEvent(TKey key, TValue value) { Key = key; Value = value; }
+    }
+
+    public struct DictionaryReplaceEvent<TKey, TValue>
+    {
+        public TKey Key { get; }
+        public TValue OldValue { get; }
+        public TValue NewValue { get; }
+        public DictionaryReplaceEvent(TKey key, TValue oldValue, TValue newValue) { Key = key; OldValue = oldValue; NewValue = newValue; }
+    }
+
+    [Serializable]
+    public class ReactiveDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IReadOnlyDictionary<TKey, TValue>, IDisposable
+    {
+        private readonly Dictionary<TKey, TValue> inner;
+        [NonSerialized] private Subject<DictionaryAddEvent<TKey, TValue>> add;
+        [NonSerialized] private Subject<DictionaryRemoveEvent<TKey, TValue>> remove;
+        [NonSerialized] private Subject<DictionaryReplaceEvent<TKey, TValue>> replace;
+        [NonSerialized] private Subject<Unit> reset;
+        [NonSerialized] private Subject<int> countChanged;
+
+        public ReactiveDictionary() => inner = new Dictionary<TKey, TValue>();
+        public ReactiveDictionary(Dictionary<TKey, TValue> innerDictionary) => inner = innerDictionary;
+
+        public TValue this[TKey key]
+        {
+            get => inner[key];
+            set
+            {
+                if (inner.TryGetValue(key, out var old))
+                {
+                    inner[key] = value;
+                    replace?.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key, old, value));
+                }
+                else
+                {
+                    inner[key] = value;
+                    add?.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
+                    countChanged?.OnNext(Count);
+                }
+            }
+        }
+
+        public int Count => inner.Count;
+        public bool IsReadOnly => false;
+        public Dictionary<TKey, TValue>.KeyCollection Keys => inner.Keys;
+        public Dictionary<TKey, TValue>.ValueCollection Values => inner.Values;
+        ICollection<TKey> IDictionary<TKey, TValue>.Keys => inner.Keys;
+        ICollection<TValue> IDictionary<TKey, TValue>.Values => inner.Values;
+        IEnumerable<TKey> IReadOnlyDictionary<TKey, TValue>.Keys => inner.Keys;
+        IEnumerable<TValue> IReadOnlyDictionary<TKey, TValue>.Values => inner.Values;
+
+        public void Add(TKey key, TValue value)
+        {
+            inner.Add(key, value);
+            add?.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
+            countChanged?.OnNext(Count);
+        }
+
+        public bool Remove(TKey key)
+        {
+            if (!inner.TryGetValue(key, out var old)) return false;
+            inner.Remove(key);
+            remove?.OnNext(new DictionaryRemoveEvent<TKey, TValue>(key, old));
+            countChanged?.OnNext(Count);
+            return true;
+        }
+
+        public void Clear()
+        {
+            var before = Count;
+            inner.Clear();
+            reset?.OnNext(Unit.Default);
+            if (before > 0) countChanged?.OnNext(0);
+        }
+
+        public bool ContainsKey(TKey key) => inner.ContainsKey(key);
+        public bool TryGetValue(TKey key, out TValue value) => inner.TryGetValue(key, out value);
+
+        public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => add ??= new Subject<DictionaryAddEvent<TKey, TValue>>();
+        public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => remove ??= new Subject<DictionaryRemoveEvent<TKey, TValue>>();
+        public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => replace ??= new Subject<DictionaryReplaceEvent<TKey, TValue>>();
+        public IObservable<Unit> ObserveReset() => reset ??= new Subject<Unit>();
+        public IObservable<int> ObserveCountChanged() => countChanged ??= new Subject<int>();
+
+        void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);
+        bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).Contains(item);
+        void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).CopyTo(array, arrayIndex);
+        bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) =>
+            ((ICollection<KeyValuePair<TKey, TValue>>)inner).Contains(item) && Remove(item.Key);
+
+        public Dictionary<TKey, TValue>.Enumerator GetEnumerator() => inner.GetEnumerator();
+        IEnumerator<KeyValuePair<TKey, TValue>> IEnumerable<KeyValuePair<TKey, TValue>>.GetEnumerator() => inner.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => inner.GetEnumerator();
+
+        public void Dispose()
+        {
+            add?.OnCompleted();
+            remove?.OnCompleted();
+            replace?.OnCompleted();
+            reset?.OnCompleted();
+            countChanged?.OnCompleted();
+        }
+    }
+
+    public static class ReactiveDictionaryExtensions
+    {
+        public static ReactiveDictionary<TKey, TValue> ToReactiveDictionary<TKey, TValue>(this Dictionary<TKey, TValue> dictionary) =>
+            new ReactiveDictionary<TKey, TValue>(dictionary);
+    }
+}

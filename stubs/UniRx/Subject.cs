@@ -1,0 +1,18 @@
+// Stand-in for UniRx's Subject<T>, carried by System.Reactive's subject.
+using System;
+
+namespace UniRx
+{
+    public sealed class Subject<T> : IObserver<T>, IObservable<T>, IDisposable
+    {
+        private readonly System.Reactive.Subjects.Subject<T> inner = new System.Reactive.Subjects.Subject<T>();
+
+        public bool HasObservers => inner.HasObservers;
+
+        public void OnNext(T value) => inner.OnNext(value);
+        public void OnError(Exception error) => inner.OnError(error);
+        public void OnCompleted() => inner.OnCompleted();
+        public IDisposable Subscribe(IObserver<T> observer) => inner.Subscribe(observer);
+        public void Dispose() => inner.Dispose();
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for UniRx's Unit: the one value of a stream that carries no data.
+using System;
+
+namespace UniRx
+{
+    [Serializable]
+    public struct Unit : IEquatable<Unit>
+    {
+        public static readonly Unit Default = new Unit();
+
+        public bool Equals(Unit other) => true;
+        public override bool Equals(object obj) => obj is Unit;
+        public override int GetHashCode() => 0;
+        public override string ToString() => "()";
+        public static bool operator ==(Unit a, Unit b) => true;
+        public static bool operator !=(Unit a, Unit b) => false;
+    }
+}

@@ -1,0 +1,65 @@
+// Stand-in for UnityEngine.Events.UnityEvent and UnityEvent<T0..T3>: listeners run in the order added.
+using System;
+
+namespace UnityEngine.Events
+{
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => AddCall(call);
+        public void RemoveListener(UnityAction call) => RemoveCall(call);
+
+        public void Invoke()
+        {
+            foreach (var call in Calls()) ((UnityAction)call)();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => AddCall(call);
+        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in Calls(arg0)) ((UnityAction<T0>)call)(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (var call in Calls(arg0, arg1)) ((UnityAction<T0, T1>)call)(arg0, arg1);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => AddCall(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveCall(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (var call in Calls(arg0, arg1, arg2)) ((UnityAction<T0, T1, T2>)call)(arg0, arg1, arg2);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddCall(call);
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveCall(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+        {
+            foreach (var call in Calls(arg0, arg1, arg2, arg3)) ((UnityAction<T0, T1, T2, T3>)call)(arg0, arg1, arg2, arg3);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for Unity's UnityEngine API: small helpers (ISerializationCallbackReceiver, ColorUtility, ScreenCapture).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
+
+    public static class ColorUtility
+    {
+        public static string ToHtmlStringRGBA(Color color)
+        {
+            Color32 c = color;
+            return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
+        }
+
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return $"{c.r:X2}{c.g:X2}{c.b:X2}";
+        }
+    }
+
+    public static class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename, int superSize = 1) => Debug.Log("Screenshot: " + filename);
+    }
+}

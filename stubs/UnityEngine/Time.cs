@@ -1,0 +1,38 @@
+// Stand-in for Unity's UnityEngine API: Time, advanced one frame at a time by Host.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static double gameTime;
+        private static double realTime;
+
+        public static float time => (float)gameTime;
+        public static float deltaTime => frameDelta * timeScale;
+        public static float unscaledDeltaTime => frameDelta;
+        public static float unscaledTime => (float)realTime;
+        public static float realtimeSinceStartup => unscaledTime;
+        public static float timeSinceLevelLoad => time;
+        public static float fixedTime => time;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float smoothDeltaTime => deltaTime;
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        public static int frameCount { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        internal static float frameDelta = 1f / 30f;
+
+        internal static void Advance()
+        {
+            frameCount++;
+            gameTime += (double)frameDelta * timeScale;
+            realTime += frameDelta;
+        }
+
+        internal static void Reset()
+        {
+            gameTime = 0;
+            realTime = 0;
+            frameCount = 0;
+            timeScale = 1f;
+        }
+    }
+}
