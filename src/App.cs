@@ -2,8 +2,8 @@ using UniRx;
 using UnityEngine;
 
 /// <summary>
-/// The start of the game: clears obsolete files, moves an old save to protobuf, then logs in and
-/// loads every collection.
+/// The start of the game: logs in and loads every collection (the server's Database converts an
+/// old save and clears obsolete files first).
 /// </summary>
 [CreateAssetMenu(menuName = "Systems/App")]
 public class App : ScriptableObject
@@ -18,10 +18,6 @@ public class App : ScriptableObject
 
     public void Init()
     {
-        ObsoleteFileDeleter.Cleanup();
-        // The old save must be converted before the login loads the protobuf save.
-        ProtobufDataConverter.CheckAndConvert();
-
         // Boot wakes first: the login waits one frame, so that the rest of the boot scene (the
         // SpawnManager, whose spawn data is loaded with the collections) is awake.
         Observable.TimerFrame(1)

@@ -6,5 +6,6 @@ public enum BattleOrientation
 	FacingCamera,
 	FacingAwayFromCamera,
 	FacingLeft,
-	FacingRight
+	FacingRight,
+	FacingLeftAttackUp
 }

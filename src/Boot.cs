@@ -77,13 +77,18 @@ public class Boot : Singleton<Boot>
         // Trait stuff
         traitSystem.Init();
 
-        // Unity cancels a quit request when any wantsToQuit handler returns false. WantsToQuit
-        // always returns false.
+        // Unity cancels a quit request when any wantsToQuit handler returns false. The first
+        // request is cancelled while the save runs; the save's callback quits again.
         Application.wantsToQuit += WantsToQuit;
     }
 
-    private static bool WantsToQuit()
+    private bool isQuitSaveStarted;
+
+    private bool WantsToQuit()
     {
+        if (isQuitSaveStarted) return true;
+        isQuitSaveStarted = true;
+        GameStore.SaveData(Application.Quit);
         return false;
     }
 

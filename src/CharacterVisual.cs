@@ -717,6 +717,7 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
                 break;
 
             case BattleOrientation.FacingLeft:
+            case BattleOrientation.FacingLeftAttackUp:
                 transform.rotation = Quaternion.AngleAxis(-90.0f, Vector3.up);
                 break;
 

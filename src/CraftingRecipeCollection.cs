@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using NetworkMessages;
 using PuzzleMMOServer;
-using PuzzleMMOServer.Collections;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;

@@ -18,6 +18,8 @@ public class FtueSystem : ScriptableObject
     [SerializeField]
     private List<AbilityScriptableObject> ftueDefaultGemToolTipExcludedAbilities = new List<AbilityScriptableObject>();
 
+    public IEnumerable<FtueScriptableObject> AllFtues => allFtues;
+    public IEnumerable<FtueBoardTriggerData> AllFtueBoardTriggers => allFtueBoardTriggers;
     public IEnumerable<AbilityScriptableObject> FtueDefaultGemToolTipExcludedAbilities => ftueDefaultGemToolTipExcludedAbilities;
 
     /// <summary>

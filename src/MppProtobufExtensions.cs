@@ -167,10 +167,10 @@ public static class MppProtobufExtensions
                 dictionary.Add(entry.ZoneName, zoneData);
             }
 
-            // Only Cooldown is kept as Cooldown; every other state becomes Pet.
-            var state = entry.State == ZoneSpawnPointData.Types.SpawnPointState.Cooldown
-                ? SpawnPoint.SpawnPointState.Cooldown
-                : SpawnPoint.SpawnPointState.Pet;
+            // Pet is read back as Pet and every other state as Enemy, as the write side maps them.
+            var state = entry.State == ZoneSpawnPointData.Types.SpawnPointState.Pet
+                ? SpawnPoint.SpawnPointState.Pet
+                : SpawnPoint.SpawnPointState.Enemy;
 
             zoneData.Add(entry.SpawnPointId, new NetworkMessages.SpawnPointData
             {
@@ -348,8 +348,7 @@ public static class MppProtobufExtensions
                 foreach (var spawnPointData in zone.Value)
                 {
                     bool isPetSpawn = spawnPointData.Value.spawnState == SpawnPoint.SpawnPointState.Pet;
-                    // Pet is written as 1 and every other state as 0. The forward conversion reads
-                    // back only Cooldown by name.
+                    // Pet is written as 1 and every other state as 0.
                     ZoneSpawnPointData.Types.SpawnPointState state = (ZoneSpawnPointData.Types.SpawnPointState)(isPetSpawn ? 1 : 0);
 
                     ZoneSpawnPointData packet = new ZoneSpawnPointData

@@ -1,4 +1,4 @@
-// Stand-in for CommandLibrary: commands that run over time. A CommandDelegate, updated with deltaTime, returns whether it finished.
+// Stand-in for CommandLibrary: commands that run over time. A CommandDelegate, updated with deltaTime, returns whether it finished; a finished command leaves in deltaTime the time it did not use.
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -6,51 +6,56 @@ using UnityEngine.Playables;
 
 namespace CommandLibrary
 {
-    public delegate bool CommandDelegate(float deltaTime);
+    public delegate bool CommandDelegate(ref double deltaTime);
 
     public static class Commands
     {
         public delegate Tween CommandDoTween();
 
-        public static CommandDelegate Do(Action action) => deltaTime =>
+        public static CommandDelegate Do(Action action) => (ref double deltaTime) =>
         {
             action();
             return true;
         };
 
-        public static CommandDelegate WaitForSeconds(float seconds)
+        public static CommandDelegate WaitForSeconds(double duration)
         {
-            var elapsed = 0f;
-            return deltaTime => (elapsed += deltaTime) >= seconds;
+            var elapsed = 0.0;
+            return (ref double deltaTime) =>
+            {
+                elapsed += deltaTime;
+                deltaTime = Math.Max(0.0, elapsed - duration);
+                return elapsed >= duration;
+            };
         }
 
-        /// <summary>Finishes when the condition holds or after timeout seconds.</summary>
-        public static CommandDelegate WaitForCondition(Func<bool> condition, float timeout)
+        /// <summary>Finishes when the condition holds, or after timeout seconds.</summary>
+        public static CommandDelegate WaitForCondition(Func<bool> condition, double timeout)
         {
-            var elapsed = 0f;
-            return deltaTime => condition() || (elapsed += deltaTime) >= timeout;
+            var wait = WaitForSeconds(timeout);
+            return (ref double deltaTime) => condition() || wait(ref deltaTime);
         }
 
-        /// <summary>Runs the commands one after another; one that finishes hands on to the next in the same update.</summary>
+        /// <summary>Runs the commands one after another; time one leaves goes to the next.</summary>
         public static CommandDelegate Sequence(params CommandDelegate[] commands)
         {
             var index = 0;
-            return deltaTime =>
+            return (ref double deltaTime) =>
             {
-                for (; index < commands.Length; index++, deltaTime = 0f)
+                for (; index < commands.Length; index++)
                 {
-                    if (!commands[index](deltaTime)) return false;
+                    if (!commands[index](ref deltaTime)) return false;
                 }
                 return true;
             };
         }
 
-        /// <summary>Runs the commands that the coroutine yields, each to its end; a null yield waits one update.</summary>
+        /// <summary>Runs each command the coroutine yields to its end; a null yield waits one update.</summary>
         public static CommandDelegate Coroutine(Func<IEnumerator<CommandDelegate>> coroutine)
         {
             IEnumerator<CommandDelegate> routine = null;
             CommandDelegate current = null;
-            return deltaTime =>
+            return (ref double deltaTime) =>
             {
                 routine ??= coroutine();
                 while (true)
@@ -61,20 +66,24 @@ namespace CommandLibrary
                         current = routine.Current;
                         if (current == null) return false;
                     }
-                    if (!current(deltaTime)) return false;
+                    if (!current(ref deltaTime)) return false;
                     current = null;
-                    deltaTime = 0f;
                 }
             };
         }
 
-        /// <summary>Makes the tween when first updated and finishes when it has completed or been killed.</summary>
+        /// <summary>Makes the tween when first updated and finishes once it has completed or been killed.</summary>
         public static CommandDelegate DOTween(CommandDoTween tweenMaker)
         {
             Tween tween = null;
-            return deltaTime =>
+            var made = false;
+            return (ref double deltaTime) =>
             {
-                tween ??= tweenMaker();
+                if (!made)
+                {
+                    made = true;
+                    tween = tweenMaker();
+                }
                 return tween == null || !tween.IsActive || tween.IsComplete;
             };
         }
@@ -83,7 +92,7 @@ namespace CommandLibrary
         public static CommandDelegate DOTimeline(PlayableDirector director)
         {
             var started = false;
-            return deltaTime =>
+            return (ref double deltaTime) =>
             {
                 if (!started)
                 {
@@ -104,14 +113,12 @@ namespace CommandLibrary
             foreach (var command in newCommands) commands.Enqueue(command);
         }
 
-        /// <summary>Updates the front command; when it finishes the next one starts in the same update.</summary>
-        public void Update(float deltaTime)
+        /// <summary>Updates the front command; when it finishes, the next one runs on the time left.</summary>
+        public void Update(double deltaTime)
         {
-            while (commands.Count > 0)
+            while (commands.Count > 0 && commands.Peek()(ref deltaTime))
             {
-                if (!commands.Peek()(deltaTime)) return;
                 commands.Dequeue();
-                deltaTime = 0f;
             }
         }
     }

@@ -82,9 +82,6 @@ namespace UniRx
 
         public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.FirstAsync(source, predicate);
 
-        public static IObservable<T> StartWith<T>(this IObservable<T> source, Func<T> valueFactory) =>
-            Rx.Concat(Rx.Defer(() => Return(valueFactory())), source);
-
         public static IObservable<T> Finally<T>(this IObservable<T> source, Action finallyAction) => Rx.Finally(source, finallyAction);
 
         public static IObservable<T> DoOnError<T>(this IObservable<T> source, Action<Exception> onError) => Rx.Do(source, _ => { }, onError);
@@ -118,9 +115,6 @@ namespace UniRx
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) =>
             System.ObservableExtensions.Subscribe(source, onNext, onError);
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) =>
-            System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) =>
             System.ObservableExtensions.Subscribe(source, onNext, onError, onCompleted);

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's ReactiveCollection<T>: a Collection<T> that reports adds, removes, replaces, moves, resets and count changes.
+// Stand-in for UniRx's ReactiveCollection<T>: a Collection<T> that reports adds, removes, replaces and count changes.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -27,22 +27,12 @@ namespace UniRx
         public CollectionReplaceEvent(int index, T oldValue, T newValue) { Index = index; OldValue = oldValue; NewValue = newValue; }
     }
 
-    public struct CollectionMoveEvent<T>
-    {
-        public int OldIndex { get; }
-        public int NewIndex { get; }
-        public T Value { get; }
-        public CollectionMoveEvent(int oldIndex, int newIndex, T value) { OldIndex = oldIndex; NewIndex = newIndex; Value = value; }
-    }
-
     [Serializable]
-    public class ReactiveCollection<T> : Collection<T>, IDisposable
+    public class ReactiveCollection<T> : Collection<T>
     {
         [NonSerialized] private Subject<CollectionAddEvent<T>> add;
         [NonSerialized] private Subject<CollectionRemoveEvent<T>> remove;
         [NonSerialized] private Subject<CollectionReplaceEvent<T>> replace;
-        [NonSerialized] private Subject<CollectionMoveEvent<T>> move;
-        [NonSerialized] private Subject<Unit> reset;
         [NonSerialized] private Subject<int> countChanged;
 
         public ReactiveCollection() { }
@@ -77,39 +67,14 @@ namespace UniRx
         {
             var before = Count;
             base.ClearItems();
-            reset?.OnNext(Unit.Default);
             if (before > 0) countChanged?.OnNext(Count);
-        }
-
-        public void Move(int oldIndex, int newIndex)
-        {
-            var item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            move?.OnNext(new CollectionMoveEvent<T>(oldIndex, newIndex, item));
         }
 
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => add ??= new Subject<CollectionAddEvent<T>>();
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => remove ??= new Subject<CollectionRemoveEvent<T>>();
         public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => replace ??= new Subject<CollectionReplaceEvent<T>>();
-        public IObservable<CollectionMoveEvent<T>> ObserveMove() => move ??= new Subject<CollectionMoveEvent<T>>();
-        public IObservable<Unit> ObserveReset() => reset ??= new Subject<Unit>();
 
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            var stream = countChanged ??= new Subject<int>();
-            return notifyCurrentCount ? Observable.StartWith(stream, () => Count) : stream;
-        }
-
-        public void Dispose()
-        {
-            add?.OnCompleted();
-            remove?.OnCompleted();
-            replace?.OnCompleted();
-            move?.OnCompleted();
-            reset?.OnCompleted();
-            countChanged?.OnCompleted();
-        }
+        public IObservable<int> ObserveCountChanged() => countChanged ??= new Subject<int>();
     }
 
     public static class ReactiveCollectionExtensions

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's ReactiveDictionary<TKey, TValue>: a dictionary that reports adds, removes, replaces, resets and count changes.
+// Stand-in for UniRx's ReactiveDictionary<TKey, TValue>: a dictionary that reports adds and replaces.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,13 +12,6 @@ namespace UniRx
         public DictionaryAddEvent(TKey key, TValue value) { Key = key; Value = value; }
     }
 
-    public struct DictionaryRemoveEvent<TKey, TValue>
-    {
-        public TKey Key { get; }
-        public TValue Value { get; }
-        public DictionaryRemoveEvent(TKey key, TValue value) { Key = key; Value = value; }
-    }
-
     public struct DictionaryReplaceEvent<TKey, TValue>
     {
         public TKey Key { get; }
@@ -28,14 +21,11 @@ namespace UniRx
     }
 
     [Serializable]
-    public class ReactiveDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IReadOnlyDictionary<TKey, TValue>, IDisposable
+    public class ReactiveDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IReadOnlyDictionary<TKey, TValue>
     {
-        private readonly Dictionary<TKey, TValue> inner;
+        [UnityEngine.SerializeField] private Dictionary<TKey, TValue> inner;
         [NonSerialized] private Subject<DictionaryAddEvent<TKey, TValue>> add;
-        [NonSerialized] private Subject<DictionaryRemoveEvent<TKey, TValue>> remove;
         [NonSerialized] private Subject<DictionaryReplaceEvent<TKey, TValue>> replace;
-        [NonSerialized] private Subject<Unit> reset;
-        [NonSerialized] private Subject<int> countChanged;
 
         public ReactiveDictionary() => inner = new Dictionary<TKey, TValue>();
         public ReactiveDictionary(Dictionary<TKey, TValue> innerDictionary) => inner = innerDictionary;
@@ -54,7 +44,6 @@ namespace UniRx
                 {
                     inner[key] = value;
                     add?.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
-                    countChanged?.OnNext(Count);
                 }
             }
         }
@@ -72,34 +61,17 @@ namespace UniRx
         {
             inner.Add(key, value);
             add?.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
-            countChanged?.OnNext(Count);
         }
 
-        public bool Remove(TKey key)
-        {
-            if (!inner.TryGetValue(key, out var old)) return false;
-            inner.Remove(key);
-            remove?.OnNext(new DictionaryRemoveEvent<TKey, TValue>(key, old));
-            countChanged?.OnNext(Count);
-            return true;
-        }
+        public bool Remove(TKey key) => inner.Remove(key);
 
-        public void Clear()
-        {
-            var before = Count;
-            inner.Clear();
-            reset?.OnNext(Unit.Default);
-            if (before > 0) countChanged?.OnNext(0);
-        }
+        public void Clear() => inner.Clear();
 
         public bool ContainsKey(TKey key) => inner.ContainsKey(key);
         public bool TryGetValue(TKey key, out TValue value) => inner.TryGetValue(key, out value);
 
         public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => add ??= new Subject<DictionaryAddEvent<TKey, TValue>>();
-        public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => remove ??= new Subject<DictionaryRemoveEvent<TKey, TValue>>();
         public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => replace ??= new Subject<DictionaryReplaceEvent<TKey, TValue>>();
-        public IObservable<Unit> ObserveReset() => reset ??= new Subject<Unit>();
-        public IObservable<int> ObserveCountChanged() => countChanged ??= new Subject<int>();
 
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).Contains(item);
@@ -110,15 +82,6 @@ namespace UniRx
         public Dictionary<TKey, TValue>.Enumerator GetEnumerator() => inner.GetEnumerator();
         IEnumerator<KeyValuePair<TKey, TValue>> IEnumerable<KeyValuePair<TKey, TValue>>.GetEnumerator() => inner.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => inner.GetEnumerator();
-
-        public void Dispose()
-        {
-            add?.OnCompleted();
-            remove?.OnCompleted();
-            replace?.OnCompleted();
-            reset?.OnCompleted();
-            countChanged?.OnCompleted();
-        }
     }
 
     public static class ReactiveDictionaryExtensions

@@ -7,8 +7,6 @@ namespace UniRx
     {
         private readonly System.Reactive.Subjects.Subject<T> inner = new System.Reactive.Subjects.Subject<T>();
 
-        public bool HasObservers => inner.HasObservers;
-
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error);
         public void OnCompleted() => inner.OnCompleted();

@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public void SetTrigger(int id) => parameters[id] = true;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => parameters.Remove(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void SetBool(int id, bool value) => parameters[id] = value;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
@@ -53,10 +51,10 @@ namespace UnityEngine
             this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        public float time { get; }
+        public float value { get; }
+        public float inTangent { get; }
+        public float outTangent { get; }
     }
 
     [Serializable]
@@ -65,14 +63,6 @@ namespace UnityEngine
         [SerializeField] private Keyframe[] m_Curve;
 
         public AnimationCurve(params Keyframe[] keys) { m_Curve = keys; }
-
-        public Keyframe[] keys { get => m_Curve; set => m_Curve = value; }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float t = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-        }
 
         public float Evaluate(float time)
         {

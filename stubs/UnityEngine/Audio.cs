@@ -18,7 +18,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool mute { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         public bool isPlaying =>
@@ -31,8 +30,6 @@ namespace UnityEngine
             playing = true;
             startAt = time;
         }
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
 
         public void Stop() => playing = false;
 

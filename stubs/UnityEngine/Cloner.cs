@@ -86,7 +86,7 @@ namespace UnityEngine
 
         private static bool IsSerialized(FieldInfo f) =>
             !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField))
                 || f.GetCustomAttributes().Any(a => a.GetType().Name == "OdinSerializeAttribute"));
 
         private static void CopyFields(object from, object to, Dictionary<object, object> map, Type stopAt)

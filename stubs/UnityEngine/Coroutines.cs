@@ -11,18 +11,16 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
-        internal readonly string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int waitFrame;
         internal float waitUntil;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
             this.owner = owner;
             this.root = root;
-            this.methodName = methodName;
             stack.Push(root);
         }
     }
@@ -48,7 +46,7 @@ namespace UnityEngine
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         private float until = -1f;
-        public float waitTime { get; set; }
+        private readonly float waitTime;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
 
         public override bool keepWaiting
@@ -82,14 +80,6 @@ namespace UnityEngine
         private bool finished;
         public bool isDone => finished;
         public float progress => finished ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-
-        internal void Complete()
-        {
-            finished = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => finished = true;
     }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Console.Out.WriteLine(message);
         public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
@@ -27,15 +25,5 @@ namespace UnityEngine
         {
             if (!condition) LogError(message);
         }
-
-        public static void Assert(bool condition, object message, Object context) => Assert(condition, message);
-        public static void AssertFormat(bool condition, string format, params object[] args)
-        {
-            if (!condition) LogErrorFormat(format, args);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
     }
 }

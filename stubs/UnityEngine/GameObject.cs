@@ -8,19 +8,15 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool dontDestroyOnLoad;
         private bool active = true;
-        private string tagName = "Untagged";
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, Type.EmptyTypes) { }
-        public GameObject(string name, params Type[] components)
+
+        public GameObject(string name)
         {
             this.name = name;
-            var t = new Transform();
-            t.Attach(this);
+            new Transform().Attach(this);
             Host.Register(this);
-            foreach (var type in components) AddComponent(type);
         }
 
         internal GameObject(string name, bool active)
@@ -34,11 +30,10 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public int layer { get; set; }
-        public string tag { get => tagName; set => tagName = value; }
+        public string tag { get; set; } = "Untagged";
 
-        public bool CompareTag(string tag) => tagName == tag;
+        public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
@@ -66,9 +61,9 @@ namespace UnityEngine
             c.Attach(this);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (var rt in req.types)
                 {
-                    if (rt != null && GetComponent(rt) is null) AddComponent(rt);
+                    if (!rt.IsAbstract && typeof(Component).IsAssignableFrom(rt) && GetComponent(rt) is null) AddComponent(rt);
                 }
             }
             if (activeInHierarchy) Lifecycle.Activate(c);
@@ -77,65 +72,41 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
-        public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => InChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren<T>(includeInactive).ToArray();
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive) => InChildren(type, includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => InChildren(type, includeInactive).ToArray();
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => InParents(type, includeInactive).FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => InParents(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        private IEnumerable<Component> InChildren(Type type, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) yield break;
-            foreach (var c in GetComponents(type)) yield return c;
-            foreach (Transform child in transform.children.ToArray())
-            {
-                foreach (var c in child.gameObject.InChildren(type, includeInactive)) yield return c;
-            }
-        }
-
-        private IEnumerable<Component> InParents(Type type, bool includeInactive)
+        public T GetComponentInParent<T>()
         {
             for (var t = transform; !(t is null); t = t.parent)
             {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (var c in t.gameObject.GetComponents(type)) yield return c;
+                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T found) return found;
+            }
+            return default;
+        }
+
+        private IEnumerable<T> InChildren<T>(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) yield break;
+            foreach (var c in GetComponents<T>()) yield return c;
+            foreach (var child in transform.children.ToArray())
+            {
+                foreach (var c in child.gameObject.InChildren<T>(includeInactive)) yield return c;
             }
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value)
         {
-            foreach (var c in components.OfType<MonoBehaviour>().ToArray()) Lifecycle.Send(c, methodName, value);
+            foreach (var c in GetComponents<MonoBehaviour>()) Lifecycle.Send(c, methodName, value);
         }
 
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
-            foreach (var c in GetComponentsInChildren<MonoBehaviour>(true)) Lifecycle.Send(c, methodName, parameter);
+            foreach (var c in GetComponentsInChildren<MonoBehaviour>(true)) Lifecycle.Send(c, methodName, null);
         }
 
-        public static GameObject Find(string name) => Host.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && (name.Contains("/") ? Path(g).EndsWith(name.TrimStart('/')) : g.name == name));
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Host.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-
-        private static string Path(GameObject g) => g.transform.parent is null ? g.name : Path(g.transform.parent.gameObject) + "/" + g.name;
+        public static GameObject FindGameObjectWithTag(string tag) => Host.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 
         internal override void DestroyNow()
         {

@@ -11,25 +11,12 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
-        public Vector3 extents { get => size * 0.5f; set => size = value * 2f; }
+        public Vector3 extents => size * 0.5f;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
 
-        public bool Contains(Vector3 p) =>
-            p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-
         public bool Intersects(Bounds o) =>
             min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
-
-        public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
-
-        public void Encapsulate(Vector3 p)
-        {
-            var lo = Vector3.Min(min, p);
-            var hi = Vector3.Max(max, p);
-            center = (lo + hi) * 0.5f;
-            size = hi - lo;
-        }
 
         public bool IntersectRay(Ray ray, out float distance)
         {
@@ -47,7 +34,7 @@ namespace UnityEngine
                 tMax = Math.Min(tMax, Math.Max(t1, t2));
             }
             distance = Math.Max(tMin, 0f);
-            return tMax >= Math.Max(tMin, 0f);
+            return tMax >= distance;
         }
     }
 
@@ -71,18 +58,8 @@ namespace UnityEngine
             distance = -Vector3.Dot(normal, inPoint);
         }
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            normal = inNormal.normalized;
-            distance = d;
-        }
-
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
-        public Vector3 ClosestPointOnPlane(Vector3 p) => p - normal * GetDistanceToPoint(p);
-        public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
+        public Vector3 normal { get; }
+        public float distance { get; }
 
         public bool Raycast(Ray ray, out float enter)
         {

@@ -1,16 +1,18 @@
 // Stand-in for Unity's UnityEngine API: Host, the player loop that the example and the tests drive.
 //
-// Host.Frame() runs one frame: Time advances by Host.DeltaTime (default 1/30 s, scaled by Time.timeScale),
-// then Start (once, for newly enabled behaviours), FixedUpdate, Update, the OnFrame hooks, coroutines,
-// due Invoke calls, LateUpdate, WaitForEndOfFrame coroutines, and last the pending Destroys.
-// Host.Frames(n) runs n frames; Host.RunUntil(condition, maxFrames) runs frames until condition holds
-// (checked before each frame) and returns whether it held; Host.Reset() destroys every object, clears the
-// registry, coroutines and invokes, resets Time and Application's quit state, then raises OnReset.
-// Host.Pause(bool) sends OnApplicationPause to live behaviours. Input: Host.Tap(screenPosition) presses mouse
-// button 0 there during the next frame and releases it the frame after; Host.PressKey(key) holds a key down
-// for the next frame. Trigger colliders get OnTriggerEnter/Stay/Exit from bounds overlaps each frame.
-// Other stand-ins tick themselves by adding a handler to Host.OnFrame (called once per frame, after
-// Update) and drop their state by adding one to Host.OnReset.
+// Host.Frame() runs one frame: Time advances by Host.DeltaTime (default 1/30 s, scaled by Time.timeScale);
+// pending Start calls run (once, for behaviours enabled since); trigger colliders get OnTriggerEnter/Stay/Exit
+// from bounds overlaps; then Update, the OnFrame hooks, coroutines, due Invoke calls, LateUpdate,
+// WaitForEndOfFrame coroutines, and last the pending Destroys.
+// Host.Frames(n) runs n frames. Host.RunUntil(condition, maxFrames) runs frames until condition holds
+// (checked before each frame) and returns whether it held. Host.Reset() destroys every object, clears the
+// registry, coroutines and invokes, resets Time, Input, PlayerPrefs' cache and Application's quit state
+// and handlers, then raises OnReset.
+// Host.Pause(paused) sends OnApplicationPause to live behaviours (a pause also saves PlayerPrefs, as Quit does).
+// Input: Host.Tap(screenPosition) presses mouse button 0 there in the next frame and releases it the frame
+// after; Host.PressKey(key) holds a key down for the next frame.
+// Other stand-ins tick themselves by adding a handler to Host.OnFrame (raised once per frame, after Update)
+// and drop their state by adding one to Host.OnReset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,7 +49,6 @@ namespace UnityEngine
             Input.NextFrame();
             RunStarts();
             Physics.Simulate();
-            ForEachLive("FixedUpdate");
             ForEachLive("Update");
             OnFrame?.Invoke();
             RunCoroutines(false);
@@ -79,6 +80,7 @@ namespace UnityEngine
         public static void Pause(bool paused)
         {
             foreach (var b in LiveBehaviours()) Lifecycle.Call(b, "OnApplicationPause", paused);
+            if (paused) PlayerPrefs.Save();
         }
 
         public static void Reset()
@@ -95,6 +97,7 @@ namespace UnityEngine
             Application.ResetState();
             PlayerPrefs.Reset();
             Physics.Reset();
+            Input.Reset();
             OnReset?.Invoke();
         }
 
@@ -128,7 +131,7 @@ namespace UnityEngine
                 var mb = pendingStart[i];
                 if (mb.started || mb.destroyed || !mb.isActiveAndEnabled) continue;
                 mb.started = true;
-                if (Lifecycle.Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, null);
+                if (Lifecycle.Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine);
             }
             pendingStart.Clear();
         }
@@ -154,7 +157,7 @@ namespace UnityEngine
             foreach (var d in due) d.obj.DestroyNow();
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -162,7 +165,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var c = new Coroutine(owner, routine, methodName);
+            var c = new Coroutine(owner, routine);
             coroutines.Add(c);
             Step(c);
             return c;
@@ -262,9 +265,6 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour target, string method) =>
             invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour target, string method) =>
-            invokes.Any(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
 
         private static void RunInvokes()
         {

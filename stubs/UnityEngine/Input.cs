@@ -11,14 +11,10 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static int touchCount => 0;
-        public static bool GetMouseButton(int button) => button == 0 && tapStage == 2;
         public static bool GetMouseButtonDown(int button) => button == 0 && tapStage == 2;
         public static bool GetMouseButtonUp(int button) => button == 0 && tapStage == 3;
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && keysDown.Contains(k);
-        public static bool GetKeyUp(KeyCode key) => false;
 
         internal static void QueueTap(Vector2 position)
         {
@@ -27,6 +23,13 @@ namespace UnityEngine
         }
 
         internal static void QueueKey(KeyCode key) => queuedKeys.Add(key);
+
+        internal static void Reset()
+        {
+            tapStage = 0;
+            queuedKeys.Clear();
+            keysDown.Clear();
+        }
 
         internal static void NextFrame()
         {

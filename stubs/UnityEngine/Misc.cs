@@ -1,7 +1,4 @@
 // Stand-in for Unity's UnityEngine API: small helpers (ISerializationCallbackReceiver, ColorUtility, ScreenCapture).
-using System;
-using System.Globalization;
-
 namespace UnityEngine
 {
     public interface ISerializationCallbackReceiver
@@ -16,12 +13,6 @@ namespace UnityEngine
         {
             Color32 c = color;
             return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
-        }
-
-        public static string ToHtmlStringRGB(Color color)
-        {
-            Color32 c = color;
-            return $"{c.r:X2}{c.g:X2}{c.b:X2}";
         }
     }
 

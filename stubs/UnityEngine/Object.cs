@@ -19,8 +19,6 @@ namespace UnityEngine
             set { if (this is Component c && !ReferenceEquals(c.gameObject, null)) c.gameObject.name = value; else objectName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => instanceId;
 
         public override string ToString() => $"{name} ({GetType().FullName})";
@@ -62,11 +60,7 @@ namespace UnityEngine
             Host.Unregister(this);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
-        }
+        public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
@@ -87,19 +81,5 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Host.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) => Host.FindObjects(type, false).ToArray();
         public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Host.FindObjects(type, includeInactive).ToArray();
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

@@ -7,38 +7,29 @@ namespace UnityEngine
         private float startTime;
         private float duration = 5f;
         private bool loop = true;
-        private MinMaxGradient startColor = Color.white;
+        private MinMaxGradient startColor = new MinMaxGradient(Color.white);
 
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying => playing && (loop || Time.time - startTime < duration);
-        public bool isStopped => !isPlaying;
-        public bool isEmitting => isPlaying;
-        public float time => isPlaying ? Time.time - startTime : 0f;
         public MainModule main => new MainModule(this);
 
-        public void Play() => Play(true);
-        public void Play(bool withChildren)
+        public void Play()
         {
-            playing = true;
-            startTime = Time.time;
-            if (withChildren) foreach (var c in Children()) c.Play(false);
+            foreach (var p in GetComponentsInChildren<ParticleSystem>(true))
+            {
+                p.playing = true;
+                p.startTime = Time.time;
+            }
         }
 
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
+        public void Stop()
         {
-            playing = false;
-            if (withChildren) foreach (var c in Children()) c.Stop(false);
+            foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = false;
         }
-
-        public void Clear(bool withChildren = true) { }
-
-        private ParticleSystem[] Children() => GetComponentsInChildren<ParticleSystem>(true);
 
         internal override void OnEngineEnable(bool on)
         {
-            if (on && playOnAwake) Play(false);
-            if (!on) playing = false;
+            playing = on;
+            startTime = Time.time;
         }
 
         public struct MainModule
@@ -48,17 +39,14 @@ namespace UnityEngine
 
             public float duration { get => system.duration; set => system.duration = value; }
             public bool loop { get => system.loop; set => system.loop = value; }
-            public bool playOnAwake { get => system.playOnAwake; set => system.playOnAwake = value; }
             public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
         }
 
         public struct MinMaxGradient
         {
             public MinMaxGradient(Color color) { this.color = color; }
-            public Color color { get; set; }
+            public Color color { get; }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
-
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 }

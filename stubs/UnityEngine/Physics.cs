@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine API: colliders, rigidbodies, ray casts and trigger messages on bounds.
+// Stand-in for Unity's UnityEngine API: colliders, ray casts against their bounds and trigger messages from overlaps.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,8 +11,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
-
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
     }
 
     public sealed class BoxCollider : Collider
@@ -30,22 +28,14 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public Vector3 velocity { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-    }
+    public sealed class Rigidbody : Component { }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     [Serializable]
@@ -57,21 +47,16 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
-
-        public static int NameToLayer(string layerName) => layerName == "Default" ? 0 : layerName == "UI" ? 5 : -1;
-        public static string LayerToName(int layer) => layer == 0 ? "Default" : layer == 5 ? "UI" : "";
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
         private static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         private static IEnumerable<Collider> Live(int layerMask) =>
             Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0);
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             float best = float.PositiveInfinity;
@@ -80,17 +65,11 @@ namespace UnityEngine
                 if (!c.isTrigger && c.bounds.IntersectRay(ray, out var d) && d <= maxDistance && d < best)
                 {
                     best = d;
-                    hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = -ray.direction };
+                    hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
                 }
             }
             return hitInfo.collider != null;
         }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(ray, out _, maxDistance, layerMask);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 
         /// <summary>Sends OnTriggerEnter/Stay/Exit to the scripts of overlapping colliders when one of them is a trigger.</summary>
         internal static void Simulate()

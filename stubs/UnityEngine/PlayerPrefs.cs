@@ -42,7 +42,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
 
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
 

@@ -11,11 +11,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => frameDelta;
         public static float unscaledTime => (float)realTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
-        public static float fixedTime => time;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime => deltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         internal static float frameDelta = 1f / 30f;
