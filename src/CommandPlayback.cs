@@ -41,6 +41,7 @@ public class CommandPlayback
         public CommandDelegate Command;
         public Lane ExecutingLane;
         public Lane BlockingLane;
+        public bool IsStarted;
         public readonly Queue<CommandDelegate> Joined = new Queue<CommandDelegate>();
     }
 
@@ -74,7 +75,10 @@ public class CommandPlayback
         {
             if ((entry.ExecutingLane & blockedLanes) == 0)
             {
-                if (Run(entry, deltaTime))
+                // A command starting in this update has had no time yet.
+                var time = entry.IsStarted ? deltaTime : 0;
+                entry.IsStarted = true;
+                if (Run(entry, time))
                 {
                     entries.Remove(entry);
                     continue;

@@ -19,7 +19,8 @@ namespace UniRx
         public ReactiveProperty() : this(default) { }
         public ReactiveProperty(T initialValue) => value = initialValue;
 
-        public bool HasValue => true;
+        /// <summary>Whether a value is held: false while it is null (its callers read it as "the slot is not empty").</summary>
+        public bool HasValue => value != null;
 
         public T Value
         {

@@ -46,7 +46,7 @@ namespace UnityEngine
                 t.position = position.Value;
                 t.rotation = rotation.Value;
             }
-            else if (parent != null && worldPositionStays)
+            else if (parent == null || worldPositionStays)
             {
                 t.position = source.transform.position;
                 t.rotation = source.transform.rotation;
@@ -109,6 +109,11 @@ namespace UnityEngine
             if (value is Object uo) { copy = map.TryGetValue(uo, out var m) ? m : uo; return true; }
             if (depth > 10) return false;
             var type = value.GetType();
+            if (value is Array multi && multi.Rank > 1)
+            {
+                copy = multi.Clone();
+                return true;
+            }
             if (value is Array array)
             {
                 var a = Array.CreateInstance(type.GetElementType(), array.Length);
@@ -116,7 +121,7 @@ namespace UnityEngine
                 copy = a;
                 return true;
             }
-            if (type.IsGenericType && (value is IList || value is IDictionary))
+            if (type.IsGenericType && (value is IList || value is IDictionary) && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var c = Activator.CreateInstance(type);
                 if (value is IDictionary d)
@@ -136,7 +141,9 @@ namespace UnityEngine
                 return true;
             }
             if (!type.IsDefined(typeof(SerializableAttribute), false) || typeof(Delegate).IsAssignableFrom(type)) return type.IsValueType;
-            var target = type.IsValueType || type.GetConstructor(Type.EmptyTypes) == null ? RuntimeHelpers.GetUninitializedObject(type) : Activator.CreateInstance(type);
+            var target = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
+                ? RuntimeHelpers.GetUninitializedObject(type)
+                : Activator.CreateInstance(type, true);
             for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(Flags))

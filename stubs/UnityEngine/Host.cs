@@ -50,7 +50,17 @@ namespace UnityEngine
             RunStarts();
             Physics.Simulate();
             ForEachLive("Update");
-            OnFrame?.Invoke();
+            foreach (var tick in OnFrame?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                try
+                {
+                    ((Action)tick)();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             RunCoroutines(false);
             RunInvokes();
             ForEachLive("LateUpdate");
@@ -118,7 +128,7 @@ namespace UnityEngine
         internal static IEnumerable<MonoBehaviour> LiveBehaviours() => behaviours.Where(b => b.isActiveAndEnabled && b.awoken).ToArray();
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive) =>
-            objects.Where(o => type.IsInstanceOfType(o) && !o.destroyed && !o.destroyPending
+            objects.Where(o => type.IsInstanceOfType(o) && !o.destroyed
                 && (includeInactive || !(o is Component c) || c.gameObject.activeInHierarchy)
                 && (includeInactive || !(o is GameObject g) || g.activeInHierarchy)).ToArray();
 
@@ -144,11 +154,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
-        {
-            if (delay <= 0f) obj.destroyPending = true;
-            destroys.Add((obj, Time.time + delay));
-        }
+        internal static void ScheduleDestroy(Object obj, float delay) => destroys.Add((obj, Time.time + delay));
 
         private static void RunDestroys()
         {

@@ -9,19 +9,19 @@ namespace UnityEngine
     internal static class Lifecycle
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<(Type, string), MethodInfo> Cache = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, bool), MethodInfo> Cache = new Dictionary<(Type, string, bool), MethodInfo>();
 
         internal static MethodInfo Find(Type type, string name, bool withArg = false)
         {
             lock (Cache)
             {
-                if (Cache.TryGetValue((type, name + withArg), out var m)) return m;
+                if (Cache.TryGetValue((type, name, withArg), out var m)) return m;
                 for (var t = type; t != null && m == null; t = t.BaseType)
                 {
                     m = t.GetMethods(Flags).FirstOrDefault(x => x.Name == name && !x.IsGenericMethodDefinition && x.GetParameters().Length == (withArg ? 1 : 0))
                         ?? (withArg ? null : t.GetMethods(Flags).FirstOrDefault(x => x.Name == name && x.GetParameters().All(p => p.IsOptional)));
                 }
-                Cache[(type, name + withArg)] = m;
+                Cache[(type, name, withArg)] = m;
                 return m;
             }
         }

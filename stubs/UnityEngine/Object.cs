@@ -11,7 +11,6 @@ namespace UnityEngine
         private int instanceId = ++nextId;
         private string objectName;
         internal bool destroyed;
-        internal bool destroyPending;
 
         public string name
         {
