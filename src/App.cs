@@ -1,3 +1,4 @@
+using MIVENOR.MPP.Managers;
 using UniRx;
 using UnityEngine;
 
@@ -19,10 +20,16 @@ public class App : ScriptableObject
     public void Init()
     {
         // Boot wakes first: the login waits one frame, so that the rest of the boot scene (the
-        // SpawnManager, whose spawn data is loaded with the collections) is awake.
+        // SpawnManager, whose spawn data is loaded with the collections) is awake. The splash
+        // shows the pool filling, and hides once everything has loaded.
         Observable.TimerFrame(1)
+            .ContinueWith(_ => Singleton<PoolManager>.Instance.InstantiatePool())
             .ContinueWith(_ => Boot.Instance.GameStore.LoginAndLoadDb())
-            .Subscribe(_ => isLoaded.Value = true, Debug.LogException);
+            .Subscribe(_ =>
+            {
+                isLoaded.Value = true;
+                Splash.Instance.LoadCompleted();
+            }, Debug.LogException);
     }
 
     /// <summary>

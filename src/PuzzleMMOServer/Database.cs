@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Google.Protobuf;
 using NetworkMessages;
@@ -34,6 +35,9 @@ namespace PuzzleMMOServer
 
         [SerializeField]
         private PetData defaultPetData;
+
+        [SerializeField]
+        private List<ItemInventoryEntry> startingInventory = new List<ItemInventoryEntry>();
 
         /// <summary>
         /// The save as read at the last load; each record writes its part back on Save.
@@ -79,7 +83,7 @@ namespace PuzzleMMOServer
                     PlayerTable.Load(startingPlayerData).Select(table => { PlayerTable = table; return Unit.Default; }),
                     PetInventory.Load(startingPet.Guid, defaultPetData, boot.PlayerSystem.PlayersInGame, boot.TraitSystem.AllTraits)
                         .Select(inventory => { PetInventory = inventory; return Unit.Default; }),
-                    ItemInventory.Load().Select(inventory => { ItemInventory = inventory; return Unit.Default; }),
+                    ItemInventory.Load(startingInventory).Select(inventory => { ItemInventory = inventory; return Unit.Default; }),
                     AchievementProgress.Load(boot.AchievementSystem.AllAchievements)
                         .Select(progress => { AchievementProgress = progress; return Unit.Default; }),
                     FtueProgress.Load(boot.FtueSystem.AllFtues, boot.FtueSystem.AllFtueBoardTriggers)

@@ -12,9 +12,18 @@ namespace PuzzleMMOServer
 
         public List<ItemInventoryEntry> Inventory = new List<ItemInventoryEntry>();
 
-        public static IObservable<ItemInventory> Load()
+        /// <summary>
+        /// An empty save gets a copy of the starting items, as PetInventory gets the starting pet.
+        /// </summary>
+        public static IObservable<ItemInventory> Load(List<ItemInventoryEntry> startingInventory)
         {
-            return Observable.Return(Database.PlayerSaveGame.ItemInventory.Convert());
+            var itemInventory = Database.PlayerSaveGame.ItemInventory.Convert();
+            if (itemInventory.Inventory.Count == 0)
+            {
+                itemInventory.Inventory = startingInventory.ConvertAll(entry => new ItemInventoryEntry(entry.ItemId, entry.Qty));
+            }
+
+            return Observable.Return(itemInventory);
         }
 
         public IObservable<Unit> Save()

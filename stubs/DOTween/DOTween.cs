@@ -43,17 +43,10 @@ namespace DG.Tweening
 
         internal static void Remove(Tween tween) => tweens.Remove(tween);
 
-        internal static int Kill(object target, bool complete)
+        internal static int Kill(object target)
         {
-            var killed = 0;
-            foreach (var tween in tweens.ToArray())
-            {
-                if (!ReferenceEquals(tween.target, target) || !tween.IsActive) continue;
-                tween.Kill(complete);
-                killed++;
-            }
-            tweens.RemoveAll(t => !t.IsActive);
-            return killed;
+            foreach (var tween in tweens) if (ReferenceEquals(tween.target, target)) tween.Kill();
+            return tweens.RemoveAll(t => !t.IsActive);
         }
 
         private static void Update(float deltaTime)
@@ -102,6 +95,6 @@ namespace DG.Tweening
             });
 
         /// <summary>Kills the tweens that target this component (not those nested in a sequence).</summary>
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+        public static int DOKill(this Component target) => DOTween.Kill(target);
     }
 }

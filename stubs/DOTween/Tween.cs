@@ -11,7 +11,6 @@ namespace DG.Tweening
         internal object target;
         internal float delay;
         internal float elapsed;
-        internal bool nested;
         internal TweenCallback onComplete;
         private bool started;
 
@@ -23,18 +22,11 @@ namespace DG.Tweening
 
         internal bool IsActive { get; private set; } = true;
         internal bool IsComplete { get; private set; }
-        internal bool IsPlaying { get; set; } = true;
         internal bool TargetGone => target is UnityEngine.Object o && o == null;
 
-        public abstract float Duration(bool includeLoops = true);
+        public abstract float Duration();
 
-        /// <summary>Kills the tween; with complete, first sets its end state and runs OnComplete.</summary>
-        public void Kill(bool complete = false)
-        {
-            if (!IsActive) return;
-            if (complete && !IsComplete) Goto(Duration() + delay);
-            IsActive = false;
-        }
+        public void Kill() => IsActive = false;
 
         /// <summary>Moves to a time measured from the tween's start (its delay included).</summary>
         internal void Goto(float time)
@@ -57,13 +49,10 @@ namespace DG.Tweening
             if (elapsed < delay + duration) return;
             IsComplete = true;
             onComplete?.Invoke();
-            if (!nested) IsActive = false;
+            IsActive = false;
         }
 
-        internal void Update(float deltaTime)
-        {
-            if (IsPlaying) Goto(elapsed + deltaTime);
-        }
+        internal void Update(float deltaTime) => Goto(elapsed + deltaTime);
 
         private protected virtual void Start() { }
 
@@ -83,7 +72,7 @@ namespace DG.Tweening
             this.begin = begin;
         }
 
-        public override float Duration(bool includeLoops = true) => duration;
+        public override float Duration() => duration;
 
         private protected override void Start() => apply = begin();
 
@@ -93,26 +82,24 @@ namespace DG.Tweening
 
     public sealed class Sequence : Tween
     {
-        private readonly List<(float at, Tween tween)> tweens = new List<(float, Tween)>();
-        private readonly List<(float at, TweenCallback callback)> callbacks = new List<(float, TweenCallback)>();
+        private readonly List<(float at, Tween tween, TweenCallback callback)> items = new List<(float, Tween, TweenCallback)>();
         private float lastPosition;
         private float duration;
         private float applied = -1f;
 
         internal Sequence() : base(null) { }
 
-        public override float Duration(bool includeLoops = true) => duration;
+        public override float Duration() => duration;
 
         public Sequence Append(Tween tween) => Insert(duration, tween);
 
         public Sequence Join(Tween tween) => Insert(lastPosition, tween);
 
-        public Sequence Insert(float atPosition, Tween tween)
+        private Sequence Insert(float atPosition, Tween tween)
         {
-            tween.nested = true;
             DOTween.Remove(tween);
             lastPosition = atPosition;
-            tweens.Add((atPosition, tween));
+            items.Add((atPosition, tween, null));
             duration = Math.Max(duration, atPosition + tween.delay + tween.Duration());
             return this;
         }
@@ -120,20 +107,19 @@ namespace DG.Tweening
         public Sequence AppendCallback(TweenCallback callback)
         {
             lastPosition = duration;
-            callbacks.Add((duration, callback));
+            items.Add((duration, null, callback));
             return this;
         }
 
+        /// <summary>Brings every item up to the sequence's time, in the order they were added.</summary>
         private protected override void Apply(float progress)
         {
             var time = progress * duration;
-            foreach (var (at, tween) in tweens.ToArray())
+            foreach (var (at, tween, callback) in items.ToArray())
             {
-                if (time >= at) tween.Goto(time - at);
-            }
-            foreach (var (at, callback) in callbacks.ToArray())
-            {
-                if (at > applied && at <= time) callback();
+                if (time < at) continue;
+                if (tween != null) tween.Goto(time - at);
+                else if (at > applied) callback();
             }
             applied = time;
         }
@@ -153,10 +139,7 @@ namespace DG.Tweening
             return tween;
         }
 
-        public static T Play<T>(this T tween) where T : Tween
-        {
-            tween.IsPlaying = true;
-            return tween;
-        }
+        /// <summary>Tweens play as soon as they are made.</summary>
+        public static T Play<T>(this T tween) where T : Tween => tween;
     }
 }

@@ -13,12 +13,7 @@ namespace Sirenix.OdinInspector
     public sealed class HideReferenceObjectPickerAttribute : OdinInspectorAttribute { }
     public sealed class ShowOdinSerializedPropertiesInInspectorAttribute : OdinInspectorAttribute { }
 
-    public sealed class ButtonAttribute : OdinInspectorAttribute
-    {
-        public ButtonAttribute() { }
-        public ButtonAttribute(string name) => Name = name;
-        public string Name { get; set; }
-    }
+    public sealed class ButtonAttribute : OdinInspectorAttribute { }
 
     public sealed class ValueDropdownAttribute : OdinInspectorAttribute
     {

@@ -7,8 +7,6 @@ namespace UTNotifications
     public class ReceivedNotification
     {
         public int id;
-        public string title;
-        public string text;
     }
 
     public class LocalNotification

@@ -1,4 +1,5 @@
 // Stand-in for UniRx's MainThreadDispatcher: a hidden behaviour that runs coroutines for Observable.FromCoroutine.
+using System;
 using System.Collections;
 
 namespace UniRx
@@ -7,7 +8,8 @@ namespace UniRx
     {
         private static MainThreadDispatcher instance;
 
-        public static void SendStartCoroutine(IEnumerator routine)
+        /// <summary>Starts the coroutine; disposing the result stops it.</summary>
+        public static IDisposable SendStartCoroutine(IEnumerator routine)
         {
             if (instance == null)
             {
@@ -15,7 +17,12 @@ namespace UniRx
                 DontDestroyOnLoad(host);
                 instance = host.AddComponent<MainThreadDispatcher>();
             }
-            instance.StartCoroutine(routine);
+            var dispatcher = instance;
+            var coroutine = dispatcher.StartCoroutine(routine);
+            return Disposable.Create(() =>
+            {
+                if (dispatcher != null) dispatcher.StopCoroutine(coroutine);
+            });
         }
     }
 }

@@ -33,19 +33,13 @@ namespace UniRx
         public static IObservable<long> TimerFrame(int dueTimeFrameCount, FrameCountType frameCountType = FrameCountType.Update) =>
             Rx.Timer(FrameClock.FrameSpan(dueTimeFrameCount), FrameClock.Frames);
 
-        /// <summary>Runs the coroutine on the dispatcher; gives one Unit when it ends.</summary>
+        /// <summary>Runs the coroutine on the dispatcher and gives one Unit when it ends; disposing stops it.</summary>
         public static IObservable<Unit> FromCoroutine(Func<IEnumerator> coroutine) =>
-            Rx.Create<Unit>(observer =>
-            {
-                var cancelled = false;
-                MainThreadDispatcher.SendStartCoroutine(Run(coroutine(), observer, () => cancelled));
-                return Disposable.Create(() => cancelled = true);
-            });
+            Rx.Create<Unit>(observer => MainThreadDispatcher.SendStartCoroutine(Run(coroutine(), observer)));
 
-        private static IEnumerator Run(IEnumerator routine, IObserver<Unit> observer, Func<bool> cancelled)
+        private static IEnumerator Run(IEnumerator routine, IObserver<Unit> observer)
         {
             yield return routine;
-            if (cancelled()) yield break;
             observer.OnNext(Unit.Default);
             observer.OnCompleted();
         }
@@ -55,8 +49,6 @@ namespace UniRx
         public static IObservable<T> Merge<T>(this IEnumerable<IObservable<T>> sources) => Rx.Merge(sources);
 
         /// <summary>Waits for every source to complete, then gives their last values.</summary>
-        public static IObservable<T[]> WhenAll<T>(params IObservable<T>[] sources) => WhenAll((IEnumerable<IObservable<T>>)sources);
-
         public static IObservable<T[]> WhenAll<T>(this IEnumerable<IObservable<T>> sources)
         {
             var all = sources.ToArray();
@@ -77,8 +69,6 @@ namespace UniRx
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) => Rx.Take(source, count);
 
         public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => Rx.Skip(source, count);
-
-        public static IObservable<T> First<T>(this IObservable<T> source) => Rx.FirstAsync(source);
 
         public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.FirstAsync(source, predicate);
 

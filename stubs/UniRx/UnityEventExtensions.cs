@@ -31,14 +31,6 @@ namespace UniRx
                 return Disposable.Create(() => unityEvent.RemoveListener(call));
             });
 
-        public static IObservable<Tuple<T0, T1, T2>> AsObservable<T0, T1, T2>(this UnityEvent<T0, T1, T2> unityEvent) =>
-            Rx.Create<Tuple<T0, T1, T2>>(observer =>
-            {
-                UnityAction<T0, T1, T2> call = (a, b, c) => observer.OnNext(Tuple.Create(a, b, c));
-                unityEvent.AddListener(call);
-                return Disposable.Create(() => unityEvent.RemoveListener(call));
-            });
-
         public static IObservable<Tuple<T0, T1, T2, T3>> AsObservable<T0, T1, T2, T3>(this UnityEvent<T0, T1, T2, T3> unityEvent) =>
             Rx.Create<Tuple<T0, T1, T2, T3>>(observer =>
             {
