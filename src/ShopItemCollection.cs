@@ -108,9 +108,9 @@ public class ShopItemCollection : SerializedScriptableObject
         GameServer.GetPlayerService().RequestRedeemFreeItem(itemId)
             .Subscribe(message =>
         {
-            RedeemFreeItemResponse response = (RedeemFreeItemResponse)message.Payload;
             if (message.ErrorCode == ErrorCode.Success)
             {
+                RedeemFreeItemResponse response = (RedeemFreeItemResponse)message.Payload;
                 // The inventory reload is started but not awaited, so onSuccess can run before
                 // quantities update.
                 itemCollection.Refresh();

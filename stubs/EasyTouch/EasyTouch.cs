@@ -1,4 +1,6 @@
-// Stand-in for HedgehogTeam.EasyTouch: Gesture and the touch events; the host raises a touch with RaiseTouchDown/RaiseTouchUp.
+// Stand-in for HedgehogTeam.EasyTouch: Gesture and the touch events. A tap on the Input stand-in (Host.Tap) raises
+// them each frame, with the object that Camera.main sees under the finger on the Default layer (EasyTouch's default
+// pickable layer) as the picked object; the host may also raise a touch with RaiseTouchDown/RaiseTouchUp.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +28,22 @@ namespace HedgehogTeam.EasyTouch
         public static event UIElementTouchUpHandler On_UIElementTouchUp;
 
         private static readonly Dictionary<int, bool> fingerOverUI = new Dictionary<int, bool>();
+
+        static EasyTouch()
+        {
+            Host.OnFrame += () =>
+            {
+                if (!Input.GetMouseButtonDown(0) && !Input.GetMouseButtonUp(0)) return;
+                var camera = Camera.main;
+                var gesture = new Gesture { position = Input.mousePosition };
+                if (camera != null && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out var hit, float.PositiveInfinity, 1))
+                {
+                    gesture.pickedObject = hit.collider.gameObject;
+                }
+                if (Input.GetMouseButtonDown(0)) RaiseTouchDown(gesture);
+                else RaiseTouchUp(gesture);
+            };
+        }
 
         public static bool IsFingerOverUIElement(int fingerIndex) => fingerOverUI.TryGetValue(fingerIndex, out var over) && over;
 

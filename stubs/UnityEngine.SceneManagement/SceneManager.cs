@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager. There are no scene files: a load records the
-// scene as open, finishes at once and raises sceneLoaded, where the host builds the scene's objects.
+// scene as open, finishes at once and raises sceneLoaded, where the host builds the scene's objects; an unload
+// raises sceneUnloaded, where the host destroys them. Host.Reset drops the handlers with the scenes.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -15,10 +16,13 @@ namespace UnityEngine.SceneManagement
             {
                 scenes.Clear();
                 scenes.Add(new Scene(""));
+                sceneLoaded = null;
+                sceneUnloaded = null;
             };
         }
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
 
         public static int sceneCount => scenes.Count;
 
@@ -37,7 +41,11 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
-            scenes.RemoveAll(s => s.path == sceneName || s.name == sceneName);
+            foreach (var scene in scenes.FindAll(s => s.path == sceneName || s.name == sceneName))
+            {
+                scenes.Remove(scene);
+                sceneUnloaded?.Invoke(scene);
+            }
             var operation = new AsyncOperation();
             operation.Complete();
             return operation;

@@ -1,0 +1,47 @@
+using System.IO;
+using NetworkMessages;
+using PuzzleMMOServer;
+using UnityEngine;
+using Xunit;
+
+public class JobsStartSaveTests
+{
+    /// <summary>Job 1: an old per-key save is migrated into the protobuf save at the start, and loaded.</summary>
+    [Fact]
+    public void StartMigratesAnOldSaveAndLoadsIt()
+    {
+        using var game = Game.Start(_ =>
+        {
+            DataSerializationHelper.Save(new PlayerTable { PlayerData = new PlayerData { Xp = 5, CurrentZoneName = "Meadow" } }, PlayerTable.SaveKey);
+            DataSerializationHelper.Save(new ItemInventory { Inventory = { new ItemInventoryEntry("item.gold", 42) } }, ItemInventory.SaveKey);
+            DataSerializationHelper.Save(new PetInventory(), PetInventory.SaveKey);
+            DataSerializationHelper.Save(new AchievementProgress(), AchievementProgress.SaveKey);
+            DataSerializationHelper.Save(new FtueProgress(), FtueProgress.SaveKey);
+            DataSerializationHelper.Save(new SpawnedChest(), SpawnedChest.SaveKey);
+            DataSerializationHelper.Save(new SpawnDictionary(), SpawnProgress.SaveKey);
+            DataSerializationHelper.Save(new RedeemedFreeItems(), RedeemedFreeItems.SaveKey);
+            DataSerializationHelper.Save(new CollectibleState(), CollectibleState.SaveKey);
+        });
+
+        Assert.Equal(42, game.Scene.ItemCollection.FindItem("item.gold").ItemQty.Value);
+        Assert.False(File.Exists(Path.Combine(game.Folder, ItemInventory.SaveKey + DataSerializationHelper.extension)));
+        Assert.True(File.Exists(Path.Combine(game.Folder, Database.SaveFileName)));
+        Assert.Equal("player.hero", game.Scene.Player.Reference.Value.PlayerObject.Guid);
+        Assert.Single(game.Scene.PetCollection.Pets);
+    }
+
+    /// <summary>Job 2: quitting saves; the next start in the same folder loads what was saved.</summary>
+    [Fact]
+    public void QuitSavesAndTheNextStartLoadsIt()
+    {
+        using var game = Game.Start();
+        game.Scene.ItemCollection.FindItem("item.gold").ItemQty.Value = 77;
+
+        Application.Quit();
+        game.Until(() => !Application.isPlaying, "the quit's save did not finish");
+        Assert.True(File.Exists(Path.Combine(game.Folder, Database.SaveFileName)));
+
+        game.Restart();
+        Assert.Equal(77, game.Scene.ItemCollection.FindItem("item.gold").ItemQty.Value);
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NetworkMessages;
+using UniRx;
+using Xunit;
+
+/// <summary>
+/// Achievements: how their status moves on the client and the server, what a claim pays and leaves,
+/// and how the dailies are drawn. Each test adds its own battle-win achievements to the boot scene.
+/// </summary>
+public class RulesAchievementTests
+{
+    /// <summary>An achievement that a won battle completes, paying 10 gold a level.</summary>
+    private static AchievementScriptableObject Add(Game game, string id, bool daily, bool resetOnComplete = false, int levels = 1)
+    {
+        var system = game.Boot.AchievementSystem;
+        var asset = game.Scene.Asset<AchievementScriptableObject>(id, "achievementId", id, "resetOnComplete", resetOnComplete,
+            "completeConditions", Enumerable.Range(0, levels).Select(_ => (BaseAchievementConditionScriptable)Fields.New<AchievementConditionBattleWin>()).ToList(),
+            "rewards", Enumerable.Range(0, levels).Select(_ => new List<RewardData> { Fields.New<RewardData>("itemObject", game.Scene.Gold, "qty", 10) }).ToList(),
+            "tags", daily ? new List<ObjectTag> { system.dailyTag } : new List<ObjectTag>());
+        Rules.Field<List<AchievementScriptableObject>>(system, "allAchievements").Add(asset);
+        return asset;
+    }
+
+    private static Achievement Client(Game game, string id) =>
+        game.Store.AchievementCollection.Achievements.Single(achievement => achievement.AchievementObject.AchievementId == id);
+
+    private static AchievementData Server(Game game, string id) =>
+        game.Boot.Database.AchievementProgress.AchievementProgressionData.Single(data => data.AchievementId == id);
+
+    private static void WinABattle(Game game) =>
+        Dispatcher.Dispatch(game.Store.rootSimulationState, new BlockEndGame { IsWin = true });
+
+    // A lone daily is fewer than the dailies drawn a day (three), so the draw leaves it locked too.
+    [Theory]
+    [InlineData(false, AchievementStatusEnum.STARTED, AchievementStatusEnum.COMPLETED)]
+    [InlineData(true, AchievementStatusEnum.LOCKED, AchievementStatusEnum.LOCKED)]
+    public void OnlyAStartedAchievementCompletesAndOnlyNonDailiesStartByThemselves(bool daily, AchievementStatusEnum loaded,
+        AchievementStatusEnum afterWin)
+    {
+        using var game = Game.Start(g => Add(g, "test.win", daily));
+        Assert.Equal(loaded, Client(game, "test.win").StatusProperty.Value);
+        Assert.Equal(loaded, Server(game, "test.win").Status);
+        Assert.Equal(!daily, Server(game, "test.win").StartTime > 0);
+        int seen = game.Actions.Count;
+
+        WinABattle(game);
+        WinABattle(game);
+
+        Assert.Equal(afterWin, Client(game, "test.win").StatusProperty.Value);
+        Assert.Equal(afterWin, Server(game, "test.win").Status);
+        Assert.Equal(daily ? 0 : 1, game.Since<NotificationAchievementCompleted>(seen).Count(done => done.AchievementId == "test.win"));
+    }
+
+    [Theory]
+    [InlineData(false, false, 1, true, AchievementStatusEnum.REWARDED, 0, 10)]
+    [InlineData(false, false, 1, false, AchievementStatusEnum.STARTED, 0, 0)]
+    [InlineData(false, false, 2, true, AchievementStatusEnum.STARTED, 1, 10)]
+    [InlineData(false, true, 1, true, AchievementStatusEnum.STARTED, 0, 10)]
+    [InlineData(true, true, 1, true, AchievementStatusEnum.LOCKED, 0, 10)]
+    public void AClaimPaysACompletedLevelOnceAndMovesItOn(bool daily, bool resetOnComplete, int levels, bool won,
+        AchievementStatusEnum afterClaim, int levelAfterClaim, int goldPaid)
+    {
+        using var game = Game.Start(g =>
+        {
+            Add(g, "test.claim", daily, resetOnComplete, levels);
+            g.Boot.AchievementSystem.maxDailies = 1;
+        });
+        if (won) WinABattle(game);
+        int gold = game.Qty(game.Scene.Gold);
+
+        game.Store.AchievementCollection.ClaimReward("test.claim");
+        game.Store.AchievementCollection.ClaimReward("test.claim");
+
+        Assert.Equal(afterClaim, Client(game, "test.claim").StatusProperty.Value);
+        Assert.Equal(afterClaim, Server(game, "test.claim").Status);
+        Assert.Equal(levelAfterClaim, Server(game, "test.claim").Level);
+        Assert.Equal(gold + goldPaid, game.Qty(game.Scene.Gold));
+        Assert.Equal(gold + goldPaid, game.Scene.ItemCollection.FindItem(game.Scene.Gold.ItemId).ItemQty.Value);
+    }
+
+    [Fact]
+    public void TheLoadDrawsTheDailiesWhichStartUntilTomorrowAndStayDrawn()
+    {
+        var ids = new[] { "test.daily1", "test.daily2", "test.daily3", "test.daily4" };
+        using var game = Game.Start(g => { foreach (var id in ids) Add(g, id, true); });
+        var drawn = ids.Where(id => Client(game, id).StatusProperty.Value == AchievementStatusEnum.STARTED).ToList();
+
+        game.Store.AchievementCollection.RequestDailies().Subscribe();
+
+        Assert.Equal(game.Boot.AchievementSystem.maxDailies, drawn.Count);
+        Assert.Equal(drawn, ids.Where(id => Client(game, id).StatusProperty.Value == AchievementStatusEnum.STARTED));
+        long tomorrow = DateTime.UtcNow.Date.AddDays(1).ToFileTimeUtc();
+        Assert.All(drawn, id => Assert.Equal(tomorrow, Server(game, id).ExpiryTime));
+        Assert.All(drawn, id => Assert.Equal(tomorrow, Client(game, id).ExpiryTime));
+    }
+}

@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The board's rules: which cells a swap matches or combines, how the columns cascade and refill,
+/// and the shuffle of a board left without a move. Boards are laid out with Rules.Lay.
+/// </summary>
+public class RulesBoardTests
+{
+    private static readonly Dictionary<string, string[]> Layouts = new Dictionary<string, string[]>
+    {
+        ["row"] = Rules.RedRow,
+        ["column"] = Rules.With("1=GYRGBYRG"),
+        ["square"] = Rules.With("1=BYRGYRRG", "0=RGBYYGBY"),
+        // The swapped gem also completes a row of four yellows at (1..4,1): the square wins the tie.
+        ["square and row of four"] = Rules.With("1=BYYGYRRG", "0=RGBYYGBY"),
+    };
+
+    [Theory]
+    [InlineData("row", "2,0", "2,1", false, "0,0 1,0 2,0", 6)]
+    [InlineData("column", "0,1", "1,1", false, "1,0 1,1 1,2", 6)]
+    [InlineData("square", "3,1", "3,2", false, "3,0 4,0 3,1 4,1", 8)]
+    [InlineData("square and row of four", "3,1", "3,2", false, "3,0 4,0 3,1 4,1", 8)]
+    [InlineData("row", "2,0", "2,1", true, "2,0 2,1", 7)]
+    public void ASwapRemovesTheCellsItMatchesAndACombineComesFirst(string layout, string a, string b, bool blueCombinesWithRed,
+        string removedAfterSwap, int enemyDamage)
+    {
+        using var game = Game.Start();
+        if (blueCombinesWithRed)
+        {
+            var combine = Fields.New<CombineObject>("combinesWith", new List<GemScriptableObject> { game.Scene.Gems[2], game.Scene.Gems[0] },
+                "combineEffects", new List<BaseEffectScriptable>
+                {
+                    Fields.New<DamagePlayerEffect>("player", game.Scene.Enemy, "fromPlayer", game.Scene.Player, "effectPower", Rules.Float(7f))
+                });
+            Fields.Set(game.Scene.CombineConfig, "combineScriptableObjects", new List<CombineObject> { combine });
+        }
+        game.StartBattle();
+        game.Lay(Layouts[layout]);
+        var before = game.Ids();
+        var swapped = new Dictionary<Vector2Int, string>(before)
+        {
+            [Rules.Cell(a)] = before[Rules.Cell(b)],
+            [Rules.Cell(b)] = before[Rules.Cell(a)]
+        };
+        var expected = Rules.Cells(removedAfterSwap).Select(cell => swapped[cell]).OrderBy(id => id).ToList();
+
+        game.Store.board.Swap(Rules.Cell(a), Rules.Cell(b));
+
+        var after = game.Ids();
+        var gone = before.Values.Except(after.Values).OrderBy(id => id).ToList();
+        Assert.Equal(expected, gone);
+        Assert.DoesNotContain(null, after.Values);
+        Assert.Equal(game.Scene.Enemy.MaxHealth - enemyDamage, game.Scene.Enemy.CurrentHealth);
+        Assert.Equal(1, game.Store.board.TotalTurns);
+    }
+
+    [Fact]
+    public void MatchedCellsCascadeDownRefillFromTheTopAndAChainedMatchResolvesInTheSameTurn()
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        // Greens line up in column 1; the red at (1,3) then drops to (1,0) between the reds at (0,0) and (2,0).
+        game.Lay(Rules.With("3=BRRGBYRG", "1=GYRGBYRG", "0=RGRYRGBY"));
+        var before = game.Ids();
+        int fire = game.Mana(game.Scene.Fire);
+
+        game.Store.board.Swap(new Vector2Int(0, 1), new Vector2Int(1, 1));
+
+        var after = game.Ids();
+        int top = game.Store.BoardConfig.TotalHeight - 1;
+        Assert.Equal(before[new Vector2Int(1, 1)], after[new Vector2Int(0, 0)]);
+        for (int y = 1; y < top; y++) Assert.Equal(before[new Vector2Int(0, y + 1)], after[new Vector2Int(0, y)]);
+        for (int y = 0; y + 4 <= top; y++) Assert.Equal(before[new Vector2Int(1, y + 4)], after[new Vector2Int(1, y)]);
+        for (int y = 0; y < top; y++) Assert.Equal(before[new Vector2Int(2, y + 1)], after[new Vector2Int(2, y)]);
+        for (int x = 3; x < game.Store.BoardConfig.Width; x++)
+            for (int y = 0; y <= top; y++) Assert.Equal(before[new Vector2Int(x, y)], after[new Vector2Int(x, y)]);
+        var refilled = Enumerable.Range(top - 3, 4).Select(y => new Vector2Int(1, y)).Append(new Vector2Int(0, top)).Append(new Vector2Int(2, top));
+        foreach (var cell in refilled) Assert.DoesNotContain(after[cell], before.Values);
+        Assert.DoesNotContain(null, after.Values);
+        Assert.Equal(game.Scene.Enemy.MaxHealth - 12, game.Scene.Enemy.CurrentHealth);
+        Assert.Equal(fire + 3, game.Mana(game.Scene.Fire));
+        Assert.Equal(1, game.Store.board.TotalTurns);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ABoardLeftWithoutAMoveIsShuffledUntilTheHintedSwapMatches(bool deadlocked)
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        game.Lay(deadlocked ? Rules.With("2=RGBYRGBY") : Rules.Base);
+        var before = game.Ids();
+        int seen = game.Actions.Count;
+
+        game.Store.board.Swap(new Vector2Int(0, 0), new Vector2Int(1, 0));
+
+        bool shuffled = game.Since<BlockActionStart>(seen).Any(block => block.ActionType == BlockActionType.Shuffle);
+        Assert.Equal(deadlocked, shuffled);
+        Assert.Equal(!deadlocked, before.SequenceEqual(game.Ids()));
+        Assert.Equal(0, game.Store.board.TotalTurns);
+        var hint = game.Since<GemActionHint>(seen).Last();
+        var gems = game.Store.gemSimulationState.GemSimulations;
+        game.Store.board.Swap(gems[hint.HintId1].Position, gems[hint.HintId2].Position);
+        Assert.False(gems.ContainsKey(hint.HintId1) && gems.ContainsKey(hint.HintId2), "the hinted swap matched nothing");
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using NetworkMessages;
+using TMPro;
+using UniRx;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The server's refusals, asked through the client collections as the screens ask: each refusal
+/// reports its error code and leaves the inventory as it was.
+/// </summary>
+public class RulesServerTests
+{
+    private static ShopItemCollection Shop(Game game) => Rules.Field<ShopItemCollection>(game.Scene.SaveSystem, "shopItemCollection");
+
+    [Fact]
+    public void BuyingWithoutTheGemsIsRefused()
+    {
+        using var game = Game.Start();
+        var answers = new List<ErrorCode>();
+
+        for (int i = 0; i < 3; i++) Shop(game).BuyGemItem(game.Scene.GoldPouch.ItemId, () => answers.Add(ErrorCode.Success), answers.Add);
+
+        Assert.Equal(new[] { ErrorCode.Success, ErrorCode.Success, ErrorCode.Inventory_Insufficient_Items }, answers);
+        Assert.Equal(0, game.Qty(game.Scene.GemCurrency));
+        Assert.Equal(300, game.Qty(game.Scene.Gold));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ACashPurchaseGivesTheBundleOnlyWhenPaid(bool paid)
+    {
+        using var game = Game.Start();
+        var scene = game.Scene;
+        Fields.Set(scene.GoldPouch.GetComponent<ShopDataComponent>(), "iapProductId", "gold.pouch");
+        var unavailable = new ErrorMessage("iap.title", "iap.unavailable");
+        var card = BootScene.SceneObject<ShopItemUi>("ShopItem",
+            "shopItemIcon", new GameObject("Icon").AddComponent<Image>(),
+            "shopitemObtainedItemQuantityText", new GameObject("Qty").AddComponent<TextMeshProUGUI>(),
+            "shopitemObtainedItemIcon", new GameObject("BundleIcon").AddComponent<Image>(),
+            "shopItemCollection", Shop(game), "itemCollection", scene.ItemCollection,
+            "rectTransformRegistry", scene.Asset<RectTransformRegistry>("RectTransformRegistry"),
+            "gameEventErrorMessage", scene.Event<GameEventErrorMessage>("ErrorMessage"),
+            "errorMessages", new Dictionary<ErrorCode, ErrorMessage>(),
+            "iapErrorMessages", new Dictionary<PurchaseFailureReason, ErrorMessage> { [PurchaseFailureReason.PurchasingUnavailable] = unavailable },
+            "buyButton", new GameObject("Buy").AddComponent<Button>(),
+            "shopItemGemCostText", new GameObject("GemCost").AddComponent<TextMeshProUGUI>(),
+            "shopItemCashCostText", new GameObject("CashCost").AddComponent<TextMeshProUGUI>());
+        var store = new GameObject("Iap");
+        var pay = store.AddComponent<Button>();
+        var iap = store.AddComponent<IAPButton>();
+        iap.onPurchaseComplete.AddListener(card.OnCashBuySuccess);
+        iap.onPurchaseFailed.AddListener(card.OnCashBuyFail);
+        Fields.Set(card, "iapButton", iap);
+        card.Setup(new ShopUiItem(scene.GoldPouch), null);
+        var shown = new List<ErrorMessage>();
+        scene.Event<GameEventErrorMessage>("ErrorMessage").Event.AddListener(shown.Add);
+        Host.Frame();
+
+        if (paid) iap.SimulatePurchase();
+        else pay.onClick.Invoke();
+
+        Assert.Equal(paid ? 200 : 100, game.Qty(scene.Gold));
+        Assert.Equal(10, game.Qty(scene.GemCurrency));
+        Assert.Equal(paid ? new ErrorMessage[0] : new[] { unavailable }, shown);
+    }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(61, true)]
+    public void AFreeItemIsRefusedInsideItsCooldown(int minutesSinceRedeemed, bool granted)
+    {
+        using var game = Game.Start();
+        var pouch = game.Scene.GoldPouch;
+        var shopData = pouch.GetComponent<ShopDataComponent>();
+        Fields.Set(shopData, "cost", new CraftingItemEntry(game.Scene.GemCurrency, 0));
+        Fields.Set(shopData, "coolDownMinutes", 60);
+        var answers = new List<ErrorCode>();
+        Shop(game).RedeemFreeItem(pouch.ItemId, _ => answers.Add(ErrorCode.Success), answers.Add);
+        game.Boot.Database.RedeemedFreeItems.RedeemedFreeItemsEntries[pouch.ItemId] = DateTime.UtcNow.AddMinutes(-minutesSinceRedeemed);
+
+        Shop(game).RedeemFreeItem(pouch.ItemId, _ => answers.Add(ErrorCode.Success), answers.Add);
+
+        Assert.Equal(new[] { ErrorCode.Success, granted ? ErrorCode.Success : ErrorCode.Free_Item_Has_Been_Redeemed }, answers);
+        Assert.Equal(granted ? 300 : 200, game.Qty(game.Scene.Gold));
+    }
+
+    [Fact]
+    public void ReleasingAnUnknownPetIsRefused()
+    {
+        using var game = Game.Start();
+        var pets = game.Boot.Database.PetInventory.PetDictionary.Count;
+        var answer = ErrorCode.Success;
+
+        Networking.GameServer.GetPlayerService().RequestReleasePet("no-such-pet").Subscribe(message => answer = message.ErrorCode);
+
+        Assert.Equal(ErrorCode.Invalid_Id, answer);
+        Assert.Equal(pets, game.Boot.Database.PetInventory.PetDictionary.Count);
+        Assert.Equal(0, game.Qty(game.Scene.Essence));
+    }
+}
