@@ -1,13 +1,12 @@
 using System.Collections.Generic;
-using Cinemachine;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Playables;
 
 /// <summary>
-/// The battle scene as Unity loads it: the camera, the board events, the board (Board, BoardControl,
-/// BoardVisual and its layers), the VisualController that plays the board back, and one Player per
-/// player slot.
+/// The battle scene as Unity loads it: the board events, the board (Board, BoardControl, BoardVisual and
+/// its layers), the VisualController that plays the board back, one Player per player slot, the battle
+/// UI's narrative panels and results screen, and the scene's persistent calls (Wire).
 /// </summary>
 public sealed class BattleScene
 {
@@ -18,6 +17,7 @@ public sealed class BattleScene
     public BoardControl BoardControl { get; private set; }
     public BoardVisual BoardVisual { get; private set; }
     public VisualController VisualController { get; private set; }
+    public BattleResultsUI Results { get; private set; }
 
     private BattleScene(BootScene boot)
     {
@@ -28,6 +28,7 @@ public sealed class BattleScene
     {
         var scene = new BattleScene(boot);
         scene.BuildObjects();
+        scene.Wire();
         return scene;
     }
 
@@ -40,17 +41,7 @@ public sealed class BattleScene
 
     private void BuildObjects()
     {
-        // The camera looks down +z at the board, whose cells are one unit wide (8 x 7 visible).
-        Camera = BootScene.SceneObject<Camera>("BattleCamera");
-        Camera.orthographicSize = 8f;
-        Camera.transform.position = new Vector3(0f, 3.5f, -10f);
-        var virtualCamera = BootScene.SceneObject<CinemachineVirtualCamera>("BattleVirtualCamera");
-        BootScene.SceneObject<CameraManager>("CameraManager",
-            "cameraDictionary", new CameraDictionary { [GameStateManager.eScene.Battle] = Camera },
-            "virtualCameraDictionary", new VirtualCameraDictionary { [GameStateManager.eScene.Battle] = virtualCamera },
-            "blendList", BootScene.SceneObject<CinemachineBlendListCamera>("BlendList",
-                "m_Instructions", new CinemachineBlendListCamera.Instruction[2]));
-
+        Camera = boot.BattleCamera;
         BootScene.SceneObject<BoardEvents>("BoardEvents");
         var board = new GameObject("Board");
         board.SetActive(false);
@@ -89,12 +80,47 @@ public sealed class BattleScene
         {
             BootScene.SceneObject<Player>(player.name, "playerReference", player);
         }
+
+        var ui = new GameObject("BattleCanvas");
+        BootScene.SceneObject<FtueNarrativeManager>("FtueNarrativeManager",
+            "hintPanel", Inactive(ui.transform, "HintPanel"), "narrativePanel", Inactive(ui.transform, "NarrativePanel"));
+        Results = BootScene.SceneObject<BattleResultsUI>("BattleResults",
+            "popup", Inactive(ui.transform, "ResultsPopup").AddComponent<UIPopup>().With("popupSet", boot.Asset<UIPopupSet>("BattlePopups")),
+            "victoryDirector", Child(ui.transform, "Victory").AddComponent<PlayableDirector>(),
+            "defeatDirector", Child(ui.transform, "Defeat").AddComponent<PlayableDirector>(),
+            "gameEventReturnToWorld", boot.Event<GameEvent>("ReturnToWorld"),
+            "gameEventRespawnAfterVictory", boot.Event<GameEvent>("RespawnAfterVictory"));
+    }
+
+    private static GameObject Inactive(Transform parent, string name)
+    {
+        var child = Child(parent, name);
+        child.SetActive(false);
+        return child;
+    }
+
+    /// <summary>
+    /// The events that the battle scene's objects answer, as its persistent calls join them: the
+    /// battle start moves the camera and starts the board; the game's end shows the results.
+    /// </summary>
+    private void Wire()
+    {
+        boot.Event<GameEventInt>("BattleStart").Event.AddListener(_ =>
+        {
+            Singleton<CameraManager>.Instance.OnBattleCamera();
+            boot.GameStore.Initialize();
+        });
+        boot.Event<GameEventBool>("GameEnded").Event.AddListener(isWin =>
+        {
+            if (isWin) Results.ShowVictory();
+            else Results.ShowDefeat();
+        });
     }
 
     /// <summary>
     /// Starts a battle against the enemies as the world does when one is engaged: the enemy wave
-    /// and the board config are set, the battle-start event changes the scene and the camera, and
-    /// GameStore.Initialize generates the board.
+    /// and the board config are set, and the battle-start event changes the scene and the camera
+    /// and generates the board (GameStore.Initialize).
     /// </summary>
     public void Start(params PlayerObject[] enemies)
     {
@@ -103,8 +129,6 @@ public sealed class BattleScene
         boot.GameStore.SetEnemyList(wave);
         boot.GameStore.SetBoardConfig(boot.BoardConfig);
         boot.Event<GameEventInt>("BattleStart").Raise((int)BattleType.Puzzle);
-        Singleton<CameraManager>.Instance.OnBattleCamera();
-        boot.GameStore.Initialize();
     }
 
     /// <summary>Idle: the board takes input and the visuals have played out.</summary>

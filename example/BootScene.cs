@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Cinemachine;
 using MIVENOR.MPP.Managers;
 using PuzzleMMOServer;
 using TMPro;
@@ -53,6 +54,15 @@ public sealed class BootScene
     public CraftingRecipe PotionRecipe { get; private set; }
     public AchievementScriptableObject WinBattle { get; private set; }
 
+    /// <summary>The world's assets: the wolves' den (one weakened wolf, whose defeat opens the teleporter) and its loot, the herbs' spawn group.</summary>
+    public SpawnObject WolfDen { get; private set; }
+    public RewardObject WolfLoot { get; private set; }
+    public SpawnGroup Meadows { get; private set; }
+
+    /// <summary>The world's camera (the main one, looking down at the ground, +z up the screen) and the battle's (looking down +z at the board).</summary>
+    public Camera WorldCamera { get; private set; }
+    public Camera BattleCamera { get; private set; }
+
     /// <summary>The shared event asset of that name (one asset per name, as scenes share them).</summary>
     public T Event<T>(string name) where T : ScriptableObject
     {
@@ -67,6 +77,7 @@ public sealed class BootScene
         var objects = scene.SceneObjectFields();
         scene.LoadPending();
         scene.Boot = SceneObject<Boot>("Boot", scene.systems);
+        scene.BuildCameras();
         foreach (var (type, fields) in objects) SceneObject(type, fields);
         return scene;
     }
@@ -156,7 +167,8 @@ public sealed class BootScene
         GemCurrency = Item("Gem");
         Essence = Item("Essence");
         Gold = Item("Gold");
-        Herb = Item("Herb");
+        Meadows = Asset<SpawnGroup>("Meadows");
+        Herb = Item("Herb", Fields.New<CollectibleDataComponent>("spawnGroups", new[] { Meadows }));
         Potion = Item("Potion", Fields.New<ItemEffectComponent>("itemEffects", new BaseEffectScriptable[] { Damage(Enemy, Player, 10f) },
             "sourcePlayer", Player, "targetPlayer", Enemy));
         GoldPouch = Item("GoldPouch", Fields.New<ShopDataComponent>("cost", new CraftingItemEntry(GemCurrency, 5),
@@ -174,6 +186,11 @@ public sealed class BootScene
             "completeConditions", new BaseAchievementConditionScriptable[] { Fields.New<AchievementConditionBattleWin>() },
             "rewards", new List<List<RewardData>> { new List<RewardData> { Fields.New<RewardData>("itemObject", Gold, "qty", 10) } },
             "tags", new[] { trophyTag });
+
+        WolfLoot = Asset<RewardObject>("WolfLoot", "id", "reward.wolf", "rewardData",
+            new[] { Fields.New<RewardData>("itemObject", Xp, "qty", 10), Fields.New<RewardData>("itemObject", Gold, "qty", 5) });
+        WolfDen = Asset<SpawnObject>("WolfDen", "spawnList", new[] { new SpawnObjectBase.EnemyData(Wolf, 1, 0.2f) }, "respawnTimerMins", 60,
+            "rewardObject", WolfLoot, "initialRewardObject", WolfLoot, "boardConfig", BoardConfig, "unlocksZoneTeleporter", true);
 
         BuildSystems(petTag, currencyTag, trophyTag);
     }
@@ -272,7 +289,8 @@ public sealed class BootScene
             "ftueCollection", ftueCollection, "gemSystem", Asset<GemSystem>("GemSystem", "allGemsInGame", Gems));
         Database = Asset<Database>("Database", "shopItemList", shopItemList, "startingPet", Sprout,
             "recipeTable", Asset<RecipeTable>("RecipeTable", "recipes", new[] { PotionRecipe }),
-            "collectiblePoolTable", Asset<CollectiblePoolTable>("CollectiblePoolTable"),
+            "collectiblePoolTable", Asset<CollectiblePoolTable>("CollectiblePoolTable", "collectiblePool",
+                new[] { new CollectiblePoolEntry { ZoneId = 1, Pool = new List<CollectibleItemEntry> { new CollectibleItemEntry { Item = Herb, Weight = 1 } } } }),
             "startingInventory", new[] { Entry(Gold, 100), Entry(Essence, 0), Entry(GemCurrency, 10), Entry(Herb, 2), Entry(Potion, 1) });
         systems = new object[]
         {
@@ -288,7 +306,7 @@ public sealed class BootScene
             "petProgressionSystem", Asset<PetProgressionSystem>("PetProgressionSystem"),
             "playerSystem", Asset<PlayerSystem>("PlayerSystem", "playersInGame", new[] { Hero, Wolf, Sprout }),
             "saveSystem", SaveSystem,
-            "rewardSystem", Asset<RewardSystem>("RewardSystem"),
+            "rewardSystem", Asset<RewardSystem>("RewardSystem", "rewardObjects", new[] { WolfLoot }),
             "targetingSystem", Asset<TargetingSystem>("TargetingSystem",
                 "requestGemSelection", Event<GameEventString>("RequestGemSelection"),
                 "gemSelectedEvent", Event<GameEventVector2Int>("GemSelected"),
@@ -300,6 +318,25 @@ public sealed class BootScene
     }
 
     private object[] systems;
+
+    private void BuildCameras()
+    {
+        WorldCamera = SceneObject<Camera>("WorldCamera");
+        WorldCamera.tag = "MainCamera";
+        WorldCamera.orthographicSize = 20f;
+        WorldCamera.transform.SetPositionAndRotation(new Vector3(0f, 50f, 0f), Quaternion.Euler(90f, 0f, 0f));
+        BattleCamera = SceneObject<Camera>("BattleCamera");
+        BattleCamera.orthographicSize = 8f;
+        BattleCamera.transform.position = new Vector3(0f, 3.5f, -10f);
+        var virtualCameras = new VirtualCameraDictionary();
+        foreach (var scene in new[] { GameStateManager.eScene.World, GameStateManager.eScene.Battle, GameStateManager.eScene.UI })
+        {
+            virtualCameras[scene] = SceneObject<CinemachineVirtualCamera>(scene + "VirtualCamera");
+        }
+        SceneObject<CameraManager>("CameraManager", "virtualCameraDictionary", virtualCameras,
+            "cameraDictionary", new CameraDictionary { [GameStateManager.eScene.World] = WorldCamera, [GameStateManager.eScene.Battle] = BattleCamera },
+            "blendList", SceneObject<CinemachineBlendListCamera>("BlendList", "m_Instructions", new CinemachineBlendListCamera.Instruction[2]));
+    }
 
     /// <summary>A scene object: created inactive, fields set, then activated (Awake, OnEnable).</summary>
     public static T SceneObject<T>(string name, params object[] fields) where T : Component =>

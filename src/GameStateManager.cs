@@ -107,7 +107,8 @@ public class GameStateManager : Singleton<GameStateManager>
 
     /// <summary>
     /// Clears the zone the player leaves (saving its spawns and collectibles), swaps the zone
-    /// scenes, then spawns the new zone's characters and collectibles.
+    /// scenes, then spawns the new zone's characters and collectibles and returns to the world (its
+    /// listeners bring back the zone's saved chests and its teleporters' icons).
     /// </summary>
     private IEnumerator LoadZone(string zoneName)
     {
@@ -124,7 +125,7 @@ public class GameStateManager : Singleton<GameStateManager>
         Singleton<SpawnManager>.Instance.LoadSpawnData(zoneName).Subscribe();
         Singleton<CollectibleSpawnManager>.Instance.LoadCollectibles(zoneName).Subscribe();
 
-        ChangeWorldState();
+        gameEventReturnToWorld.Raise();
         onWorldLoaded.OnNext(Unit.Default);
     }
 }

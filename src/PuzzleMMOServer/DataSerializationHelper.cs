@@ -1,7 +1,11 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
 using UnityEngine;
 
@@ -18,7 +22,8 @@ namespace PuzzleMMOServer
 
         private static readonly JsonSerializerOptions options = new JsonSerializerOptions
         {
-            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { SerializedFieldsOnly } }
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { SerializedFieldsOnly } },
+            Converters = { new EnumerableRecordConverter() }
         };
 
         /// <summary>
@@ -61,18 +66,58 @@ namespace PuzzleMMOServer
             }
 
             typeInfo.Properties.Clear();
-            foreach (var field in typeInfo.Type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (var field in SerializedFields(typeInfo.Type))
             {
-                if (field.IsDefined(typeof(NonSerializedAttribute)) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
-                    || !field.IsPublic && !field.IsDefined(typeof(SerializeField)))
-                {
-                    continue;
-                }
-
                 var property = typeInfo.CreateJsonPropertyInfo(field.FieldType, field.Name);
                 property.Get = field.GetValue;
                 property.Set = field.SetValue;
                 typeInfo.Properties.Add(property);
+            }
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type) =>
+            type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(field =>
+                !field.IsDefined(typeof(NonSerializedAttribute)) && !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
+                && (field.IsPublic || field.IsDefined(typeof(SerializeField))));
+
+        /// <summary>
+        /// Unity writes a record of the game's that is also enumerable (ZoneCollectibles) as an object of its
+        /// fields, where System.Text.Json would take it for a list.
+        /// </summary>
+        private sealed class EnumerableRecordConverter : JsonConverterFactory
+        {
+            public override bool CanConvert(Type type) => type.Assembly == typeof(EnumerableRecordConverter).Assembly
+                && typeof(IEnumerable).IsAssignableFrom(type) && !typeof(IList).IsAssignableFrom(type) && !typeof(IDictionary).IsAssignableFrom(type);
+
+            public override JsonConverter CreateConverter(Type type, JsonSerializerOptions options) =>
+                (JsonConverter)Activator.CreateInstance(typeof(Record<>).MakeGenericType(type));
+
+            private sealed class Record<T> : JsonConverter<T>
+            {
+                public override T Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+                {
+                    var record = (T)Activator.CreateInstance(type, true);
+                    using var document = JsonDocument.ParseValue(ref reader);
+                    foreach (var field in SerializedFields(type))
+                    {
+                        if (document.RootElement.TryGetProperty(field.Name, out var value))
+                        {
+                            field.SetValue(record, value.Deserialize(field.FieldType, options));
+                        }
+                    }
+                    return record;
+                }
+
+                public override void Write(Utf8JsonWriter writer, T record, JsonSerializerOptions options)
+                {
+                    writer.WriteStartObject();
+                    foreach (var field in SerializedFields(record.GetType()))
+                    {
+                        writer.WritePropertyName(field.Name);
+                        JsonSerializer.Serialize(writer, field.GetValue(record), field.FieldType, options);
+                    }
+                    writer.WriteEndObject();
+                }
             }
         }
     }

@@ -35,8 +35,6 @@ public sealed class Game : IDisposable
     /// <summary>Drops every object and boots again on the same folder, as the next start does.</summary>
     public Game Restart(Action<Game> scene = null)
     {
-        Disposing?.Invoke();
-        Disposing = null;
         Host.Reset();
         battle = null;
         Actions.Clear();
@@ -55,17 +53,24 @@ public sealed class Game : IDisposable
 
     /// <summary>
     /// A scene object beyond the example's (a screen, a button), built as Unity loads one: inactive, fields set,
-    /// then active. A [SerializeField] left unset gets what its prefab holds: a child object, a child with that
-    /// component (filled the same way), the shared event named after the field (gameEventBoardAllowMove: BoardAllowMove; onCancel: OnCancel),
-    /// the boot scene's one asset of its type, or else one shared asset of its type (a popup set, say).
+    /// then active. A [SerializeField] left unset gets what its prefab holds: a child object, that component of its
+    /// own object, a child with that component (filled the same way), the shared event named after the field
+    /// (gameEventBoardAllowMove: BoardAllowMove; onCancel: OnCancel), the boot scene's one asset of its type, or
+    /// else one shared asset of its type (a popup set, say).
     /// </summary>
     public T Build<T>(params object[] fields) where T : Component
     {
+        var component = Inactive<T>(fields);
+        component.gameObject.SetActive(true);
+        return component;
+    }
+
+    /// <summary>As Build, left inactive (a screen that its event shows).</summary>
+    public T Inactive<T>(params object[] fields) where T : Component
+    {
         var gameObject = new GameObject(typeof(T).Name);
         gameObject.SetActive(false);
-        var component = Fill(gameObject.AddComponent<T>().With(fields), 0);
-        gameObject.SetActive(true);
-        return component;
+        return Fill(gameObject.AddComponent<T>().With(fields), 0);
     }
 
     /// <summary>A prefab with that component (filled as Build fills), stocked in the pool; call it before the first frame.</summary>
@@ -75,9 +80,6 @@ public sealed class Game : IDisposable
         Singleton<PoolManager>.Instance.PoolableObjects.Add(new PoolItem { prefab = prefab.gameObject, poolCount = 4 });
         return prefab;
     }
-
-    /// <summary>That component on an object not yet active (a scene's), filled as Build fills.</summary>
-    public T Add<T>(GameObject gameObject, params object[] fields) where T : Component => Fill(gameObject.AddComponent<T>().With(fields), 0);
 
     /// <summary>A child of the parent with that component, filled as Build fills.</summary>
     public T Child<T>(Component parent, params object[] fields) where T : Component
@@ -107,6 +109,7 @@ public sealed class Game : IDisposable
                     kind == typeof(GameObject) ? child.Value :
                     kind == typeof(Transform) || kind == typeof(RectTransform) ? child.Value.AddComponent<RectTransform>() :
                     kind == typeof(UnityEngine.UI.Graphic) ? child.Value.AddComponent<UnityEngine.UI.Image>() :
+                    typeof(Component).IsAssignableFrom(kind) && component.gameObject.GetComponent(kind) is Component sibling ? sibling :
                     typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract && depth < 2 ? Fill(child.Value.AddComponent(kind), depth + 1) :
                     !typeof(ScriptableObject).IsAssignableFrom(kind) ? null :
                     kind.Name.StartsWith("GameEvent") ? Shared(kind, EventName(field.Name)) :
@@ -160,6 +163,9 @@ public sealed class Game : IDisposable
         Await<BlockEndGame>("the battle did not end");
     }
 
+    /// <summary>How many of the item the player holds, as the inventory shows it.</summary>
+    public int Held(ItemScriptableObject item) => Scene.ItemCollection.FindItem(item.ItemId)?.ItemQty.Value ?? 0;
+
     public IGemSimulation Gem(Vector2Int cell) => Store.gemSimulationState[cell.x, cell.y];
 
     /// <summary>Runs frames until the board takes input and the visuals have played out.</summary>
@@ -185,12 +191,8 @@ public sealed class Game : IDisposable
         return (gems[hint.HintId1].Position, gems[hint.HintId2].Position);
     }
 
-    /// <summary>Raised when the test ends, before the engine is reset.</summary>
-    public event Action Disposing;
-
     public void Dispose()
     {
-        Disposing?.Invoke();
         Dispatcher.ActionEvent.RemoveListener(Record);
         Host.Reset();
         try { Directory.Delete(Folder, true); } catch (IOException) { }

@@ -36,16 +36,26 @@ public class JobsBattleTests
         Assert.Equal(30, game.Scene.Enemy.CurrentHealth);
     }
 
-    /// <summary>Job 4: a drag that matches removes the gems, refills the board, damages the enemy and ends the turn.</summary>
+    /// <summary>Job 4: a drag that makes no match swaps back and no turn passes; a drag that matches removes the gems,
+    /// refills the board, damages the enemy and ends the turn.</summary>
     [Fact]
-    public void DraggingAMatchingSwapDamagesTheEnemyAndRefills()
+    public void ADragSwapsBackWithoutAMatchAndResolvesOne()
     {
         using var game = Game.Start();
         Fields.Set(game.Scene.Wolf.Health, "baseValue", 500);
         game.StartBattle();
+        var still = Enumerable.Range(0, 7 * 7).Select(i => new Vector2Int(i % 7, i / 7)).First(c => !HasLine(game, c, c + Vector2Int.right));
+        var ids = (game.Gem(still).Id, game.Gem(still + Vector2Int.right).Id);
+
+        game.Battle.Drag(still, still + Vector2Int.right);
+        Host.Frame();
+        game.Idle();
+        Assert.Contains(game.Actions.OfType<BlockActionStart>(), start => start.ActionType == BlockActionType.Swap);
+        Assert.Equal(ids, (game.Gem(still).Id, game.Gem(still + Vector2Int.right).Id));
+        Assert.Equal((0, 500), (game.Battle.Board.TotalTurns, game.Scene.Enemy.CurrentHealth));
+
         var (from, to) = game.HintedSwap();
         var swapped = new[] { game.Gem(from).Id, game.Gem(to).Id };
-
         game.Battle.Drag(from, to);
         Host.Frame();
         game.Idle();
@@ -55,26 +65,6 @@ public class JobsBattleTests
         Assert.Contains(swapped, id => !game.Store.gemSimulationState.GemSimulations.ContainsKey(id));
         Assert.All(Enumerable.Range(0, 8 * 7), i => Assert.NotNull(game.Gem(new Vector2Int(i % 8, i / 8))));
         Assert.False(HasLine(game));
-    }
-
-    /// <summary>Job 4: a drag that makes no match swaps back; no turn passes.</summary>
-    [Fact]
-    public void DraggingASwapWithoutAMatchReverts()
-    {
-        using var game = Game.Start();
-        game.StartBattle();
-        var from = Enumerable.Range(0, 7 * 7).Select(i => new Vector2Int(i % 7, i / 7)).First(c => !HasLine(game, c, c + Vector2Int.right));
-        var to = from + Vector2Int.right;
-        var (a, b) = (game.Gem(from).Id, game.Gem(to).Id);
-
-        game.Battle.Drag(from, to);
-        Host.Frame();
-        game.Idle();
-
-        Assert.Equal(a, game.Gem(from).Id);
-        Assert.Equal(b, game.Gem(to).Id);
-        Assert.Equal(0, game.Battle.Board.TotalTurns);
-        Assert.Equal(30, game.Scene.Enemy.CurrentHealth);
     }
 
     private static DamagePlayerEffect Damage(PlayerReference target, PlayerReference from, float power) =>

@@ -22,8 +22,6 @@ public class JobsMetaTests
         return offer;
     }
 
-    private static int Qty(Game game, string item) => game.Scene.ItemCollection.FindItem(item)?.ItemQty.Value ?? 0;
-
     /// <summary>Job 13: the crafting screen lists the recipe; its button crafts, and a second click without the inputs is refused.</summary>
     [Fact]
     public void CraftingFromTheScreenSpendsTheInputsAndIsRefusedWithout()
@@ -44,12 +42,12 @@ public class JobsMetaTests
 
         ((Button)Fields.Get(shown, "button")).onClick.Invoke();
         Host.Frames(2);
-        Assert.Equal((0, 2), (Qty(game, "item.herb"), Qty(game, "item.potion")));
+        Assert.Equal((0, 2), (game.Held(game.Scene.Herb), game.Held(game.Scene.Potion)));
         Assert.Empty(errors);
 
         ((Button)Fields.Get(shown, "button")).onClick.Invoke();
         Host.Frames(2);
-        Assert.Equal((0, 2), (Qty(game, "item.herb"), Qty(game, "item.potion")));
+        Assert.Equal((0, 2), (game.Held(game.Scene.Herb), game.Held(game.Scene.Potion)));
         Assert.Single(errors);
     }
 
@@ -77,7 +75,7 @@ public class JobsMetaTests
         popup.OnPurchase();
         Host.Frames(2);
 
-        Assert.Equal((2, 4), (Qty(game, "item.key"), Qty(game, "item.gem")));
+        Assert.Equal((2, 4), (game.Held(game.Scene.Key), game.Held(game.Scene.GemCurrency)));
     }
 
     /// <summary>Job 14: the shop lists its offers by category; a free key is redeemed once per cooldown, a pouch is bought
@@ -109,7 +107,7 @@ public class JobsMetaTests
         ((Component)Fields.Get(cards["item.gemcrate"], "iapButton")).GetComponent<Button>().onClick.Invoke();
         Host.Frames(2);
 
-        Assert.Equal((1, 5, 200), (Qty(game, "item.key"), Qty(game, "item.gem"), Qty(game, "item.gold")));
+        Assert.Equal((1, 5, 200), (game.Held(game.Scene.Key), game.Held(game.Scene.GemCurrency), game.Held(game.Scene.Gold)));
         Assert.Equal("error.redeemed", errors.Single().ErrorTitleId);
     }
 
@@ -132,7 +130,7 @@ public class JobsMetaTests
         Host.Frames(2);
 
         Assert.Equal(AchievementStatusEnum.REWARDED, achievement.StatusProperty.Value);
-        Assert.Equal(110, Qty(game, "item.gold"));
+        Assert.Equal(110, game.Held(game.Scene.Gold));
     }
 
     /// <summary>Job 17: a tutorial step completes once its condition holds (a battle won), and the next start keeps it done.</summary>

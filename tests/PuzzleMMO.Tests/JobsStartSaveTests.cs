@@ -23,7 +23,7 @@ public class JobsStartSaveTests
             DataSerializationHelper.Save(new CollectibleState(), CollectibleState.SaveKey);
         });
 
-        Assert.Equal(42, game.Scene.ItemCollection.FindItem("item.gold").ItemQty.Value);
+        Assert.Equal(42, game.Held(game.Scene.Gold));
         Assert.False(File.Exists(Path.Combine(game.Folder, ItemInventory.SaveKey + DataSerializationHelper.extension)));
         Assert.True(File.Exists(Path.Combine(game.Folder, Database.SaveFileName)));
         Assert.Equal("player.hero", game.Scene.Player.Reference.Value.PlayerObject.Guid);
@@ -35,13 +35,13 @@ public class JobsStartSaveTests
     public void QuitSavesAndTheNextStartLoadsIt()
     {
         using var game = Game.Start();
-        game.Scene.ItemCollection.FindItem("item.gold").ItemQty.Value = 77;
+        game.Scene.ItemCollection.FindItem(game.Scene.Gold.ItemId).ItemQty.Value = 77;
 
         Application.Quit();
         game.Until(() => !Application.isPlaying, "the quit's save did not finish");
         Assert.True(File.Exists(Path.Combine(game.Folder, Database.SaveFileName)));
 
         game.Restart();
-        Assert.Equal(77, game.Scene.ItemCollection.FindItem("item.gold").ItemQty.Value);
+        Assert.Equal(77, game.Held(game.Scene.Gold));
     }
 }

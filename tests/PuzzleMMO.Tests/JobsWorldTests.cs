@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobsWorldTests
+{
+    /// <summary>A game started with the world and the battle scenes built, as Unity loads them; waits until the player is in the zone.</summary>
+    private static Game StartInTheWorld(out WorldScene world, Action<Game> scene = null)
+    {
+        WorldScene built = null;
+        var game = Game.Start(g =>
+        {
+            built = WorldScene.Build(g.Scene);
+            _ = g.Battle;
+            scene?.Invoke(g);
+        });
+        world = built;
+        game.Until(() => built.IsInWorld, "the world did not load");
+        return game;
+    }
+
+    /// <summary>Taps the den's wolf; the player walks up and engages it; one matching drag wins; the results lead back to the world.</summary>
+    private static void EngageAndWin(Game game, WorldScene world)
+    {
+        var wolf = world.SpawnPoint.SpawnPointEnemies.Single();
+        world.Tap(game.Store.characters.Get(wolf.PlayerId).transform.position);
+        game.Until(() => Singleton<GameStateManager>.Instance.CurrentScene == GameStateManager.eScene.Battle, "the tap did not engage the wolf");
+        game.Idle();
+        Assert.Same(wolf, game.Scene.Enemy.Reference.Value);
+        var (from, to) = game.HintedSwap();
+        game.Battle.Drag(from, to);
+        game.Until(() => world.IsInWorld && game.Actions.OfType<BlockEndGame>().Any(), "the won battle did not return to the world", 1200);
+    }
+
+    /// <summary>Job 9: the zone loads with its den's wolf; a tap walks the player; a tap on the wolf engages it; once it is
+    /// beaten, the teleporter's icon moves the player to the next zone.</summary>
+    [Fact]
+    public void TheWorldSpawnsWalksEngagesAndTeleports()
+    {
+        using var game = StartInTheWorld(out var world);
+        Assert.Equal("Meadow", world.Zone);
+        Assert.NotNull(game.Store.characters.Get(world.SpawnPoint.SpawnPointEnemies.Single().PlayerId));
+
+        var spot = world.PlayerCharacter.transform.position + new Vector3(3f, 0f, 2f);
+        world.Tap(spot);
+        game.Until(() => Vector3.Distance(world.PlayerCharacter.transform.position, spot) < 1.1f, "the tap did not walk the player there");
+
+        EngageAndWin(game, world);
+        Teleport(game, world, "Forest");
+        Assert.Null(world.SpawnPoint);
+        Teleport(game, world, "Meadow");
+        var herbs = (SpawnedCollectibles)Fields.Get(Singleton<CollectibleSpawnManager>.Instance, "spawnedCollectibles");
+        game.Until(() => herbs.Count() == 5, "the herbs left in Meadow did not come back");
+    }
+
+    /// <summary>Back in the world (as a screen's close raises it) the teleporter's icon shows; a click on it moves zones.</summary>
+    private static void Teleport(Game game, WorldScene world, string zone)
+    {
+        game.Scene.Event<GameEvent>("ReturnToWorld").Raise();
+        world.TeleportIcons.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        game.Until(() => world.Zone == zone && world.IsInWorld, "the teleporter did not take the player to " + zone);
+    }
+
+    /// <summary>Job 8: a won battle shows the results and returns to the world: the den counts the defeat, the equipped
+    /// pet gets the wolf's xp, the win achievement completes.</summary>
+    [Fact]
+    public void WinningAnEngagedBattleShowsTheResultsAndAwardsPetXp()
+    {
+        using var game = StartInTheWorld(out var world);
+        EngageAndWin(game, world);
+
+        Assert.True(((UIPopup)Fields.Get(game.Battle.Results, "popup")).gameObject.activeSelf);
+        Assert.Equal(1, world.SpawnPoint.DefeatCount.Value);
+        Assert.Equal(10, game.Scene.PetCollection.Pets.Single().ProgressionPoints);
+        Assert.Equal(NetworkMessages.AchievementStatusEnum.COMPLETED,
+            game.Store.AchievementCollection.Achievements.Single(a => a.AchievementObject == game.Scene.WinBattle).StatusProperty.Value);
+    }
+
+    /// <summary>Job 10: the defeat leaves a chest; a tap on it with a key walks there and opens it, and its claim pays the loot.</summary>
+    [Fact]
+    public void TheDefeatLeavesAChestThatAKeyOpensAndItsClaimPays()
+    {
+        using var game = StartInTheWorld(out var world, g => ((List<NetworkMessages.ItemInventoryEntry>)
+            Fields.Get(g.Scene.Database, "startingInventory")).Add(new NetworkMessages.ItemInventoryEntry("item.key", 2)));
+        EngageAndWin(game, world);
+        var chest = UnityEngine.Object.FindObjectsOfType<ChestSpawn>().Single();
+        var gold = game.Held(game.Scene.Gold);
+
+        world.Tap(chest.transform.position);
+        game.Until(() => world.ClaimButton.gameObject.activeInHierarchy, "the chest's loot was not shown");
+        world.ClaimButton.onClick.Invoke();
+        Host.Frames(2);
+
+        Assert.Equal(gold + 5, game.Held(game.Scene.Gold));
+        Assert.True(game.Held(game.Scene.Key) < 2);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChestSpawn>());
+    }
+
+    /// <summary>Job 11: the zone's herbs spawn in their area; a tap on one walks there and collects it.</summary>
+    [Fact]
+    public void TheZonesCollectiblesSpawnAndATapCollectsOne()
+    {
+        using var game = StartInTheWorld(out var world);
+        var spawned = (SpawnedCollectibles)Fields.Get(Singleton<CollectibleSpawnManager>.Instance, "spawnedCollectibles");
+        game.Until(() => spawned.Count() == 5, "the zone's herbs did not spawn");
+        var herbs = game.Held(game.Scene.Herb);
+
+        world.Tap(spawned.First().Position);
+        game.Until(() => spawned.Count() == 4, "the tapped herb was not collected");
+
+        Assert.Equal(herbs + 1, game.Held(game.Scene.Herb));
+    }
+
+    /// <summary>Job 15: the wolf's pet, left in the den by the win, is tamed with a herb; it is equipped and follows,
+    /// levels up for gold, evolves with a rolled trait for essence, and is released for essence.</summary>
+    [Fact]
+    public void APetIsTamedEquippedLevelledEvolvedAndReleased()
+    {
+        using var game = StartInTheWorld(out var world, g =>
+        {
+            var s = g.Scene;
+            var trait = s.Asset<TraitObject>("Sturdy", "id", "trait.sturdy", "effectPowerPerRating",
+                new List<(TraitEffectScriptableObject, int)> { (s.Asset<TraitEffectScriptableObject>("SturdyEffect", "effect",
+                    Fields.New<PassiveBuffPlayerHealth>("targetPlayer", s.Pet1)), 1) });
+            ((List<TraitObject>)Fields.Get(g.Boot.TraitSystem, "allTraits")).Add(trait);
+            g.Boot.TraitSystem.Init();
+            g.Boot.TraitSystem.TraitPetGatcha.PetTraitPool[s.Sprout] = new[] { Fields.New<TraitPoolEntry>("pool", new List<(TraitObject, int)> { (trait, 1) }) };
+            Fields.Set(s.Sprout, "baseTraitObjects", new List<TraitObject> { trait });
+            ((Dictionary<RarityType, PetProgressionData>)Fields.Get(g.Boot.PetProgressionSystem, "progressionByRarity"))[RarityType.Common] =
+                Fields.New<PetProgressionData>("petFoodRequired", Int(10), "evolveForRelease", Int(7), "catchResistance", Fields.New<ProgressionValueFloat>("baseValue", 1f),
+                    "evolveCost", Fields.New<ProgressionTableInt>("values", new List<int> { 0, 3 }));
+            ((List<BaseItemComponentScriptable>)Fields.Get(s.Herb, "components")).Add(Fields.New<TamingDataComponent>("catchEffectiveness", 100f));
+            Fields.Set(s.Wolf, "petObject", s.Sprout);
+            Fields.Set(s.Sprout.LevelProgression, "baseValue", 0);
+            s.WolfDen.With("shouldSpawnPet", true, "spawnedPetLevel", 1, "IsAlwaysPetCaptureSuccess", true);
+            ((List<NetworkMessages.ItemInventoryEntry>)Fields.Get(s.Database, "startingInventory"))[1].Qty = 5;
+            var fx = g.Prefab<TameVisualFx>("PetEmotionSprites", new Dictionary<TameVisualFx.PetEmotion, Sprite>(), "netStruggleFx", new ParticleSystem[0],
+                "netBrokenFx", new ParticleSystem[0]);
+            fx.name = "TameFx";
+            g.Child<CaptureVisual>(s.Prefabs.Single(p => p.name == "Character").transform, "tameVfxPrefab", fx.transform);
+        });
+        game.Build<LocalizationManager>();
+        var taming = game.Inactive<PetTamingUi>("tamingItem", game.Scene.Herb, "enemyReference", game.Scene.Enemy, "playerReference", game.Scene.Player,
+            "starsToBannerTexts", Enumerable.Repeat("", 6).ToList(), "starsToGlowsOpacity", Enumerable.Repeat(100, 6).ToList(),
+            "starsToSmallBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(), "starsToBigBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(),
+            "animationCurve", new AnimationCurve(), "starsDirectors", new UnityEngine.Playables.PlayableDirector[0]);
+        ((VirtualCameraDictionary)Fields.Get(Singleton<CameraManager>.Instance, "virtualCameraDictionary"))[GameStateManager.eScene.Pet_Battle] =
+            game.Build<Cinemachine.CinemachineVirtualCamera>();
+        var crew = game.Build<CrewContextManager>();
+        game.Scene.Event<GameEventString>("CharacterTapped").Event.AddListener(crew.EngageCharacter);
+        game.Scene.Event<GameEventString>("MovePlayerToCapturePet").Event.AddListener(world.Movement.MovePlayerToCapture);
+        game.Scene.Event<GameEventInt>("BattleStart").Event.AddListener(type => taming.gameObject.SetActive(type == (int)BattleType.PetCapture));
+        EngageAndWin(game, world);
+        var pets = game.Scene.PetCollection;
+
+        world.Tap(game.Store.characters.Get(world.SpawnPoint.SpawnPointEnemies.Single().PlayerId).transform.position);
+        game.Until(() => taming.isActiveAndEnabled, "the tap on the pet did not start its taming");
+        taming.OnFeedButtonClicked();
+        game.Until(() => pets.Pets.Count == 2, "the feed did not tame the pet");
+        var tamed = pets.Pets.Single(p => p.PlayerObject == game.Scene.Sprout && !pets.IsEquipped(p));
+
+        pets.OnEquip(tamed);
+        Assert.True(pets.IsEquipped(tamed) && pets.IsFollowing(tamed));
+        pets.OnLevelUp(tamed, () => { });
+        pets.OnRollTrait(tamed);
+        Host.Frames(2);
+        Assert.Equal((2, "trait.sturdy"), (tamed.Level, tamed.Traits.Single().TraitObject.Id));
+        var essence = game.Held(game.Scene.Essence);
+        pets.OnRelease(tamed);
+        Host.Frames(2);
+        Assert.Single(pets.Pets);
+        Assert.Equal(essence + 7, game.Held(game.Scene.Essence));
+    }
+
+    private static ProgressionValueInt Int(int value) => Fields.New<ProgressionValueInt>("baseValue", value);
+}
