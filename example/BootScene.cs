@@ -5,6 +5,7 @@ using PuzzleMMOServer;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
+using UnityEngine.Timeline;
 
 /// <summary>
 /// The boot scene as Unity loads it: the assets (fields deserialized, then Awake and OnEnable), then
@@ -43,6 +44,7 @@ public sealed class BootScene
     public AbilityScriptableObject Guard { get; private set; }
     public AbilityScriptableObject Claw { get; private set; }
     public AbilityScriptableObject Bite { get; private set; }
+    public TraitObject Sturdy { get; private set; }
     public ItemScriptableObject Xp { get; private set; }
     public ItemScriptableObject Key { get; private set; }
     public ItemScriptableObject GemCurrency { get; private set; }
@@ -154,11 +156,13 @@ public sealed class BootScene
         Hero = Asset<PlayerObject>("Hero", "guid", "player.hero", "playerName", "Hero", "characterType", CharacterType.Player,
             "health", Int(100, 10), "levelProgression", Int(100, 50),
             "abilities", new[] { Fields.New<PlayerAbilityData>("ability", Guard, "isPassive", true) });
-        Wolf = Asset<PlayerObject>("Wolf", "guid", "enemy.wolf", "playerName", "Wolf", "characterType", CharacterType.Enemy,
-            "health", Int(30, 5), "abilities", new[] { Fields.New<PlayerAbilityData>("ability", Claw, "noOfTurnsAbility", Int(2)) });
+        Sturdy = Asset<TraitObject>("Sturdy", "id", "trait.sturdy", "effectPowerPerRating", new List<(TraitEffectScriptableObject, int)>
+            { (Asset<TraitEffectScriptableObject>("SturdyEffect", "effect", Fields.New<PassiveBuffPlayerHealth>("targetPlayer", Pet1)), 1) });
         Sprout = Asset<PlayerObject>("Sprout", "guid", "pet.sprout", "playerName", "Sprout", "characterType", CharacterType.Pet,
-            "health", Int(40, 5), "levelProgression", Int(50, 25));
+            "health", Int(40, 5), "levelProgression", Int(50, 25), "baseTraitObjects", new[] { Sturdy });
         Sprout.abilityLoadout = Bite;
+        Wolf = Asset<PlayerObject>("Wolf", "guid", "enemy.wolf", "playerName", "Wolf", "characterType", CharacterType.Enemy, "petObject", Sprout,
+            "health", Int(30, 5), "abilities", new[] { Fields.New<PlayerAbilityData>("ability", Claw, "noOfTurnsAbility", Int(2)) });
 
         var petTag = Asset<ObjectTag>("Pet", "tagName", "Pet");
         var currencyTag = Asset<ObjectTag>("Currency", "tagName", "Currency");
@@ -168,7 +172,8 @@ public sealed class BootScene
         Essence = Item("Essence");
         Gold = Item("Gold");
         Meadows = Asset<SpawnGroup>("Meadows");
-        Herb = Item("Herb", Fields.New<CollectibleDataComponent>("spawnGroups", new[] { Meadows }));
+        Herb = Item("Herb", Fields.New<CollectibleDataComponent>("spawnGroups", new[] { Meadows }),
+            Fields.New<TamingDataComponent>("catchEffectiveness", 100f));
         Potion = Item("Potion", Fields.New<ItemEffectComponent>("itemEffects", new BaseEffectScriptable[] { Damage(Enemy, Player, 10f) },
             "sourcePlayer", Player, "targetPlayer", Enemy));
         GoldPouch = Item("GoldPouch", Fields.New<ShopDataComponent>("cost", new CraftingItemEntry(GemCurrency, 5),
@@ -228,10 +233,12 @@ public sealed class BootScene
         gem.AddComponent<GemView>().With("spriteRenderer", gem.AddComponent<SpriteRenderer>(),
             "tileSelector", Child("Selector").AddComponent<SpriteRenderer>(),
             "disabledSpriteRenderer", Child("Disabled").AddComponent<SpriteRenderer>(),
-            "hintDirector", Child("Hint").AddComponent<PlayableDirector>(),
+            "hintDirector", Child("Hint").AddComponent<PlayableDirector>().With("m_PlayableAsset", hintTimeline ??= Asset<TimelineAsset>("GemHint")),
             "multiplier", badge, "multiplierText", badge.AddComponent<TextMeshPro>());
         return gem;
     }
+
+    private TimelineAsset hintTimeline;
 
     private static NetworkMessages.ItemInventoryEntry Entry(ItemScriptableObject item, int qty) =>
         new NetworkMessages.ItemInventoryEntry(item.ItemId, qty);
@@ -303,7 +310,9 @@ public sealed class BootScene
             "itemConversion", Asset<ItemConversion>("ItemConversion"),
             "itemSystem", Asset<ItemSystem>("ItemSystem", "itemsInGame", new[] { Xp, Key, GemCurrency, Essence, Gold, Herb, Potion, GoldPouch },
                 "xp", Xp, "key", Key, "gem", GemCurrency, "softCurrency1", Essence, "softCurrency2", Gold, "petTag", petTag),
-            "petProgressionSystem", Asset<PetProgressionSystem>("PetProgressionSystem"),
+            "petProgressionSystem", Asset<PetProgressionSystem>("PetProgressionSystem", "progressionByRarity", new Dictionary<RarityType, PetProgressionData>
+                { [RarityType.Common] = Fields.New<PetProgressionData>("petFoodRequired", Int(10), "evolveForRelease", Int(7), "catchResistance", Float(1f),
+                    "evolveCost", Fields.New<ProgressionTableInt>("values", new List<int> { 0, 3 })) }),
             "playerSystem", Asset<PlayerSystem>("PlayerSystem", "playersInGame", new[] { Hero, Wolf, Sprout }),
             "saveSystem", SaveSystem,
             "rewardSystem", Asset<RewardSystem>("RewardSystem", "rewardObjects", new[] { WolfLoot }),
@@ -311,7 +320,9 @@ public sealed class BootScene
                 "requestGemSelection", Event<GameEventString>("RequestGemSelection"),
                 "gemSelectedEvent", Event<GameEventVector2Int>("GemSelected"),
                 "cancelGemSelection", Event<GameEvent>("CancelGemSelection")),
-            "traitSystem", Asset<TraitSystem>("TraitSystem"),
+            "traitSystem", Asset<TraitSystem>("TraitSystem", "allTraits", new[] { Sturdy }, "traitPetGatcha", Fields.New<TraitPetGatcha>(
+                "petTraitPool", new Dictionary<PlayerObject, TraitPoolEntry[]>
+                { [Sprout] = new[] { Fields.New<TraitPoolEntry>("pool", new List<(TraitObject, int)> { (Sturdy, 1) }) } })),
             "gameStore", GameStore,
             "visualSystem", Asset<VisualSystem>("VisualSystem"),
         };
@@ -329,7 +340,8 @@ public sealed class BootScene
         BattleCamera.orthographicSize = 8f;
         BattleCamera.transform.position = new Vector3(0f, 3.5f, -10f);
         var virtualCameras = new VirtualCameraDictionary();
-        foreach (var scene in new[] { GameStateManager.eScene.World, GameStateManager.eScene.Battle, GameStateManager.eScene.UI })
+        foreach (var scene in new[] { GameStateManager.eScene.World, GameStateManager.eScene.Battle, GameStateManager.eScene.UI,
+                     GameStateManager.eScene.Pet_Battle })
         {
             virtualCameras[scene] = SceneObject<CinemachineVirtualCamera>(scene + "VirtualCamera");
         }
@@ -351,10 +363,11 @@ public sealed class BootScene
         return component;
     }
 
-    /// <summary>The managers beside Boot: the splash and the pool, the game state, and the world's spawns and collectibles.</summary>
+    /// <summary>The managers beside Boot: the splash, the texts, the pool, the game state, and the world's spawns and collectibles.</summary>
     private (System.Type, object[])[] SceneObjectFields() => new[]
     {
         (typeof(Splash), new object[0]),
+        (typeof(LocalizationManager), new object[0]),
         (typeof(PoolManager), new object[] { "poolableObjects", Prefabs.ConvertAll(prefab => new PoolItem { prefab = prefab, poolCount = 8 }) }),
         (typeof(GameStateManager), new object[] { "playerDatabase", PlayerDatabase,
             "gameEventBattleStart", Event<GameEventInt>("BattleStart"), "gameEventReturnToWorld", Event<GameEvent>("ReturnToWorld"),

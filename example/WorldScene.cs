@@ -9,12 +9,12 @@ using UnityEngine.UI;
 /// <summary>
 /// The world as Unity loads it. Build it after the boot scene and before the first frame: the pool
 /// stocks the world's prefabs then, and GameStateManager loads the saved zone as soon as the game has
-/// loaded. It holds the prefabs (a character for the player and the enemies, a chest, a herb, the chest
-/// and teleport icons, a reward tile), the world's screens (tap to move, engaging, chest and teleport
-/// icons, the chest's rewards, collecting) joined to the events as the scene's persistent calls join
-/// them (Wire), and each zone's scene (ground, spawn points, herb area, a teleporter), built when
-/// GameStateManager loads the zone and destroyed when it unloads it. Meadow holds the wolves' den and
-/// the herbs; Forest a teleporter back.
+/// loaded. It holds the prefabs (a character for the player, the enemies and the pets with its taming
+/// effect, a chest, a herb, the chest and teleport icons, a reward tile), the world's screens (tap to
+/// move, engaging enemies and wild pets, chest and teleport icons, the chest's rewards, collecting)
+/// joined to the events as the scene's persistent calls join them (Wire), and each zone's scene (ground,
+/// spawn points, herb area, a teleporter), built when GameStateManager loads the zone and destroyed when
+/// it unloads it. Meadow holds the wolves' den and the herbs; Forest a teleporter back.
 /// </summary>
 public sealed class WorldScene
 {
@@ -27,6 +27,7 @@ public sealed class WorldScene
     public WorldUI WorldUI { get; private set; }
     public WorldPlayerMovement Movement { get; private set; }
     public SpawnContextManager SpawnContext { get; private set; }
+    public CrewContextManager CrewContext { get; private set; }
     public TeleportIconManager TeleportIcons { get; private set; }
     public ChestIconManager ChestIcons { get; private set; }
     public ChestRewardUI ChestReward { get; private set; }
@@ -109,6 +110,11 @@ public sealed class WorldScene
             "characterDirector", Add<CharacterDirector>(character, "director", character.AddComponent<PlayableDirector>()),
             "characterAnimationDictionary", boot.Asset<CharacterAnimationDictionary>("CharacterAnimations"));
         foreach (var player in new[] { boot.Hero, boot.Wolf, boot.Sprout }) Fields.Set(player, "characterPrefab", character);
+        var tameFx = Prefab("TameFx");
+        Add<TameVisualFx>(tameFx, "netStruggleFx", new ParticleSystem[0], "netBrokenFx", new ParticleSystem[0],
+            "feedDirector", tameFx.AddComponent<PlayableDirector>(), "emoji", Child(tameFx, "Emoji").transform,
+            "chanceText", tameFx.AddComponent<TextMeshPro>(), "PetEmotionSprites", new Dictionary<TameVisualFx.PetEmotion, Sprite>());
+        Add<CaptureVisual>(Child(character, "Capture"), "tameVfxPrefab", tameFx.transform);
 
         var chest = Prefab("Chest");
         chest.AddComponent<BoxCollider>();
@@ -143,6 +149,8 @@ public sealed class WorldScene
             "gameEventGameStarted", E<GameEvent>("GameStarted"), "itemCollection", boot.ItemCollection, "gameEventErrorMessage", errors);
         SpawnContext = BootScene.SceneObject<SpawnContextManager>("SpawnContextManager", "characters", characters,
             "gameEventMovePlayerToAttackCharacter", E<GameEventString>("MovePlayerToAttackCharacter"), "gameEventErrorMessage", errors);
+        CrewContext = BootScene.SceneObject<CrewContextManager>("CrewContextManager", "characters", characters, "petCollection", boot.PetCollection,
+            "gameEventMovePlayerToCapturePet", E<GameEventString>("MovePlayerToCapturePet"), "gameEventErrorMessage", errors);
 
         var teleportIcon = Prefab("TeleportIcon");
         TeleportIcons = BootScene.SceneObject<TeleportIconManager>("TeleportIcons", "gameEventChangeZone", E<GameEventString>("ChangeZone"),
@@ -185,6 +193,8 @@ public sealed class WorldScene
         });
         E<GameEventVector3>("MovePlayerToPosition").Event.AddListener(Movement.MovePlayerToPosition);
         E<GameEventString>("CharacterTapped").Event.AddListener(SpawnContext.EngageCharacter);
+        E<GameEventString>("CharacterTapped").Event.AddListener(CrewContext.EngageCharacter);
+        E<GameEventString>("MovePlayerToCapturePet").Event.AddListener(Movement.MovePlayerToCapture);
         E<GameEventString>("MovePlayerToAttackCharacter").Event.AddListener(Movement.MovePlayerToAttack);
         E<GameEventInt>("BattleStart").Event.AddListener(spawnManager.OnBattleStart);
         E<GameEvent>("RespawnAfterVictory").Event.AddListener(spawnManager.RespawnAfterVictory);

@@ -16,8 +16,8 @@ namespace PuzzleMMO
     public class BlockStateMachine 
     {
         /// <summary>
-        /// The top of the stack is the phase now running. It is empty for an action that comes after
-        /// the blocks have closed, such as the hit that ends the battle.
+        /// The top of the stack is the phase now running. ProcessPlayerActionTakeDamage peeks it,
+        /// so the stack must not be empty when damage actions arrive.
         /// </summary>
         private readonly Stack<BlockState> blockStateStack = new Stack<BlockState>();
         private readonly BlockContext blockContext;
@@ -326,7 +326,7 @@ namespace PuzzleMMO
                 // The attacker's attack animation plays only when an attacker is named and the
                 // current phase is not UseItem. In every case the target still takes the merged
                 // damage.
-                if (!string.IsNullOrWhiteSpace(action.AttackingPlayerId)  && (blockStateStack.Count == 0 || blockStateStack.Peek().GetType()!= typeof(UseItem)) )
+                if (!string.IsNullOrWhiteSpace(action.AttackingPlayerId)  && blockStateStack.Peek().GetType()!= typeof(UseItem) )
                 {
                     PlayerEntityState.PlayerVisualEntities[action.AttackingPlayerId].Attack(action.Damage, playerEntityVisual.PlayerId, action.BuffTags);
                 }

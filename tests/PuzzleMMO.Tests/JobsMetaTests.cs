@@ -69,7 +69,6 @@ public class JobsMetaTests
 
         Fields.Set(game.Boot.ItemConversion, "conversions",
             new List<(ItemScriptableObject, ItemScriptableObject, int)> { (game.Scene.GemCurrency, game.Scene.Key, 3) });
-        game.Build<LocalizationManager>();
         var popup = game.Build<InsufficientResource>();
         popup.Show(new ErrorMessage("error.key", "error.key.body"), game.Scene.GemCurrency, game.Scene.Key, 2);
         popup.OnPurchase();
@@ -121,7 +120,6 @@ public class JobsMetaTests
 
         game.WinBattle();
         Assert.Equal(AchievementStatusEnum.COMPLETED, achievement.StatusProperty.Value);
-        game.Build<LocalizationManager>();
         var row = game.Build<AchievementEntryUI>();
         ((Component)Fields.Get(row, "itemEntry")).gameObject.AddComponent<Button>();
         row.Init(achievement, Color.white);
@@ -163,7 +161,6 @@ public class JobsMetaTests
         game.WinBattle();
         Assert.Equal("1", ((TMPro.TextMeshProUGUI)Fields.Get(badge, "amount")).text);
 
-        game.Build<LocalizationManager>();
         ((ShopItemCollection)Fields.Get(game.Scene.SaveSystem, "shopItemCollection")).RedeemFreeItem(freeKeys.ItemId, _ => { }, _ => { });
         var manager = game.Build<MppNativeNotificationManager>("freeKeysItem", freeKeys, "localizationKeysDict",
             new Dictionary<MppNativeNotificationGroup, NativeNotificationLocalizationKeys> { [MppNativeNotificationGroup.FreeItem] = new NativeNotificationLocalizationKeys() });

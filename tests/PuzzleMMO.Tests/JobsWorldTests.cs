@@ -120,37 +120,14 @@ public class JobsWorldTests
     {
         using var game = StartInTheWorld(out var world, g =>
         {
-            var s = g.Scene;
-            var trait = s.Asset<TraitObject>("Sturdy", "id", "trait.sturdy", "effectPowerPerRating",
-                new List<(TraitEffectScriptableObject, int)> { (s.Asset<TraitEffectScriptableObject>("SturdyEffect", "effect",
-                    Fields.New<PassiveBuffPlayerHealth>("targetPlayer", s.Pet1)), 1) });
-            ((List<TraitObject>)Fields.Get(g.Boot.TraitSystem, "allTraits")).Add(trait);
-            g.Boot.TraitSystem.Init();
-            g.Boot.TraitSystem.TraitPetGatcha.PetTraitPool[s.Sprout] = new[] { Fields.New<TraitPoolEntry>("pool", new List<(TraitObject, int)> { (trait, 1) }) };
-            Fields.Set(s.Sprout, "baseTraitObjects", new List<TraitObject> { trait });
-            ((Dictionary<RarityType, PetProgressionData>)Fields.Get(g.Boot.PetProgressionSystem, "progressionByRarity"))[RarityType.Common] =
-                Fields.New<PetProgressionData>("petFoodRequired", Int(10), "evolveForRelease", Int(7), "catchResistance", Fields.New<ProgressionValueFloat>("baseValue", 1f),
-                    "evolveCost", Fields.New<ProgressionTableInt>("values", new List<int> { 0, 3 }));
-            ((List<BaseItemComponentScriptable>)Fields.Get(s.Herb, "components")).Add(Fields.New<TamingDataComponent>("catchEffectiveness", 100f));
-            Fields.Set(s.Wolf, "petObject", s.Sprout);
-            Fields.Set(s.Sprout.LevelProgression, "baseValue", 0);
-            s.WolfDen.With("shouldSpawnPet", true, "spawnedPetLevel", 1, "IsAlwaysPetCaptureSuccess", true);
-            ((List<NetworkMessages.ItemInventoryEntry>)Fields.Get(s.Database, "startingInventory"))[1].Qty = 5;
-            var fx = g.Prefab<TameVisualFx>("PetEmotionSprites", new Dictionary<TameVisualFx.PetEmotion, Sprite>(), "netStruggleFx", new ParticleSystem[0],
-                "netBrokenFx", new ParticleSystem[0]);
-            fx.name = "TameFx";
-            g.Child<CaptureVisual>(s.Prefabs.Single(p => p.name == "Character").transform, "tameVfxPrefab", fx.transform);
+            Fields.Set(g.Scene.Sprout.LevelProgression, "baseValue", 0);
+            g.Scene.WolfDen.With("shouldSpawnPet", true, "spawnedPetLevel", 1, "IsAlwaysPetCaptureSuccess", true);
+            ((List<NetworkMessages.ItemInventoryEntry>)Fields.Get(g.Scene.Database, "startingInventory"))[1].Qty = 5;
         });
-        game.Build<LocalizationManager>();
         var taming = game.Inactive<PetTamingUi>("tamingItem", game.Scene.Herb, "enemyReference", game.Scene.Enemy, "playerReference", game.Scene.Player,
             "starsToBannerTexts", Enumerable.Repeat("", 6).ToList(), "starsToGlowsOpacity", Enumerable.Repeat(100, 6).ToList(),
             "starsToSmallBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(), "starsToBigBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(),
             "animationCurve", new AnimationCurve(), "starsDirectors", new UnityEngine.Playables.PlayableDirector[0]);
-        ((VirtualCameraDictionary)Fields.Get(Singleton<CameraManager>.Instance, "virtualCameraDictionary"))[GameStateManager.eScene.Pet_Battle] =
-            game.Build<Cinemachine.CinemachineVirtualCamera>();
-        var crew = game.Build<CrewContextManager>();
-        game.Scene.Event<GameEventString>("CharacterTapped").Event.AddListener(crew.EngageCharacter);
-        game.Scene.Event<GameEventString>("MovePlayerToCapturePet").Event.AddListener(world.Movement.MovePlayerToCapture);
         game.Scene.Event<GameEventInt>("BattleStart").Event.AddListener(type => taming.gameObject.SetActive(type == (int)BattleType.PetCapture));
         EngageAndWin(game, world);
         var pets = game.Scene.PetCollection;
@@ -173,6 +150,4 @@ public class JobsWorldTests
         Assert.Single(pets.Pets);
         Assert.Equal(essence + 7, game.Held(game.Scene.Essence));
     }
-
-    private static ProgressionValueInt Int(int value) => Fields.New<ProgressionValueInt>("baseValue", value);
 }

@@ -63,7 +63,6 @@ public class RulesCombatTests
         AbilityScriptableObject pluck = null;
         using var game = Game.Start(g =>
         {
-            g.AddLocalization();
             pluck = g.Scene.Asset<AbilityScriptableObject>("Pluck", "guid", "ability.pluck", "mana", g.Scene.Fire, "cost", 2,
                 "effectScriptable", new BaseEffectScriptable[] { Fields.New<RemoveGemAt>() });
             Rules.Field<List<AbilityScriptableObject>>(g.Store.abilityData, "abilitiesInGame").Add(pluck);
@@ -103,7 +102,6 @@ public class RulesCombatTests
         ItemScriptableObject pick = null;
         using var game = Game.Start(g =>
         {
-            g.AddLocalization();
             pick = g.Scene.Asset<ItemScriptableObject>("Pick", "itemId", "item.pick", "itemName", "Pick", "components",
                 new BaseItemComponentScriptable[]
                 {
@@ -163,6 +161,9 @@ public class RulesCombatTests
         var end = game.Since<BlockEndGame>(seen);
         Assert.Equal(outcome == "next enemy" ? 0 : 1, end.Count);
         if (end.Count == 1) Assert.Equal(outcome == "won", end[0].IsWin);
+        // The finishing hit is told (and played) before the end of the battle.
+        var fallenId = playerFalls ? player.PlayerEntityId : enemy.PlayerId;
+        if (end.Count == 1) Assert.True(game.Actions.FindIndex(seen, action => action is PlayerActionTakeDamage hit && hit.Id == fallenId) < game.Actions.IndexOf(end[0]));
         Assert.Equal(0, playerFalls ? player.CurrentHealth : enemy.CurrentHealth);
         var next = game.Scene.Enemy.Reference.Value;
         Assert.Equal(outcome == "next enemy", next != enemy);

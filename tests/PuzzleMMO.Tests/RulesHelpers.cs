@@ -90,7 +90,4 @@ public static class Rules
 
     /// <summary>The actions of that type dispatched since the given count of the game's actions.</summary>
     public static List<T> Since<T>(this Game game, int count) => game.Actions.Skip(count).OfType<T>().ToList();
-
-    /// <summary>A target prompt is a localized text, and the boot scene has no LocalizationManager.</summary>
-    public static void AddLocalization(this Game game) => BootScene.SceneObject<LocalizationManager>("LocalizationManager");
 }
