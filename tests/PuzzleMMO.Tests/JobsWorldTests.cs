@@ -55,10 +55,9 @@ public class JobsWorldTests
         game.Until(() => herbs.Count() == 5, "the herbs left in Meadow did not come back");
     }
 
-    /// <summary>Back in the world (as a screen's close raises it) the teleporter's icon shows; a click on it moves zones.</summary>
+    /// <summary>Back in the world the teleporter's icon shows; a click on it moves zones.</summary>
     private static void Teleport(Game game, WorldScene world, string zone)
     {
-        game.Scene.Event<GameEvent>("ReturnToWorld").Raise();
         world.TeleportIcons.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
         game.Until(() => world.Zone == zone && world.IsInWorld, "the teleporter did not take the player to " + zone);
     }
