@@ -43,7 +43,7 @@ public class AbilitySimulation
     /// </summary>
     private int Level => PlayerEntityState.PlayerEntities.Values.FirstOrDefault(entity =>
         entity.AbilityLoadout == this ||
-        entity.Abilities != null && entity.Abilities.Any(playerAbility => playerAbility.Ability == this))?.Level ?? abilityScript.Level;
+        entity.Abilities.Any(playerAbility => playerAbility.Ability == this))?.Level ?? abilityScript.Level;
 
     public AbilitySimulation(string guid, AbilityScriptableObject abilityScript)
     {

@@ -19,22 +19,22 @@ public static class Dispatcher
         untold.Enqueue(action);
         var wasBusy = isBusy;
         isBusy = true;
-        List<TSimulation> simulations;
         try
         {
             // Materialized so the state changes even when the caller ignores the result.
-            simulations = state.ProcessAction(action).ToList();
+            var simulations = state.ProcessAction(action).ToList();
             while (!wasBusy && untold.Count > 0)
             {
                 var next = untold.Dequeue();
                 ActionEvent.Invoke(next.GetType(), next);
             }
+
+            return simulations;
         }
         finally
         {
+            // An action that throws leaves later dispatches free to be told.
             isBusy = wasBusy;
         }
-
-        return simulations;
     }
 }

@@ -18,8 +18,7 @@ public class ItemConversion : SerializedScriptableObject
     /// </summary>
     public int GetCost(string fromId, string toId, int qty)
     {
-        var conversion = conversions.FirstOrDefault(entry => entry.From != null && entry.To != null &&
-                                                             entry.From.ItemId == fromId && entry.To.ItemId == toId);
+        var conversion = conversions.FirstOrDefault(entry => entry.From.ItemId == fromId && entry.To.ItemId == toId);
         return conversion.CostPerUnit * qty;
     }
 

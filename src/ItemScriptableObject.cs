@@ -37,7 +37,7 @@ public class ItemScriptableObject : SerializedScriptableObject
     {
         foreach (var component in components)
         {
-            component?.Initialize(this);
+            component.Initialize(this);
         }
     }
 

@@ -49,7 +49,7 @@ public class ItemSystem : ScriptableObject
             itemDictionary = itemsInGame.ToDictionary(item => item.ItemId, item => item);
         }
 
-        return itemId != null && itemDictionary.TryGetValue(itemId, out var item) ? item : null;
+        return itemDictionary.TryGetValue(itemId, out var item) ? item : null;
     }
 
     public CollectibleDataComponent GetCollectibleData(string itemId)

@@ -7,7 +7,8 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Simulation copy of one fighter's stats: health, shield, buffs, level and progression, traits,
-/// abilities and the loadout. Every change is announced through the UnityEvents below.
+/// abilities and the loadout. Changes of level, progression, traits and player object are announced
+/// through the UnityEvents below.
 /// </summary>
 public class PlayerEntity
 {
@@ -115,13 +116,9 @@ public class PlayerEntity
 
     #region Events
 
-    public UnityEventInt OnHealthChanged { get; } = new UnityEventInt();
-    public UnityEventInt OnShieldChanged { get; } = new UnityEventInt();
     public UnityEventInt OnLevelChanged { get; } = new UnityEventInt();
     public UnityEventInt OnProgressionPointChanged { get; } = new UnityEventInt();
     public UnityEvent OnTraitsChanged { get; } = new UnityEvent();
-    public UnityEvent OnAbilitiesChanged { get; } = new UnityEvent();
-    public UnityEventBool OnEnabled { get; } = new UnityEventBool();
     public UnityEvent OnPlayerObjectChanged { get; } = new UnityEvent();
 
     #endregion
@@ -145,7 +142,6 @@ public class PlayerEntity
     public void SetAbilities(IList<PlayerAbility> playerAbilities)
     {
         Abilities = playerAbilities;
-        OnAbilitiesChanged.Invoke();
     }
 
     public void SetLoadoutAbility(AbilitySimulation abilitySimulation)
@@ -171,7 +167,6 @@ public class PlayerEntity
     public void TakeDamage(int damage)
     {
         currentHealth = Math.Max(0, currentHealth - damage);
-        OnHealthChanged.Invoke(currentHealth);
     }
 
     /// <summary>
@@ -180,13 +175,11 @@ public class PlayerEntity
     public void Heal(int healAmount)
     {
         currentHealth += Math.Max(0, Math.Min(healAmount, CurrentMaxHealth - currentHealth));
-        OnHealthChanged.Invoke(currentHealth);
     }
 
     public void SetCurrentHealth(int health)
     {
         currentHealth = Mathf.Clamp(health, 0, CurrentMaxHealth);
-        OnHealthChanged.Invoke(currentHealth);
     }
 
     /// <summary>
@@ -196,7 +189,6 @@ public class PlayerEntity
     {
         CurrentMaxHealth += healthBuff;
         currentHealth += healthBuff;
-        OnHealthChanged.Invoke(currentHealth);
     }
 
     public void BuffDamage(int damageBuff)
@@ -212,18 +204,11 @@ public class PlayerEntity
     public void SetShield(int shieldValue)
     {
         shield = Math.Max(0, shieldValue);
-        OnShieldChanged.Invoke(shield);
     }
 
     public void SetEnabled(bool enabled)
     {
-        if (isEnabled == enabled)
-        {
-            return;
-        }
-
         isEnabled = enabled;
-        OnEnabled.Invoke(isEnabled);
     }
 
     /// <summary>
@@ -239,8 +224,6 @@ public class PlayerEntity
         GemBuffs.Clear();
         GemMatchBuffs.Clear();
         isEnabled = true;
-        OnHealthChanged.Invoke(currentHealth);
-        OnShieldChanged.Invoke(shield);
     }
 
     /// <summary>

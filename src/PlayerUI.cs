@@ -20,10 +20,7 @@ public class PlayerUI : MonoBehaviour
         // Drops the previous character's level updates, since pooled nameplates are reused.
         compositeDisposable.Clear();
 
-        if (nameText != null)
-        {
-            nameText.text = playerEntity.PlayerName;
-        }
+        nameText.text = playerEntity.PlayerName;
 
         OnLevelChanged(playerEntity.Level);
         playerEntity.OnLevelChanged.AsObservable().Subscribe(OnLevelChanged).AddTo(compositeDisposable);
@@ -31,10 +28,7 @@ public class PlayerUI : MonoBehaviour
 
     private void OnLevelChanged(int level)
     {
-        if (levelText != null)
-        {
-            levelText.text = level.ToString();
-        }
+        levelText.text = level.ToString();
     }
 
     private void OnDestroy()

@@ -10,8 +10,6 @@ public class ProgressionValueFloat
     [SerializeField] private float baseValue;
     [SerializeField] private float increasePerLevel;
 
-    public float BaseValue => baseValue;
-
     /// <summary>
     /// Levels below 1 give the base value.
     /// </summary>

@@ -62,7 +62,7 @@ public class SaveSystem : ScriptableObject
     }
 
     /// <summary>
-    /// Completes once every collection has sent its data to the server.
+    /// Completes once the player, pets, notifications and spawn data have been sent to the server.
     /// </summary>
     public IObservable<Unit> Save()
     {

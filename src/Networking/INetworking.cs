@@ -5,8 +5,6 @@ namespace Networking
 {
     public interface INetworking
     {
-        IObservable<IMessage> OnMessageReceived { get; }
-
         IObservable<IMessage> Send(object payload);
     }
 }

@@ -27,7 +27,7 @@ namespace PuzzleMMOServer
         };
 
         /// <summary>
-        /// Default (null for a class) when the key has no file or the file can't be read.
+        /// Default (null for a class) when the key has no file.
         /// </summary>
         public static T Load<T>(string key)
         {
@@ -37,15 +37,7 @@ namespace PuzzleMMOServer
 
         public static T Load<T>(byte[] data)
         {
-            try
-            {
-                return JsonSerializer.Deserialize<T>(data, options);
-            }
-            catch (JsonException ex)
-            {
-                Debug.LogWarning(ex.Message);
-                return default;
-            }
+            return JsonSerializer.Deserialize<T>(data, options);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for HedgehogTeam.EasyTouch: Gesture and the touch events. A tap on the Input stand-in (Host.Tap) raises
 // them each frame, with the object that Camera.main sees under the finger on the Default layer (EasyTouch's default
-// pickable layer) as the picked object; the host may also raise a touch with RaiseTouchDown/RaiseTouchUp.
+// pickable layer) as the picked object.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,14 +47,14 @@ namespace HedgehogTeam.EasyTouch
 
         public static bool IsFingerOverUIElement(int fingerIndex) => fingerOverUI.TryGetValue(fingerIndex, out var over) && over;
 
-        public static void RaiseTouchDown(Gesture gesture)
+        private static void RaiseTouchDown(Gesture gesture)
         {
             fingerOverUI[gesture.fingerIndex] = gesture.isOverGui;
             On_TouchDown?.Invoke(gesture);
         }
 
         /// <summary>A touch up over a UI element also raises On_UIElementTouchUp.</summary>
-        public static void RaiseTouchUp(Gesture gesture)
+        private static void RaiseTouchUp(Gesture gesture)
         {
             fingerOverUI[gesture.fingerIndex] = gesture.isOverGui;
             On_TouchUp?.Invoke(gesture);

@@ -7,7 +7,5 @@ public class ProgressBarPro : MonoBehaviour
 
     public bool AnimateBar { get; set; } = true;
 
-    public float Value => m_value;
-
     public void SetValue(float value, float maxValue) => m_value = maxValue == 0f ? 0f : Mathf.Clamp01(value / maxValue);
 }

@@ -17,48 +17,37 @@ namespace Sirenix.OdinInspector
 
     public sealed class ValueDropdownAttribute : OdinInspectorAttribute
     {
-        public ValueDropdownAttribute(string valuesGetter) => ValuesGetter = valuesGetter;
-        public string ValuesGetter { get; }
+        public ValueDropdownAttribute(string valuesGetter) { }
     }
 
     public sealed class OnValueChangedAttribute : OdinInspectorAttribute
     {
-        public OnValueChangedAttribute(string action, bool includeChildren = false) { Action = action; IncludeChildren = includeChildren; }
-        public string Action { get; }
-        public bool IncludeChildren { get; }
+        public OnValueChangedAttribute(string action, bool includeChildren = false) { }
     }
 
     public sealed class HideIfAttribute : OdinInspectorAttribute
     {
-        public HideIfAttribute(string condition) => Condition = condition;
-        public string Condition { get; }
+        public HideIfAttribute(string condition) { }
     }
 
     public sealed class InfoBoxAttribute : OdinInspectorAttribute
     {
-        public InfoBoxAttribute(string message) => Message = message;
-        public string Message { get; }
+        public InfoBoxAttribute(string message) { }
     }
 
     public sealed class MinValueAttribute : OdinInspectorAttribute
     {
-        public MinValueAttribute(double minValue) => MinValue = minValue;
-        public double MinValue { get; }
+        public MinValueAttribute(double minValue) { }
     }
 
     public sealed class WrapAttribute : OdinInspectorAttribute
     {
-        public WrapAttribute(double min, double max) { Min = min; Max = max; }
-        public double Min { get; }
-        public double Max { get; }
+        public WrapAttribute(double min, double max) { }
     }
 
     public sealed class MinMaxSliderAttribute : OdinInspectorAttribute
     {
-        public MinMaxSliderAttribute(float minValue, float maxValue, bool showFields = false) { MinValue = minValue; MaxValue = maxValue; ShowFields = showFields; }
-        public float MinValue { get; }
-        public float MaxValue { get; }
-        public bool ShowFields { get; }
+        public MinMaxSliderAttribute(float minValue, float maxValue, bool showFields = false) { }
     }
 
     public sealed class TableMatrixAttribute : OdinInspectorAttribute

@@ -14,7 +14,6 @@ namespace UniRx
         public bool IsReadOnly => false;
 
         public CompositeDisposable() { }
-        public CompositeDisposable(params IDisposable[] disposables) => items.AddRange(disposables);
 
         public void Add(IDisposable item)
         {

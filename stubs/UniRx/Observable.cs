@@ -10,7 +10,6 @@ namespace UniRx
     public enum FrameCountType
     {
         Update,
-        FixedUpdate,
         EndOfFrame
     }
 

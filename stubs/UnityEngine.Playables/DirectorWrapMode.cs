@@ -4,7 +4,6 @@ namespace UnityEngine.Playables
     public enum DirectorWrapMode
     {
         Hold,
-        Loop,
-        None
+        Loop
     }
 }

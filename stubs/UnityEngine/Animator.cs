@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine API: Animator (keeps its parameters and played state) and AnimationCurve.
+// Stand-in for Unity's UnityEngine API: Animator (keeps the triggers set on it) and AnimationCurve.
 using System;
 using System.Collections.Generic;
 
@@ -7,9 +7,6 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-
-        public float speed { get; set; } = 1f;
-        public int playedStateHash { get; private set; }
 
         public static int StringToHash(string name)
         {
@@ -22,35 +19,11 @@ namespace UnityEngine
         }
 
         public void SetTrigger(int id) => parameters[id] = true;
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetBool(int id, bool value) => parameters[id] = value;
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public void SetFloat(int id, float value) => parameters[id] = value;
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public void SetInteger(int id, int value) => parameters[id] = value;
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-        public int GetInteger(int id) => parameters.TryGetValue(id, out var v) && v is int i ? i : 0;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public void Play(int stateNameHash) => playedStateHash = stateNameHash;
-        public void Play(string stateName) => Play(StringToHash(stateName));
     }
 
     [Serializable]
     public struct Keyframe
     {
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
-
         public float time { get; }
         public float value { get; }
         public float inTangent { get; }

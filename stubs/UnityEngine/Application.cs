@@ -24,7 +24,6 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => !hasQuit;
         public static string version => "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
@@ -51,10 +50,5 @@ namespace UnityEngine
             quitting = null;
             targetFrameRate = -1;
         }
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
     }
 }

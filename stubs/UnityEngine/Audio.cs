@@ -1,12 +1,9 @@
-// Stand-in for Unity's UnityEngine API: AudioClip, AudioSource (plays for the clip's length) and AudioSettings.
+// Stand-in for Unity's UnityEngine API: AudioClip, AudioSource (keeps its clip and whether it plays) and AudioSettings.
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        public float length { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        public float length { get; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -16,12 +13,8 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-
-        public bool isPlaying =>
-            playing && AudioSettings.dspTime >= startAt && (loop || clip == null || AudioSettings.dspTime - startAt < clip.length);
 
         public void Play() => PlayScheduled(AudioSettings.dspTime);
 

@@ -19,11 +19,5 @@ namespace UnityEngine
         public static void LogErrorFormat(Object context, string format, params object[] args) => LogErrorFormat(format, args);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
-
-        public static void Assert(bool condition) => Assert(condition, "Assertion failed");
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition) LogError(message);
-        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine API: Host, the player loop that the example and the tests drive.
 //
-// Host.Frame() runs one frame: Time advances by Host.DeltaTime (default 1/30 s, scaled by Time.timeScale);
+// Host.Frame() runs one frame: Time advances by 1/30 s (scaled by Time.timeScale);
 // pending Start calls run (once, for behaviours enabled since); trigger colliders get OnTriggerEnter/Stay/Exit
 // from bounds overlaps; then Update, the OnFrame hooks, coroutines, due Invoke calls, LateUpdate,
 // WaitForEndOfFrame coroutines, and last the pending Destroys.
@@ -35,13 +35,6 @@ namespace UnityEngine
 
         /// <summary>Raised by Reset after everything is destroyed, for stand-ins that hold state.</summary>
         public static event Action OnReset;
-
-        /// <summary>Unscaled length of one frame in seconds.</summary>
-        public static float DeltaTime
-        {
-            get => Time.frameDelta;
-            set => Time.frameDelta = value;
-        }
 
         public static void Frame()
         {
@@ -263,11 +256,10 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float time;
-            public float repeat;
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat) =>
-            invokes.Add(new InvokeCall { target = target, method = method, time = Time.time + delay, repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay) =>
+            invokes.Add(new InvokeCall { target = target, method = method, time = Time.time + delay });
 
         internal static void CancelInvoke(MonoBehaviour target, string method) =>
             invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
@@ -277,9 +269,8 @@ namespace UnityEngine
             foreach (var call in invokes.Where(i => i.time <= Time.time).ToArray())
             {
                 if (!invokes.Contains(call)) continue;
-                if (call.target.destroyed) { invokes.Remove(call); continue; }
-                if (call.repeat > 0f) call.time += call.repeat;
-                else invokes.Remove(call);
+                invokes.Remove(call);
+                if (call.target.destroyed) continue;
                 Lifecycle.Call(call.target, call.method);
             }
         }

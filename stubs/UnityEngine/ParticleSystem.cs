@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine API: ParticleSystem, which plays for its duration and then stops unless it loops.
+// Stand-in for Unity's UnityEngine API: ParticleSystem, which keeps whether it plays and its main module's settings.
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
@@ -6,10 +6,8 @@ namespace UnityEngine
         private bool playing;
         private float startTime;
         private float duration = 5f;
-        private bool loop = true;
         private MinMaxGradient startColor = new MinMaxGradient(Color.white);
 
-        public bool isPlaying => playing && (loop || Time.time - startTime < duration);
         public MainModule main => new MainModule(this);
 
         public void Play()
@@ -38,7 +36,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system) { this.system = system; }
 
             public float duration { get => system.duration; set => system.duration = value; }
-            public bool loop { get => system.loop; set => system.loop = value; }
             public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
         }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         private static State current = Seeded((int)DateTime.Now.Ticks);
 
-        public static State state { get => current; set => current = value; }
-
         public static void InitState(int seed) => current = Seeded(seed);
 
         private static State Seeded(int seed)
@@ -57,15 +55,6 @@ namespace UnityEngine
             {
                 float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
                 return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z) * Mathf.Pow(value, 1f / 3f);
             }
         }
     }

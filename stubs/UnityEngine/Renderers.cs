@@ -15,15 +15,11 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
         public Vector2 size { get; set; } = Vector2.one;
         public SpriteMaskInteraction maskInteraction { get; set; }
     }
 
-    public sealed class SpriteMask : Renderer
-    {
-        public Sprite sprite { get; set; }
-    }
+    public sealed class SpriteMask : Renderer { }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { VisibleOutsideMask }
 }

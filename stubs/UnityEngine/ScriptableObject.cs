@@ -20,18 +20,6 @@ namespace UnityEngine
             return so;
         }
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                foreach (var t in a.GetTypes())
-                {
-                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-                }
-            }
-            return null;
-        }
-
         internal override void DestroyNow()
         {
             if (destroyed) return;

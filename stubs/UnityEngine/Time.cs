@@ -8,9 +8,7 @@ namespace UnityEngine
 
         public static float time => (float)gameTime;
         public static float deltaTime => frameDelta * timeScale;
-        public static float unscaledDeltaTime => frameDelta;
         public static float unscaledTime => (float)realTime;
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         internal static float frameDelta = 1f / 30f;
