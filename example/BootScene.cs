@@ -368,6 +368,7 @@ public sealed class BootScene
     {
         (typeof(Splash), new object[0]),
         (typeof(LocalizationManager), new object[0]),
+        (typeof(GPGSManager), new object[0]),
         (typeof(PoolManager), new object[] { "poolableObjects", Prefabs.ConvertAll(prefab => new PoolItem { prefab = prefab, poolCount = 8 }) }),
         (typeof(GameStateManager), new object[] { "playerDatabase", PlayerDatabase,
             "gameEventBattleStart", Event<GameEventInt>("BattleStart"), "gameEventReturnToWorld", Event<GameEvent>("ReturnToWorld"),

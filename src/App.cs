@@ -21,9 +21,11 @@ public class App : ScriptableObject
     {
         // Boot wakes first: the login waits one frame, so that the rest of the boot scene (the
         // SpawnManager, whose spawn data is loaded with the collections) is awake. The splash
-        // shows the pool filling, and hides once everything has loaded.
+        // shows the pool filling, and hides once everything has loaded. The Google Play sign-in is
+        // tried before the server login, which goes on whether or not it signed in.
         Observable.TimerFrame(1)
             .ContinueWith(_ => Singleton<PoolManager>.Instance.InstantiatePool())
+            .ContinueWith(_ => Singleton<GPGSManager>.Instance.Login())
             .ContinueWith(_ => Boot.Instance.GameStore.LoginAndLoadDb())
             .Subscribe(_ =>
             {

@@ -116,8 +116,6 @@ public class ChestSpawn : MonoBehaviour, IVolume, ITappable
         
         if (itemCollection.HasEnough(Boot.Instance.ItemSystem.KeyId, 1))
         {
-            // Here the key is taken before the tap event is raised.
-            itemCollection.Consume(itemCollection.FindItem(Boot.Instance.ItemSystem.KeyId), 1);
             gameEventTappedChest.Raise(chest);
             return;
         }

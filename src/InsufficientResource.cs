@@ -79,9 +79,8 @@ public class InsufficientResource : MonoBehaviour
             GameServer.GetPlayerService().RequestItemConverson(fromItem.ItemId, toItem.ItemId, requiredAmount)
                 .Subscribe(message =>
                 {
-                    itemCollection.Refresh(null);
+                    itemCollection.Refresh(gameEventPurchasedInsufficientItem.Raise);
                     petCollection.Refresh(null);
-                    gameEventPurchasedInsufficientItem.Raise();
                 });
         }
         else

@@ -69,9 +69,9 @@ public class ItemCollection : SerializedScriptableObject
             .Subscribe(
                 message =>
                 {
-                    ConsumeInventoryItemResponse response = (ConsumeInventoryItemResponse)message.Payload;
                     if (message.ErrorCode == ErrorCode.Success)
                     {
+                        ConsumeInventoryItemResponse response = (ConsumeInventoryItemResponse)message.Payload;
                         if (item.ItemObject.ItemId == response.ItemId)
                         {
                             item.ItemQty.Value = response.ItemQty;

@@ -396,6 +396,7 @@ public static class MppProtobufExtensions
             dataPacket.BoardTriggers.AddRange(from.BoardTriggers);
             dataPacket.TriggeredAbilities.AddRange(from.TriggeredAbilities);
             dataPacket.TriggeredMatchEffects.AddRange(from.TriggeredMatchEffects);
+            dataPacket.DisabledTriggers.AddRange(from.DisabledTriggers);
 
             var ftueProgress = from.FtueProgressionData.Select(entry => new FtueData
             {

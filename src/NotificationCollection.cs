@@ -252,6 +252,11 @@ public class NotificationCollection : SerializedScriptableObject
         {
             OnNotify.Invoke(NotificationBadgeTopic.FREE_ITEMS);
         }
+        else if (action is NotificationResetDailies)
+        {
+            achievementCollection.RequestDailies()
+                .Subscribe(_ => UpdateSubNotification(NotificationBadgeTopic.AVAILABLE_DAILIES));
+        }
         else if (action is NotificationClearUnlockables unlockablesCleared)
         {
             // Topics not listed here are ignored. Achievement clears only refresh the badge.

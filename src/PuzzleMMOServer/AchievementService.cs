@@ -134,7 +134,7 @@ namespace PuzzleMMOServer
                     var isExpired = achievement.Status == AchievementStatusEnum.EXPIRED;
                     var isRewarded = achievement.Status == AchievementStatusEnum.REWARDED;
                     var isLocked = achievement.Status == AchievementStatusEnum.LOCKED;
-                    var inTime = newDate.ToFileTimeUtc() - achievement.StartTime < 0;
+                    var inTime = achievement.ExpiryTime - unix.ToFileTimeUtc() <= 0;
                     if (isLocked)
                     {
                         unlockedDailies.Add(achievement);

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using NetworkMessages;
 using UniRx;
@@ -171,17 +173,23 @@ public class JobsMetaTests
         Assert.InRange(reminder.triggerDateTime, System.DateTime.Now.AddMinutes(59), System.DateTime.Now.AddMinutes(61));
     }
 
-    /// <summary>Job 19: Google Play sign-in finishes without signing in; its button stays off.</summary>
+    /// <summary>Job 19: the start tries the Google Play sign-in, which is refused, and loads on; its button stays off.</summary>
     [Fact]
-    public void GooglePlaySignInFinishesWithoutSigningIn()
+    public void TheStartTriesGooglePlaySignInAndLoadsWhenRefused()
     {
-        using var game = Game.Start();
-        var done = false;
-        game.Build<GPGSManager>().Login().Subscribe(_ => done = true);
-        Host.Frames(2);
-
-        Assert.True(done);
-        Assert.False(Social.localUser.authenticated);
-        Assert.False(((Button)Fields.Get(game.Build<GPGSButtonUi>(), "button")).interactable);
+        var console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            using var game = Game.Start();
+            Assert.Contains("Google Play Authenticated", log.ToString());
+            Assert.Contains("isSuccess: False", log.ToString());
+            Assert.False(((Button)Fields.Get(game.Build<GPGSButtonUi>(), "button")).interactable);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
     }
 }

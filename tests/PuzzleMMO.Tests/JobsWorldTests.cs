@@ -93,7 +93,7 @@ public class JobsWorldTests
         Host.Frames(2);
 
         Assert.Equal(gold + 5, game.Held(game.Scene.Gold));
-        Assert.True(game.Held(game.Scene.Key) < 2);
+        Assert.Equal(1, game.Held(game.Scene.Key));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChestSpawn>());
     }
 

@@ -95,4 +95,28 @@ public class RulesAchievementTests
         Assert.All(drawn, id => Assert.Equal(tomorrow, Server(game, id).ExpiryTime));
         Assert.All(drawn, id => Assert.Equal(tomorrow, Client(game, id).ExpiryTime));
     }
+
+    [Fact]
+    public void ADailyWhoseDayIsOverIsLockedWhenTheResetIsToldAndAnotherIsDrawn()
+    {
+        using var game = Game.Start(g =>
+        {
+            Add(g, "test.daily1", true);
+            Add(g, "test.daily2", true);
+            g.Boot.AchievementSystem.maxDailies = 1;
+        });
+        var ids = new[] { "test.daily1", "test.daily2" };
+        var yesterdays = ids.Single(id => Server(game, id).Status == AchievementStatusEnum.STARTED);
+        var data = Server(game, yesterdays);
+        data.Status = AchievementStatusEnum.REWARDED;
+        data.StartTime = DateTime.UtcNow.AddDays(-1).ToFileTimeUtc();
+        data.ExpiryTime = DateTime.UtcNow.Date.ToFileTimeUtc();
+
+        Dispatcher.Dispatch(game.Store.notificationSimulationState, new NotificationResetDailies());
+
+        var todays = ids.Single(id => id != yesterdays);
+        Assert.Equal(AchievementStatusEnum.LOCKED, Server(game, yesterdays).Status);
+        Assert.Equal(AchievementStatusEnum.STARTED, Server(game, todays).Status);
+        Assert.Equal(AchievementStatusEnum.STARTED, Client(game, todays).StatusProperty.Value);
+    }
 }

@@ -22,6 +22,7 @@ public class RulesSaveTests
             $"pet {pet.PetId} {pet.PlayerObjectId} {pet.Level} {pet.ProgressionPoints} {pet.IsEquipped} {pet.TimesRerolled} {Traits(pet.BaseTraits)} {Traits(pet.Traits)}"));
         lines.AddRange(db.AchievementProgress.AchievementProgressionData.Select(data =>
             $"achievement {data.AchievementId} {data.Status} {data.Progress} {data.Level} {data.LastClaimedLevel} {data.StartTime} {data.ExpiryTime}"));
+        lines.AddRange(db.FtueProgress.DisabledTriggers.Select(id => $"disabled trigger {id}"));
         lines.AddRange(db.RedeemedFreeItems.RedeemedFreeItemsEntries.Select(entry => $"redeemed {entry.Key} {entry.Value:O}"));
         var player = db.PlayerTable.PlayerData;
         lines.Add($"player {player.Xp} {player.CurrentZoneName} {player.Position} {player.LastLogout}");
@@ -52,10 +53,12 @@ public class RulesSaveTests
         Dispatcher.Dispatch(game.Store.rootSimulationState, new BlockEndGame { IsWin = true });
         var petId = game.Boot.Database.PetInventory.PetDictionary.Keys.Single();
         game.Boot.AwardSystem.AwardPetXp(Fields.New<RewardData>("itemObject", scene.Xp, "qty", 30), 1);
+        Networking.GameServer.GetPlayerService().RequestFtueDisableTrigger("test.story").Subscribe();
         game.Store.SaveData();
         var saved = Records(game);
         Assert.Contains($"item {scene.Gold.ItemId} 300", saved);
         Assert.Contains($"achievement {scene.WinBattle.AchievementId} COMPLETED 1", saved);
+        Assert.Contains("disabled trigger test.story", saved);
         Assert.Contains($"pet {petId} {scene.Sprout.Guid} 1 30", saved);
 
         game.Restart();
