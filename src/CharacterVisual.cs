@@ -995,7 +995,7 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
     public void UseItem(ItemUseAction itemAction)
     {
         // An item whose source and target are the same player plays the self animation; any other
-        // target plays the ally animation.
+        // target plays the on-target animation.
         var state = itemAction.SourcePlayerId == itemAction.TargetPlayerId ? AnimationState.BattleUseItemOnSelf : AnimationState.BattleUseItemOnTarget;
         if (characterAnimationDictionary.AnimationDictionary.TryGetValue(state, out var timelineData))
         {

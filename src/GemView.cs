@@ -294,7 +294,7 @@ public class GemView : MonoBehaviour
     {
         if (gemTag == GemTag.BurningNormal)
         {
-            // Spawned once per view as a child centred on the gem. Later Burning tags reuse it.
+            // Spawned once per view as a child centred on the gem. Later BurningNormal tags reuse it.
             if (burningFx == null)
             {
                 burningFx = PoolManager.Spawn(burningFxPrefab.transform, transform).GetComponent<FxGem>();

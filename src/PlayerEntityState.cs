@@ -142,8 +142,8 @@ public class PlayerEntityState : IState<IEnumerable<PlayerEntity>, PlayerEntity,
         var wasAlive = playerEntity.CurrentHealth > 0;
         playerEntity.TakeDamage(playerActionTakeDamage.Damage);
 
-        // The hit that takes the player to 0 loses the battle. The current enemy's switches to the
-        // next enemy, or wins the battle with none left.
+        // The hit that takes the player to 0 loses the battle. The current enemy's fall switches to
+        // the next enemy, or wins the battle when none is left.
         if (wasAlive && playerEntity.CurrentHealth <= 0) {
             var gameStore = Singleton<Boot>.Instance.GameStore;
             if (gameStore.Player.Reference.Value == playerEntity) {

@@ -54,7 +54,7 @@ public class SpawnContextManager : MonoBehaviour
             return;
         }
 
-        // Only bosses start a battle by id. Other character types are ignored.
+        // Only enemies start a battle by id. Other character types are ignored.
         if (characterVisual.CharacterType == CharacterType.Enemy)
         {
             OnBattle(characterVisual);   

@@ -6,11 +6,8 @@ namespace Cinemachine
 {
     public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
-        public Transform m_Follow;
-        public Transform m_LookAt;
-
-        public Transform Follow { get => m_Follow; set => m_Follow = value; }
-        public Transform LookAt { get => m_LookAt; set => m_LookAt = value; }
+        public Transform Follow { get; set; }
+        public Transform LookAt { get; set; }
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase { }

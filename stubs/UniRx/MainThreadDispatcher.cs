@@ -14,7 +14,6 @@ namespace UniRx
             if (instance == null)
             {
                 var host = new UnityEngine.GameObject("MainThreadDispatcher");
-                DontDestroyOnLoad(host);
                 instance = host.AddComponent<MainThreadDispatcher>();
             }
             var dispatcher = instance;

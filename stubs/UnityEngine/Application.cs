@@ -11,7 +11,6 @@ namespace UnityEngine
         private static bool quitStarted;
 
         public static event Func<bool> wantsToQuit;
-        public static event Action quitting;
 
         public static string persistentDataPath
         {
@@ -26,7 +25,6 @@ namespace UnityEngine
 
         public static bool isPlaying => !hasQuit;
         public static string version => "1.0.0";
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit() => Quit(0);
 
@@ -36,7 +34,6 @@ namespace UnityEngine
             if (wantsToQuit != null && wantsToQuit.GetInvocationList().Cast<Func<bool>>().Select(f => f()).ToList().Contains(false)) return;
             if (quitStarted) return;
             quitStarted = true;
-            quitting?.Invoke();
             foreach (var b in Host.LiveBehaviours()) Lifecycle.Call(b, "OnApplicationQuit");
             PlayerPrefs.Save();
             hasQuit = true;
@@ -47,8 +44,6 @@ namespace UnityEngine
             hasQuit = false;
             quitStarted = false;
             wantsToQuit = null;
-            quitting = null;
-            targetFrameRate = -1;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace UnityEngine
             private readonly ParticleSystem system;
             internal MainModule(ParticleSystem system) { this.system = system; }
 
-            public float duration { get => system.duration; set => system.duration = value; }
+            public float duration => system.duration;
             public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
         }
 

@@ -10,7 +10,7 @@ namespace UnityEngine
         public static float deltaTime => frameDelta * timeScale;
         public static float unscaledTime => (float)realTime;
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
+        public static float timeScale { get; } = 1f;
         internal static float frameDelta = 1f / 30f;
 
         internal static void Advance()
@@ -25,7 +25,6 @@ namespace UnityEngine
             gameTime = 0;
             realTime = 0;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 }

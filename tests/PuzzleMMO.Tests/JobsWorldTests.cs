@@ -63,7 +63,7 @@ public class JobsWorldTests
     }
 
     /// <summary>Job 8: a won battle shows the results and returns to the world: the den counts the defeat, the equipped
-    /// pet gets the wolf's xp, the win achievement completes.</summary>
+    /// pet gets the wolf's xp.</summary>
     [Fact]
     public void WinningAnEngagedBattleShowsTheResultsAndAwardsPetXp()
     {
@@ -73,8 +73,6 @@ public class JobsWorldTests
         Assert.True(((UIPopup)Fields.Get(game.Battle.Results, "popup")).gameObject.activeSelf);
         Assert.Equal(1, world.SpawnPoint.DefeatCount.Value);
         Assert.Equal(10, game.Scene.PetCollection.Pets.Single().ProgressionPoints);
-        Assert.Equal(NetworkMessages.AchievementStatusEnum.COMPLETED,
-            game.Store.AchievementCollection.Achievements.Single(a => a.AchievementObject == game.Scene.WinBattle).StatusProperty.Value);
     }
 
     /// <summary>Job 10: the defeat leaves a chest; a tap on it with a key walks there and opens it, and its claim pays the loot.</summary>

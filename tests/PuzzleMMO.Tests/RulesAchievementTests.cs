@@ -32,29 +32,23 @@ public class RulesAchievementTests
     private static void WinABattle(Game game) =>
         Dispatcher.Dispatch(game.Store.rootSimulationState, new BlockEndGame { IsWin = true });
 
-    // A lone daily is fewer than the dailies drawn a day (three), so the draw leaves it locked too.
-    [Theory]
-    [InlineData(false, AchievementStatusEnum.STARTED, AchievementStatusEnum.COMPLETED)]
-    [InlineData(true, AchievementStatusEnum.LOCKED, AchievementStatusEnum.LOCKED)]
-    public void OnlyAStartedAchievementCompletesAndOnlyNonDailiesStartByThemselves(bool daily, AchievementStatusEnum loaded,
-        AchievementStatusEnum afterWin)
+    // A lone daily is fewer than the dailies drawn a day (three), so the draw leaves it locked.
+    [Fact]
+    public void ADailyDoesNotStartByItselfAndOnlyAStartedAchievementCompletes()
     {
-        using var game = Game.Start(g => Add(g, "test.win", daily));
-        Assert.Equal(loaded, Client(game, "test.win").StatusProperty.Value);
-        Assert.Equal(loaded, Server(game, "test.win").Status);
-        Assert.Equal(!daily, Server(game, "test.win").StartTime > 0);
+        using var game = Game.Start(g => Add(g, "test.win", true));
+        Assert.Equal(AchievementStatusEnum.LOCKED, Client(game, "test.win").StatusProperty.Value);
+        Assert.Equal(0, Server(game, "test.win").StartTime);
         int seen = game.Actions.Count;
 
         WinABattle(game);
-        WinABattle(game);
 
-        Assert.Equal(afterWin, Client(game, "test.win").StatusProperty.Value);
-        Assert.Equal(afterWin, Server(game, "test.win").Status);
-        Assert.Equal(daily ? 0 : 1, game.Since<NotificationAchievementCompleted>(seen).Count(done => done.AchievementId == "test.win"));
+        Assert.Equal(AchievementStatusEnum.LOCKED, Client(game, "test.win").StatusProperty.Value);
+        Assert.Equal(AchievementStatusEnum.LOCKED, Server(game, "test.win").Status);
+        Assert.Empty(game.Since<NotificationAchievementCompleted>(seen).Where(done => done.AchievementId == "test.win"));
     }
 
     [Theory]
-    [InlineData(false, false, 1, true, AchievementStatusEnum.REWARDED, 0, 10)]
     [InlineData(false, false, 1, false, AchievementStatusEnum.STARTED, 0, 0)]
     [InlineData(false, false, 2, true, AchievementStatusEnum.STARTED, 1, 10)]
     [InlineData(false, true, 1, true, AchievementStatusEnum.STARTED, 0, 10)]

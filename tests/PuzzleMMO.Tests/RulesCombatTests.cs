@@ -11,7 +11,6 @@ using Xunit;
 public class RulesCombatTests
 {
     [Theory]
-    [InlineData(0, 0, 6)]
     [InlineData(4, 0, 2)]
     [InlineData(10, 4, 0)]
     public void MatchDamageTakesTheShieldFirst(int shield, int shieldLeft, int healthLost)

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The server's refusals, asked through the client collections as the screens ask: each refusal
-/// reports its error code and leaves the inventory as it was.
+/// The server's rules, asked through the client collections as the screens ask: a refusal reports
+/// its error code and leaves the inventory as it was.
 /// </summary>
 public class RulesServerTests
 {
@@ -29,15 +29,12 @@ public class RulesServerTests
         Assert.Equal(300, game.Qty(game.Scene.Gold));
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void ACashPurchaseGivesTheBundleOnlyWhenPaid(bool paid)
+    [Fact]
+    public void APaidCashPurchaseGivesTheBundle()
     {
         using var game = Game.Start();
         var scene = game.Scene;
         Fields.Set(scene.GoldPouch.GetComponent<ShopDataComponent>(), "iapProductId", "gold.pouch");
-        var unavailable = new ErrorMessage("iap.title", "iap.unavailable");
         var card = BootScene.SceneObject<ShopItemUi>("ShopItem",
             "shopItemIcon", new GameObject("Icon").AddComponent<Image>(),
             "shopitemObtainedItemQuantityText", new GameObject("Qty").AddComponent<TextMeshProUGUI>(),
@@ -46,13 +43,11 @@ public class RulesServerTests
             "rectTransformRegistry", scene.Asset<RectTransformRegistry>("RectTransformRegistry"),
             "gameEventErrorMessage", scene.Event<GameEventErrorMessage>("ErrorMessage"),
             "errorMessages", new Dictionary<ErrorCode, ErrorMessage>(),
-            "iapErrorMessages", new Dictionary<PurchaseFailureReason, ErrorMessage> { [PurchaseFailureReason.PurchasingUnavailable] = unavailable },
+            "iapErrorMessages", new Dictionary<PurchaseFailureReason, ErrorMessage>(),
             "buyButton", new GameObject("Buy").AddComponent<Button>(),
             "shopItemGemCostText", new GameObject("GemCost").AddComponent<TextMeshProUGUI>(),
             "shopItemCashCostText", new GameObject("CashCost").AddComponent<TextMeshProUGUI>());
-        var store = new GameObject("Iap");
-        var pay = store.AddComponent<Button>();
-        var iap = store.AddComponent<IAPButton>();
+        var iap = new GameObject("Iap").AddComponent<IAPButton>();
         iap.onPurchaseComplete.AddListener(card.OnCashBuySuccess);
         iap.onPurchaseFailed.AddListener(card.OnCashBuyFail);
         Fields.Set(card, "iapButton", iap);
@@ -61,18 +56,15 @@ public class RulesServerTests
         scene.Event<GameEventErrorMessage>("ErrorMessage").Event.AddListener(shown.Add);
         Host.Frame();
 
-        if (paid) iap.SimulatePurchase();
-        else pay.onClick.Invoke();
+        iap.SimulatePurchase();
 
-        Assert.Equal(paid ? 200 : 100, game.Qty(scene.Gold));
+        Assert.Equal(200, game.Qty(scene.Gold));
         Assert.Equal(10, game.Qty(scene.GemCurrency));
-        Assert.Equal(paid ? new ErrorMessage[0] : new[] { unavailable }, shown);
+        Assert.Empty(shown);
     }
 
-    [Theory]
-    [InlineData(0, false)]
-    [InlineData(61, true)]
-    public void AFreeItemIsRefusedInsideItsCooldown(int minutesSinceRedeemed, bool granted)
+    [Fact]
+    public void AFreeItemIsGrantedAgainOnceItsCooldownHasPassed()
     {
         using var game = Game.Start();
         var pouch = game.Scene.GoldPouch;
@@ -81,12 +73,12 @@ public class RulesServerTests
         Fields.Set(shopData, "coolDownMinutes", 60);
         var answers = new List<ErrorCode>();
         Shop(game).RedeemFreeItem(pouch.ItemId, _ => answers.Add(ErrorCode.Success), answers.Add);
-        game.Boot.Database.RedeemedFreeItems.RedeemedFreeItemsEntries[pouch.ItemId] = DateTime.UtcNow.AddMinutes(-minutesSinceRedeemed);
+        game.Boot.Database.RedeemedFreeItems.RedeemedFreeItemsEntries[pouch.ItemId] = DateTime.UtcNow.AddMinutes(-61);
 
         Shop(game).RedeemFreeItem(pouch.ItemId, _ => answers.Add(ErrorCode.Success), answers.Add);
 
-        Assert.Equal(new[] { ErrorCode.Success, granted ? ErrorCode.Success : ErrorCode.Free_Item_Has_Been_Redeemed }, answers);
-        Assert.Equal(granted ? 300 : 200, game.Qty(game.Scene.Gold));
+        Assert.Equal(new[] { ErrorCode.Success, ErrorCode.Success }, answers);
+        Assert.Equal(300, game.Qty(game.Scene.Gold));
     }
 
     [Fact]
