@@ -45,7 +45,7 @@ public class RulesAchievementTests
 
         Assert.Equal(AchievementStatusEnum.LOCKED, Client(game, "test.win").StatusProperty.Value);
         Assert.Equal(AchievementStatusEnum.LOCKED, Server(game, "test.win").Status);
-        Assert.Empty(game.Since<NotificationAchievementCompleted>(seen).Where(done => done.AchievementId == "test.win"));
+        Assert.DoesNotContain(game.Since<NotificationAchievementCompleted>(seen), done => done.AchievementId == "test.win");
     }
 
     [Theory]
