@@ -49,7 +49,7 @@ public static class Program
         var after = Print(boot, "Board after the move");
         Console.WriteLine(before == after ? "The move did not change the board." : "The move changed the board.");
 
-        Application.Quit();
+        Host.PressKey(KeyCode.Escape); // the Android back key: Boot quits
         if (!Host.RunUntil(() => !Application.isPlaying, 300)) return Fail("The quit did not go through.");
         Console.WriteLine($"Quit at frame {Time.frameCount}; the save is {Path.Combine(Application.persistentDataPath, PuzzleMMOServer.Database.SaveFileName)}");
         return before == after ? 1 : 0;

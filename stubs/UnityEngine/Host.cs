@@ -10,7 +10,7 @@
 // and handlers, then raises OnReset.
 // Host.Pause(paused) sends OnApplicationPause to live behaviours (a pause also saves PlayerPrefs, as Quit does).
 // Input: Host.Tap(screenPosition) presses mouse button 0 there in the next frame and releases it the frame
-// after.
+// after; Host.PressKey(key) holds a key down for the next frame.
 // Other stand-ins tick themselves by adding a handler to Host.OnFrame (raised once per frame, after Update)
 // and drop their state by adding one to Host.OnReset.
 using System;
@@ -77,6 +77,8 @@ namespace UnityEngine
         }
 
         public static void Tap(Vector2 screenPosition) => Input.QueueTap(screenPosition);
+
+        public static void PressKey(KeyCode key) => Input.QueueKey(key);
 
         public static void Pause(bool paused)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine API: small helpers (ISerializationCallbackReceiver, ColorUtility, ScreenCapture).
+// Stand-in for Unity's UnityEngine API: small helpers (ISerializationCallbackReceiver, ColorUtility).
 namespace UnityEngine
 {
     public interface ISerializationCallbackReceiver
@@ -14,10 +14,5 @@ namespace UnityEngine
             Color32 c = color;
             return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
         }
-    }
-
-    public static class ScreenCapture
-    {
-        public static void CaptureScreenshot(string filename, int superSize = 1) => Debug.Log("Screenshot: " + filename);
     }
 }

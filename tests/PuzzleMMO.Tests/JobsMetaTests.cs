@@ -192,4 +192,29 @@ public class JobsMetaTests
             Console.SetOut(console);
         }
     }
+
+    /// <summary>Job 21: F9 hands ScreenCapture the first screenshot file name not yet in the working folder.</summary>
+    [Fact]
+    public void F9TakesAScreenshotUnderTheFirstFreeName()
+    {
+        var (console, folder) = (Console.Out, Environment.CurrentDirectory);
+        var log = new StringWriter();
+        using var game = Game.Start();
+        try
+        {
+            Environment.CurrentDirectory = game.Folder;
+            File.WriteAllText("screenshot1.png", "");
+            game.Build<HighresScreenshot>();
+            Host.Frame();
+            Console.SetOut(log);
+            Host.PressKey(KeyCode.F9);
+            Host.Frame();
+        }
+        finally
+        {
+            Console.SetOut(console);
+            Environment.CurrentDirectory = folder;
+        }
+        Assert.Contains("Screenshot: screenshot2.png", log.ToString());
+    }
 }

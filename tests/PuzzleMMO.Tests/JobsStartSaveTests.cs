@@ -30,15 +30,15 @@ public class JobsStartSaveTests
         Assert.Single(game.Scene.PetCollection.Pets);
     }
 
-    /// <summary>Job 2: quitting saves; the next start in the same folder loads what was saved.</summary>
+    /// <summary>Job 2: the back key quits, which saves; the next start in the same folder loads what was saved.</summary>
     [Fact]
     public void QuitSavesAndTheNextStartLoadsIt()
     {
         using var game = Game.Start();
         game.Scene.ItemCollection.FindItem(game.Scene.Gold.ItemId).ItemQty.Value = 77;
 
-        Application.Quit();
-        game.Until(() => !Application.isPlaying, "the quit's save did not finish");
+        Host.PressKey(KeyCode.Escape);
+        game.Until(() => !Application.isPlaying, "the back key's quit did not finish");
         Assert.True(File.Exists(Path.Combine(game.Folder, Database.SaveFileName)));
 
         game.Restart();
