@@ -29,6 +29,7 @@ public class AbilityBarUI : MonoBehaviour
         abilityLoadoutData.AbilityLoadout.ObserveReplace()
             .Subscribe(evt =>
             {
+                OnLoadoutRemove(evt.Index, evt.OldValue);
                 OnLoadoutChanged(evt.Index, evt.NewValue);
             }).AddTo(compositeDisposable);
         
@@ -51,8 +52,8 @@ public class AbilityBarUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Add, remove and replace events map by loadout index onto slot index. Null entries and
-    /// indices beyond the slot count are ignored.
+    /// Add, remove and replace events map by mana onto slot index, as RefreshLoadout does. Null entries and
+    /// manas without a slot are ignored.
     /// </summary>
     void OnLoadoutAdd(int index, AbilitySimulation abilitySimulation)
     {
@@ -61,7 +62,8 @@ public class AbilityBarUI : MonoBehaviour
             return;
         }
 
-        if (index >= abilities.Count)
+        index = SlotIndexFor(abilitySimulation);
+        if (index < 0)
         {
             return;
         }
@@ -69,15 +71,33 @@ public class AbilityBarUI : MonoBehaviour
 
         ability.SetAbility(abilitySimulation);
         ability.gameObject.SetActive(true);
+        if (index > 0)
+        {
+            abilitiesDummy[index - 1].SetActive(false);
+        }
+    }
+
+    private int SlotIndexFor(AbilitySimulation abilitySimulation)
+    {
+        return abilities.FindIndex(a => object.Equals(a.manaColor, abilitySimulation.ManaScript));
     }
 
     void OnLoadoutRemove(int index, AbilitySimulation abilitySimulation)
     {
-        if (abilitySimulation == null || index >= abilities.Count)
+        if (abilitySimulation == null)
+        {
+            return;
+        }
+        index = SlotIndexFor(abilitySimulation);
+        if (index < 0)
         {
             return;
         }
         abilities[index].gameObject.SetActive(false);
+        if (index > 0)
+        {
+            abilitiesDummy[index - 1].SetActive(true);
+        }
     }
 
     void OnLoadoutChanged(int index, AbilitySimulation abilitySimulation)
@@ -87,15 +107,19 @@ public class AbilityBarUI : MonoBehaviour
             return;
         }
 
-        // An index past the slot list is passed to OnLoadoutAdd, which rejects it as well.
-        if (index >= abilities.Count)
+        // The slot is found by mana; a mana without a slot is ignored.
+        index = SlotIndexFor(abilitySimulation);
+        if (index < 0)
         {
-            OnLoadoutAdd(index,abilitySimulation);
             return;
         }
         
         abilities[index].SetAbility(abilitySimulation);
         abilities[index].gameObject.SetActive(true);        
+        if (index > 0)
+        {
+            abilitiesDummy[index - 1].SetActive(false);
+        }
     }
 
     void RefreshLoadout()
