@@ -52,6 +52,7 @@ public class AchievementCompleteUI : MonoBehaviour
 	{
 		// Cancels any play still waiting for the World scene.
 		disposable?.Dispose();
+		disposable = null;
 		Dispatcher.ActionEvent?.RemoveListener(LogAction);
 		director.stopped -= OnPlayableDirectorStopped;
 	}
@@ -74,9 +75,9 @@ public class AchievementCompleteUI : MonoBehaviour
 				AchievementId = completed.AchievementId,
 				Level = completed.Level
 			});
-			// Plays at once only when idle. Otherwise the entry waits for
-			// OnPlayableDirectorStopped.
-			if (director.state != PlayState.Playing)
+			// Plays at once only when idle and no play waits for the World scene. Otherwise the
+			// entry waits for OnPlayableDirectorStopped.
+			if (director.state != PlayState.Playing && disposable == null)
 			{
 				Play(queue.Dequeue());
 			}
@@ -121,6 +122,7 @@ public class AchievementCompleteUI : MonoBehaviour
 			.Take(1)
 			.Subscribe(_ =>
 			{
+				disposable = null;
 				root.gameObject.SetActive(true);
 				director.Play();
 			});
