@@ -56,7 +56,7 @@ public class AchievementConditionItemCraft : BaseAchievementConditionScriptable
         var isItemMatched = true;
         var isTagMatched = true;
         if (items != null && items.Count > 0) {
-            isItemMatched = items.FirstOrDefault(item => item.ItemId == itemObject.ItemId) != null;
+            isItemMatched = items.FirstOrDefault(item => item != null && item.ItemId == itemObject.ItemId) != null;
         }
 
         if (itemTags != null && itemTags.Count > 0) {
