@@ -176,4 +176,9 @@ public class AchievementEntryUI : MonoBehaviour
 	{
 		scrollRect = parentScrollRect;
 	}
+
+	private void OnDestroy()
+	{
+		compositeDisposables.Clear();
+	}
 }
