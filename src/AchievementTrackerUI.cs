@@ -42,6 +42,11 @@ public class AchievementTrackerUI : MonoBehaviour
 		Dispatcher.ActionEvent?.RemoveListener(LogAction);
 	}
 
+	private void OnDestroy()
+	{
+		compositeDisposables.Clear();
+	}
+
 	private void LogAction(Type actionType, IAction action)
 	{
 		NotificationAchievementCompleted completed = action as NotificationAchievementCompleted;
