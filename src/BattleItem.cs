@@ -55,6 +55,7 @@ public class BattleItem
         if (isCasting)
         {
             Boot.Instance.TargetingSystem.CancelGemSelection.Raise();
+            Boot.Instance.TargetingSystem.GemSelectedEvent.Event.RemoveListener(OnGemSelected);
             isCasting = false;
         }
     }

@@ -173,4 +173,36 @@ public class RulesCombatTests
         game.Store.board.Swap(new Vector2Int(6, 2), new Vector2Int(7, 2));
         Assert.Equal(outcome == "next enemy", !before.SequenceEqual(game.Ids()));
     }
+
+    [Fact]
+    public void ATargetedItemCancelledByUsingItAgainIsNotAppliedByTheNextPick()
+    {
+        ItemScriptableObject pick = null;
+        using var game = Game.Start(g =>
+        {
+            pick = g.Scene.Asset<ItemScriptableObject>("Pick", "itemId", "item.pick", "itemName", "Pick", "components",
+                new BaseItemComponentScriptable[]
+                {
+                    Fields.New<ItemEffectComponent>("itemEffects", new BaseEffectScriptable[] { Fields.New<RemoveGemAt>() },
+                        "sourcePlayer", g.Scene.Player, "targetPlayer", g.Scene.Enemy)
+                });
+            Rules.Field<List<ItemScriptableObject>>(g.Boot.ItemSystem, "itemsInGame").Add(pick);
+            Rules.Field<List<ItemScriptableObject>>(g.Scene.ItemCollection, "battleLoadout").Add(pick);
+            Rules.Field<List<ItemInventoryEntry>>(g.Scene.Database, "startingInventory").Add(new ItemInventoryEntry(pick.ItemId, 1));
+        });
+        game.StartBattle();
+        game.Lay(Rules.Base);
+        var item = game.Scene.ItemCollection.BattleItems.Values.Single(held => held.ItemObject == pick);
+        var board = game.Store.board;
+
+        board.UseItem(item.BattleItem);
+        board.UseItem(item.BattleItem);
+        var before = game.Ids();
+        board.SelectGem(new Vector2Int(3, 3));
+
+        Assert.Equal(1, game.Qty(pick));
+        Assert.Equal(1, item.ItemQty.Value);
+        Assert.Equal(before, game.Ids());
+        Assert.Equal(0, board.TotalTurns);
+    }
 }
