@@ -164,6 +164,6 @@ public class BgmManager : Singleton<BgmManager>
 
     private bool IsPlaying(MusicSet musicSet)
     {
-        return isRunning && musicSet != null && activeMusicSet == musicSet;
+        return (isRunning || audioSources.Exists(audioSource => audioSource.isPlaying)) && musicSet != null && activeMusicSet == musicSet;
     }
 }

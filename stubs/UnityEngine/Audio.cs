@@ -15,6 +15,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool playOnAwake { get; set; } = true;
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+        public bool isPlaying => playing;
 
         public void Play() => PlayScheduled(AudioSettings.dspTime);
 
