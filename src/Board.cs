@@ -708,7 +708,7 @@ public class Board : MonoBehaviour
                 if (!gem.IsDestructible && !canDestroyIndestructible) continue;
                 
                 DamageGem(gem, damage);
-                if (gem.GemHealth <= 0)
+                if (gem.GemHealth < 0)
                 {
                     var pos = new Vector2Int(x, y);
                     gemsRequiredRemove.Add(pos);
@@ -750,7 +750,7 @@ public class Board : MonoBehaviour
                     if (gem.IsDestructible || canDestroyIndestructible)
                     {
                         DamageGem(gem, damage);
-                        if (gem.GemHealth <= 0)
+                        if (gem.GemHealth < 0)
                         {
                             var pos = new Vector2Int(x, y);
                             gemsRequiredRemove.Add(pos);
@@ -779,7 +779,7 @@ public class Board : MonoBehaviour
                     if (gem.IsDestructible || canDestroyIndestructible)
                     {
                         DamageGem(gem, damage);
-                        if (gem.GemHealth <= 0)
+                        if (gem.GemHealth < 0)
                         {
                             var pos = new Vector2Int(x, y);
                             gemsRequiredRemove.Add(pos);
@@ -2718,7 +2718,7 @@ public class Board : MonoBehaviour
             {
                 match3Turn = false;
             }
-            else if (matchPos.Count > 3)
+            else if (matchPos.Count > 3 && possibleMatch4Slots.Count > 0)
             {
                 // Even results out of 0 to 9 give an even chance between a line and a square when
                 // the type has more than three gems.

@@ -107,4 +107,44 @@ public class RulesBoardTests
         game.Store.board.Swap(gems[hint.HintId1].Position, gems[hint.HintId2].Position);
         Assert.False(gems.ContainsKey(hint.HintId1) && gems.ContainsKey(hint.HintId2), "the hinted swap matched nothing");
     }
+
+    [Theory]
+    [InlineData("column", "4,5")]
+    [InlineData("cross", "3,3")]
+    public void AChainTakesTheWholeHitOfAColumnOrCrossAndItsGemStays(string shape, string centre)
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        game.Lay(Rules.Base);
+        var chained = game.Gem(new Vector2Int(4, 3));
+        Dispatcher.Dispatch(game.Store.gemSimulationState, new GemActionUpdateChainHealth { Id = chained.Id, ChainHealth = 1 });
+        BaseEffectScriptable effect = shape == "column"
+            ? Fields.New<DamageGemsInColumnsEffect>("destroyAdjacentOffset", new List<int>())
+            : Fields.New<DamageGemsInCrossAreaEffect>();
+
+        effect.ApplyAbilityEffect(Rules.Cell(centre), 1);
+
+        Assert.True(game.Store.gemSimulationState.GemSimulations.ContainsKey(chained.Id), "the chained gem was removed");
+        Assert.Equal(0, chained.ChainHealth);
+        Assert.Equal(0, chained.GemHealth);
+    }
+
+    [Fact]
+    public void ADeadlockedBoardWithLineSlotsButNoSquareSlotIsShuffledWithoutThrowing()
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        // Greens and yellows (the odd columns) are not shuffled, so the reds and blues have
+        // line slots down the even columns but no 2x2 square slot.
+        Fields.Set(game.Scene.Gems[1], "canShuffle", false);
+        Fields.Set(game.Scene.Gems[3], "canShuffle", false);
+        game.Lay(Rules.With("2=RGBYRGBY"));
+        UnityEngine.Random.InitState(3);
+        int seen = game.Actions.Count;
+
+        game.Store.board.Swap(new Vector2Int(0, 0), new Vector2Int(1, 0));
+
+        Assert.Contains(game.Since<BlockActionStart>(seen), block => block.ActionType == BlockActionType.Shuffle);
+        Assert.Contains(game.Since<BlockActionEnd>(seen), block => block.ActionType == BlockActionType.Shuffle);
+    }
 }
