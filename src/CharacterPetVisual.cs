@@ -114,8 +114,8 @@ public class CharacterPetVisual : MonoBehaviour
             if (!visual)
             {
                 var petVisual = SpawnPet(root, petRef, inBattle, enableNavAgent);
-                petVisual.SetBattleOrientation(BattleOrientation.FacingRight);
-                petVisual.SetFollowTarget(root, inBattle);
+                petVisual?.SetBattleOrientation(BattleOrientation.FacingRight);
+                petVisual?.SetFollowTarget(root, inBattle);
             }
             else
             {
