@@ -207,10 +207,10 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
         
         gameEventReturnToWorld.Event.AsObservable().Subscribe(_ => { OnReturnToWorld(); }).AddTo(eventSubscriptions);
 
-        if (agent && agent.isOnNavMesh)
+        if (agent)
         {   
-            // Re-enabled only when already placed on a nav mesh, since pooled instances come back
-            // wherever they were despawned.
+            // Always re-enabled, since a disabled agent never reports being on a nav mesh. Pooled
+            // instances come back wherever they were despawned, and Init warps them onto the mesh.
             agent.enabled = true;
         }
     }
@@ -294,7 +294,10 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
         // Idle is applied and the agent enabled first. These hold unless a stored world position
         // overrides them below.
         ChangeState(CharacterState.Idle);
-        agent.enabled = true;
+        if (agent)
+        {
+            agent.enabled = true;
+        }
 
         // Run toward our stored world position
         if (lastWorldPosition != null)
@@ -302,12 +305,18 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
             // The agent is disabled again while the controller runs the character back. It is only
             // re-enabled in the arrival callback, and the stored spot is cleared so the next
             // battle can store a fresh one.
-            agent.enabled = false;
+            if (agent)
+            {
+                agent.enabled = false;
+            }
             ChangeState(CharacterState.BattleMove);
 
             visualController?.SetTargetPosition(lastWorldPosition.Value, () =>
             {
-                agent.enabled = true;
+                if (agent)
+                {
+                    agent.enabled = true;
+                }
                 ChangeState(CharacterState.Idle);
                 FaceCamera();
             });
@@ -707,8 +716,8 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
     /// </summary>
     public void UpdateBattleOrientation()
     {
-        // The rotation is replaced with a turn about world up. FacingCamera and
-        // FacingAwayFromCamera both use a half turn, so the two give the same facing. Any other
+        // The rotation is replaced with a turn about world up. FacingCamera uses a half turn and
+        // FacingAwayFromCamera no turn, so the two face opposite ways. Any other
         // value leaves the rotation unchanged.
         switch (battleOrientation)
         {
@@ -726,7 +735,7 @@ public class CharacterVisual : MonoBehaviour, IKillable, ITappable, IVolume
                 break;
 
             case BattleOrientation.FacingAwayFromCamera:
-                transform.rotation = Quaternion.AngleAxis(-180.0f, Vector3.up);
+                transform.rotation = Quaternion.AngleAxis(0.0f, Vector3.up);
                 break;
         }
     }
