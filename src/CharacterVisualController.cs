@@ -46,6 +46,12 @@ public class CharacterVisualController : MonoBehaviour
 
     private Transform target;
 
+    /// <summary>
+    /// The last retreat point set by OnResistanceChanged, and the span end it was measured against.
+    /// </summary>
+    private Vector3? retreat;
+    private Vector3 retreatSpanEnd;
+
     public void Init(Vector3 roamOrigin, float roamDistance, string instanceId, bool isRoaming)
     {
         this.roamOrigin = roamOrigin;
@@ -290,12 +296,16 @@ public class CharacterVisualController : MonoBehaviour
 
         // The offset shrinks as resistance rises: a span of 10 in x at resistance 0.25 gives 7.5,
         // and resistance 1 gives 0. It is always subtracted from x.
-        var offset = Mathf.Abs((this.destination.Value.x - this.origin.Value.x) * (1.0f - resistance));
+        // While destination still holds our last retreat point, the span keeps its earlier end.
+        var spanEnd = this.destination == this.retreat ? this.retreatSpanEnd : this.destination.Value;
+        var offset = Mathf.Abs((spanEnd.x - this.origin.Value.x) * (1.0f - resistance));
 
         var newDestination = this.origin.Value;
         newDestination.x -= offset;
 
-        this.agent.SetDestination(newDestination);
+        this.retreatSpanEnd = spanEnd;
+        this.retreat = newDestination;
+        this.destination = newDestination;
 
         this.characterVisual.ChangeState(CharacterState.BattleMove);
     }
