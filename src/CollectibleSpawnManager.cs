@@ -93,19 +93,19 @@ public class CollectibleSpawnManager : Singleton<CollectibleSpawnManager>
     {
         if (null != zoneCollectibles)
         {
-            // Save copies the list first. Despawning and dropping the cache wait until the save
-            // has finished.
+            // Save copies the list first, so despawning and dropping the cache can happen at once.
             zoneCollectibles.Save(spawnedCollectibles.GetList())
                 .Subscribe(_ =>
                 {
-                    spawnedCollectibles.Clear();
-                    zoneCollectibles = null;
                 });
+            spawnedCollectibles.Clear();
+            zoneCollectibles = null;
         }
 
         // Clearing fires OnChanged, so the timer manager drops its timers.
         spawnAreaSet.Clear();
         compositeDisposable.Clear();
+        nextRefreshTime = null;
 
         return Observable.ReturnUnit();
     }
@@ -166,6 +166,9 @@ public class CollectibleSpawnManager : Singleton<CollectibleSpawnManager>
                         .ToList());
                 }
 
+                isRefreshing = false;
+            }, error =>
+            {
                 isRefreshing = false;
             });
     }
