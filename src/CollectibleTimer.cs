@@ -22,6 +22,10 @@ public class CollectibleTimer : IndicatorUI
     private void OnEnable()
     {
         compositeDisposable.Clear();
+        if (null != spawnArea)
+        {
+            SetSpawnArea(spawnArea);
+        }
         this.UpdateAsObservable()
             .Sample(TimeSpan.FromSeconds(1))
             .Subscribe(_ =>
@@ -56,7 +60,7 @@ public class CollectibleTimer : IndicatorUI
             timer.gameObject.SetActive(false);
         }).AddTo(compositeDisposable);
 
-        timer.gameObject.SetActive(collectibleSpawnArea.HasCollectible);
+        timer.gameObject.SetActive(!collectibleSpawnArea.HasCollectible);
         follow.Target = collectibleSpawnArea.transform;
     }
 }
