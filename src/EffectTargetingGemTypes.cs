@@ -37,7 +37,7 @@ public class EffectTargetingGemTypes : BaseEffectTargeting
                 {
                     IGemSimulation gemSimulation = Boot.Instance.GameStore.gemSimulationState[x, y];
 
-                    if (gemTypes.Contains(gemSimulation.GemScript))
+                    if (gemSimulation != null && gemTypes.Contains(gemSimulation.GemScript))
                     {
                         targets.Add(new Vector2Int(x, y));
                     }

@@ -147,4 +147,25 @@ public class RulesBoardTests
         Assert.Contains(game.Since<BlockActionStart>(seen), block => block.ActionType == BlockActionType.Shuffle);
         Assert.Contains(game.Since<BlockActionEnd>(seen), block => block.ActionType == BlockActionType.Shuffle);
     }
+
+    [Fact]
+    public void ARemovedGemWhoseEffectTargetsAGemTypeSkipsTheCellsItsMatchHasEmptied()
+    {
+        using var game = Game.Start();
+        // Each red, as it is removed, destroys one yellow: the targeting scans the whole board while
+        // the reds removed before it have left their cells empty.
+        var yellows = Fields.New<EffectTargetingGemTypes>("gemTypes", new HashSet<GemScriptableObject> { game.Scene.Gems[3] });
+        var destroyYellow = Fields.New<DestroyGemEffect>("noOfGems", Fields.New<ProgressionValueInt>("baseValue", 1, "increasePerLevel", 0),
+            "effectTargeting", yellows);
+        Fields.Set(game.Scene.Gems[0], "onRemoveEffects", new List<BaseEffectScriptable> { destroyYellow });
+        game.StartBattle();
+        game.Lay(Rules.RedRow);
+        var before = game.Ids();
+
+        game.SwapInRedRow();
+
+        var gone = before.Values.Except(game.Ids().Values).ToList();
+        Assert.Contains(before[new Vector2Int(0, 0)], gone);
+        Assert.True(gone.Count > 3, "no yellow was destroyed");
+    }
 }
