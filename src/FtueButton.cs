@@ -40,6 +40,11 @@ public class FtueButton : MonoBehaviour {
         pointerData = new PointerEventData(EventSystem.current) {pointerId = -1};
     }
 
+    private void OnDestroy() {
+        EasyTouch.On_UIElementTouchUp -= ClickButton;
+        disposable?.Dispose();
+    }
+
     public void ShowPrompt() {
         if (isLayoutComplete.Value) DoShowPrompt();
         else {
@@ -58,6 +63,8 @@ public class FtueButton : MonoBehaviour {
         // Drops the pending subscription so a deferred prompt shows only once.
         disposable?.Dispose();
         gameEventUiShowFtuePrompt.Raise();
+        if (hole != null) PoolManager.Despawn(hole);
+        if (hand != null) PoolManager.Despawn(hand);
         // The hole and hand copy their sprite, size and placement from template rects set in the
         // inspector.
         hole = PoolManager.Spawn(holePrefab, holeParent);
@@ -70,7 +77,8 @@ public class FtueButton : MonoBehaviour {
         hand.rectTransform().sizeDelta = handSizeDimensions.sizeDelta;
         hand.rectTransform().localPosition = handSizeDimensions.localPosition;
         hand.rectTransform().localRotation = handSizeDimensions.localRotation;
-        // A global EasyTouch handler, removed only once a touch lands on the button.
+        // A global EasyTouch handler, removed once a touch lands on the button or this is destroyed.
+        EasyTouch.On_UIElementTouchUp -= ClickButton;
         EasyTouch.On_UIElementTouchUp += ClickButton;
     }
 
@@ -83,6 +91,8 @@ public class FtueButton : MonoBehaviour {
             if (rayCastResult.gameObject == button.gameObject) {
                 PoolManager.Despawn(hole);
                 PoolManager.Despawn(hand);
+                hole = null;
+                hand = null;
                 gameEventUiHideFtuePrompt.Raise();
                 if (isBoardTrigger) {
                     // Board-trigger prompts also clear the board trigger and update board progress
