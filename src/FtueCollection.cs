@@ -38,7 +38,7 @@ public class FtueCollection : SerializedScriptableObject
     public ReactiveDictionary<string, bool> FtuePlayerPrefsRecord => ftuePlayerPrefsRecord;
     public List<string> AllFtuePlayerPrefKey => allFtuePlayerPrefKey;
 
-    public bool HasBoardTriggers => boardTriggers.Count > 1;
+    public bool HasBoardTriggers => boardTriggers.Count > 0;
     public IList<string> BoardTriggers => boardTriggers;
     private List<string> disabledTriggers = new List<string>();
     private List<string> boardTriggers = new List<string>();
