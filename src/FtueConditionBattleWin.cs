@@ -48,7 +48,10 @@ public class FtueConditionBattleWin : BaseFtueConditionScriptable
     {
         if (win >= count)
         {
-            base.OnSuccess();
+            if (!isSuccessful)
+            {
+                base.OnSuccess();
+            }
             subscription?.Dispose();
         }
     }
