@@ -33,7 +33,7 @@ public class GemVisual
     public string Id => this.id;
 
     public Vector2Int Position { get; set; }
-    public int Level { get; set; }
+    public int Level { get => this.level; set => this.level = value; }
 
     public GemScriptableObject GemScript => this.gemScript;
     public string GemScriptId => this.GemScript.Guid;
