@@ -13,7 +13,7 @@ public class IncreaseCooldownEffect : NonTargetedEffect
     [SerializeField]
     PlayerReference player;
     [SerializeField]
-    private readonly ProgressionValueInt noOfTurns = new ProgressionValueInt();
+    private ProgressionValueInt noOfTurns = new ProgressionValueInt();
 
     public ProgressionValueInt NoOfTurns => noOfTurns;
 
