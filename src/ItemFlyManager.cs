@@ -73,8 +73,11 @@ public class ItemFlyManager : MonoBehaviour
             if (rectTransformRegistry.ShopRectTransform.TryGetValue(NotificationItemBought.BundleId, out RectTransform start))
             {
                 GetEndTransform(NotificationItemBought.ObtainedItemObject, out RectTransform end);
-                ItemFly itemFly = PoolManager.Spawn(itemFlyPrefab.transform, transform).GetComponent<ItemFly>();
-                itemFly.Play(NotificationItemBought.ObtainedItemObject.Icon, start.transform.position, end.transform.position);
+                if (end != null)
+                {
+                    ItemFly itemFly = PoolManager.Spawn(itemFlyPrefab.transform, transform).GetComponent<ItemFly>();
+                    itemFly.Play(NotificationItemBought.ObtainedItemObject.Icon, start.transform.position, end.transform.position);
+                }
             }
         }
         else if (action is NotificationClearUnlockables clearUnlockables)
@@ -128,8 +131,11 @@ public class ItemFlyManager : MonoBehaviour
             if (item != null && rectTransformRegistry.RewardRectTransform.TryGetValue(reward.ItemObject.ItemId, out RectTransform start))
             {
                 GetEndTransform(item, out RectTransform end);
-                ItemFly itemFly = PoolManager.Spawn(itemFlyPrefab.transform, transform).GetComponent<ItemFly>();
-                itemFly.Play(item.Icon, start.transform.position, end.transform.position);
+                if (end != null)
+                {
+                    ItemFly itemFly = PoolManager.Spawn(itemFlyPrefab.transform, transform).GetComponent<ItemFly>();
+                    itemFly.Play(item.Icon, start.transform.position, end.transform.position);
+                }
                 // Removing the anchor stops a later claim of the same item id from flying out of
                 // it again.
                 rectTransformRegistry.RewardRectTransform.Remove(reward.ItemObject.ItemId);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using NetworkMessages;
 using TMPro;
 using UniRx;
@@ -93,5 +94,25 @@ public class RulesServerTests
         Assert.Equal(ErrorCode.Invalid_Id, answer);
         Assert.Equal(pets, game.Boot.Database.PetInventory.PetDictionary.Count);
         Assert.Equal(0, game.Qty(game.Scene.Essence));
+    }
+
+    [Fact]
+    public void AGemPurchaseWhoseCounterIsNotOnScreenStillClosesItsCard()
+    {
+        ItemFly flyPrefab = null;
+        using var game = Game.Start(g => flyPrefab = g.Prefab<ItemFly>());
+        var registry = game.Scene.Asset<RectTransformRegistry>("RectTransformRegistry");
+        // Flights go to counters that register themselves; no counter is on screen here.
+        game.Build<ItemFlyManager>("rectTransformRegistry", registry, "itemFlyPrefab", flyPrefab);
+        var card = game.Build<ShopItemUi>("shopItemCollection", Shop(game), "itemCollection", game.Scene.ItemCollection,
+            "rectTransformRegistry", registry, "errorMessages", new Dictionary<ErrorCode, ErrorMessage>(),
+            "iapErrorMessages", new Dictionary<PurchaseFailureReason, ErrorMessage>());
+        card.Setup(new ShopUiItem(game.Scene.GoldPouch), null);
+        Host.Frame();
+
+        card.OnGemBuyButtonClicked();
+
+        Assert.Equal(200, game.Qty(game.Scene.Gold));
+        Assert.False(card.gameObject.activeSelf, "the bought card stayed open");
     }
 }
