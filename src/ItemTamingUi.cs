@@ -33,6 +33,7 @@ public class ItemTamingUi : ItemEntryUI{
             amount.text = item.ItemQty.ToString();
 
 
+            toolTipEngageButton.onClick.RemoveAllListeners();
             toolTipEngageButton.onClick.AddListener(() =>
             {
                 onClickToolTipAction?.Invoke();
