@@ -37,7 +37,10 @@ public class LevelUI : MonoBehaviour
 
   public void SetPlayer(PlayerReference playerReference)
   {
+    player = playerReference;
     compositeDisposable.Clear();
+    player.OnLevelChanged.AsObservable().Subscribe(OnLevelChanged).AddTo(compositeDisposable);
+    OnLevelChanged(player.Level);
   }
 
   public void OnLevelChanged(int level)
