@@ -418,6 +418,8 @@ public static class MppProtobufExtensions
     public static PlayerPetInventory Convert(this PuzzleMMOServer.PetInventory from)
     {
         var dataPacket = new PlayerPetInventory();
+        if (from == null)
+            return dataPacket;
 
         // The list order follows the dictionary's enumeration order, not any pet ordering.
         var petDataList = from.PetDictionary.Values.Select(entry =>
