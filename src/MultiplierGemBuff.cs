@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MultiplierGemBuff : BaseGemBuffObject
 {
-    [SerializeField] readonly ProgressionValueInt AddToMultiplierValue = new ProgressionValueInt();
+    [SerializeField] ProgressionValueInt AddToMultiplierValue = new ProgressionValueInt();
 
     public override bool CanBuffGem(GemScriptableObject gemScriptableObject)
     {
