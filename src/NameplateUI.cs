@@ -33,7 +33,7 @@ public class NameplateUI : IndicatorUI
             playerUI?.SetPlayer(playerEntity);
         }
 
-        isVisible = canvasGroup.alpha <= .1f;
+        isVisible = canvasGroup.alpha > .1f;
         lod?.Init(isVisible);
     }
 
