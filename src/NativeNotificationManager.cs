@@ -88,7 +88,7 @@ public abstract class NativeNotificationManager<T> : Singleton<T> where T : Mono
     /// <param name="epochSeconds">Unix epoch time in seconds.</param>
     protected static DateTime EpochToLocalDateTime(long epochSeconds)
     {
-        // Adds seconds to the epoch in local time; 86400 gives one day after the local epoch.
-        return EPOCH.ToLocalTime().AddSeconds(epochSeconds);
+        // Adds seconds to the UTC epoch, then converts the result to local time.
+        return EPOCH.AddSeconds(epochSeconds).ToLocalTime();
     }
 }
