@@ -10,7 +10,7 @@ using UnityEngine;
 public class PassiveBuffStartingMana : NonTargetedEffect
 {
     [SerializeField]
-    private readonly ProgressionValueFloat buffPercentage = new ProgressionValueFloat();
+    private ProgressionValueFloat buffPercentage = new ProgressionValueFloat();
 
     [SerializeField]
     private ManaScriptableObject manaScriptableObject;
