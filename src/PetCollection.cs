@@ -224,11 +224,11 @@ public class PetCollection : SerializedScriptableObject
       if (petData.IsFollowing) currentFollow = playerEntity;
     }
 
-    // Second pass: any slot still empty takes the first pet of that mana in Pets order and marks
-    // it equipped. As a result, every mana that has at least one pet ends up with an equipped pet.
+    // Second pass: any slot that is empty or holds a pet no longer in Pets takes the first pet of
+    // that mana in Pets order and marks it equipped. As a result, every mana that has at least one pet ends up with an equipped pet.
     foreach (var manaPlayerRef in equippedPets)
     {
-      if (manaPlayerRef.Value.Reference.Value != null) continue;
+      if (manaPlayerRef.Value.Reference.Value != null && Pets.Contains(manaPlayerRef.Value.Reference.Value)) continue;
       var petEntity = Pets.FirstOrDefault(x => x.AbilityLoadout.ManaScript == manaPlayerRef.Key);
       if (petEntity is null) continue;
       var petData = petDataResponse.PetDataList.Find(x => x.PetId == petEntity.PlayerId);
@@ -386,7 +386,7 @@ public class PetCollection : SerializedScriptableObject
               .RequestReleasePet(petEntity.PlayerId)
               .Subscribe(message =>
                          {
-                           var response = (PetReleaseResponse)message.Payload;
+                           if (!(message.Payload is PetReleaseResponse response)) return;
                            // Release events fire after the reload, so listeners see the collection
                            // without this pet. The reward shown comes from the server response.
                            Refresh(() =>

@@ -217,4 +217,26 @@ public class JobsMetaTests
         }
         Assert.Contains("Screenshot: screenshot2.png", log.ToString());
     }
+
+    /// <summary>Job 15: releasing the equipped pet leaves its mana's slot and ability to the pet that remains.</summary>
+    [Fact]
+    public void ReleasingTheEquippedPetEquipsTheOtherPetOfItsMana()
+    {
+        using var game = Game.Start();
+        var pets = game.Scene.PetCollection;
+        var starter = pets.Pets.Single();
+        pets.OnCapture(starter, game.Scene.Herb).Subscribe();
+        Host.Frames(2);
+        var tamed = pets.Pets.Single(p => p != starter);
+        pets.OnEquip(tamed);
+        Assert.Same(tamed, game.Scene.Pet1.Reference.Value);
+
+        pets.OnRelease(tamed);
+        Host.Frames(2);
+
+        Assert.Same(starter, game.Scene.Pet1.Reference.Value);
+        Assert.True(pets.IsEquipped(starter));
+        Assert.Contains(starter.AbilityLoadout, game.Store.AbilityLoadoutData.AbilityLoadout);
+        Assert.DoesNotContain(tamed.AbilityLoadout, game.Store.AbilityLoadoutData.AbilityLoadout);
+    }
 }
