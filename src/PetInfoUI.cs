@@ -243,7 +243,7 @@ public class PetInfoUI : MonoBehaviour
             .Subscribe(_ => {
                 popupButtonEvolve.interactable = true;
                 UpdatePetInfo(reference);
-            });
+            }).AddTo(subscriptions);
     }
 
     /// <summary>
@@ -319,12 +319,14 @@ public class PetInfoUI : MonoBehaviour
     private void OnPetLevelChanged(int petLevel)
     {
         SetupPetLevel();
+        UpdateButtonLevelUp();
         characters.Get(reference.PlayerId).OnLevelUp();
     }
 
     private void OnProgressionPointsChanged(int progressionPoints)
     {
         SetupPetLevel();
+        UpdateButtonLevelUp();
     }
 
     public void ShowToolTip()
