@@ -121,6 +121,7 @@ public class PetSetupEntryUI : MonoBehaviour
         else
         {
             this.expGainDirector.Reset();
+            xpProgressBar.SetValue(Math.Min(player.ProgressionPoints, maxLevelProgression), maxLevelProgression);
         }
 
         // The level-up button is always hidden by this method.
