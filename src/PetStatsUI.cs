@@ -194,7 +194,7 @@ public class PetStatsUI : MonoBehaviour
         if (!rolling)
         {
             int pp = 0;
-            var totalPowers = new float[] {-1, -1, -1};
+            var totalPowers = new float[] {0, 0, 0};
         
             GetStats(playerEntity, ref pp, ref totalPowers[0], ref totalPowers[1], ref totalPowers[2]);
             
