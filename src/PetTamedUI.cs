@@ -69,7 +69,10 @@ public class PetTamedUI : MonoBehaviour
     public void OnPopUpClose()
     {
         confettiEffectSpawner.Kill();
-        successDirector.Reset();
+        if (successDirector)
+        {
+            successDirector.Reset();
+        }
         
         // The camera zooms out and the respawn and return-to-world events are raised before the
         // popup is hidden.
