@@ -265,7 +265,7 @@ public class PetTamingUi : MonoBehaviour
         // on.
         feedButton.interactable = false;
 
-        itemCollection.Consume(ownedItem, 1);
+        itemCollection.Consume(ownedItem, requiredFoodCount);
         itemCollection.Refresh(() =>
         {
             availableFoodText.text = $"{itemCollection.FindItem(tamingItem.ItemId).ItemQty}";

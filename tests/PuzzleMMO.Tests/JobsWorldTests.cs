@@ -147,4 +147,29 @@ public class JobsWorldTests
         Assert.Single(pets.Pets);
         Assert.Equal(essence + 7, game.Held(game.Scene.Essence));
     }
+
+    /// <summary>Job 15: a feed spends the taming food count the screen asks for, not one.</summary>
+    [Fact]
+    public void AFeedSpendsTheRequiredFoodCount()
+    {
+        using var game = StartInTheWorld(out var world, g =>
+        {
+            g.Scene.WolfDen.With("shouldSpawnPet", true, "spawnedPetLevel", 1, "IsAlwaysPetCaptureSuccess", true);
+            ((List<NetworkMessages.ItemInventoryEntry>)Fields.Get(g.Scene.Database, "startingInventory"))[1].Qty = 5;
+        });
+        var taming = game.Inactive<PetTamingUi>("tamingItem", game.Scene.Herb, "requiredFoodCount", 2, "enemyReference", game.Scene.Enemy, "playerReference", game.Scene.Player,
+            "starsToBannerTexts", Enumerable.Repeat("", 6).ToList(), "starsToGlowsOpacity", Enumerable.Repeat(100, 6).ToList(),
+            "starsToSmallBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(), "starsToBigBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(),
+            "animationCurve", new AnimationCurve(), "starsDirectors", new UnityEngine.Playables.PlayableDirector[0]);
+        game.Scene.Event<GameEventInt>("BattleStart").Event.AddListener(type => taming.gameObject.SetActive(type == (int)BattleType.PetCapture));
+        EngageAndWin(game, world);
+
+        world.Tap(game.Store.characters.Get(world.SpawnPoint.SpawnPointEnemies.Single().PlayerId).transform.position);
+        game.Until(() => taming.isActiveAndEnabled, "the tap on the pet did not start its taming");
+        var herbs = game.Held(game.Scene.Herb);
+        taming.OnFeedButtonClicked();
+        Host.Frames(2);
+
+        Assert.Equal(herbs - 2, game.Held(game.Scene.Herb));
+    }
 }
