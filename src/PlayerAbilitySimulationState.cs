@@ -45,6 +45,8 @@ public class PlayerAbilitySimulationState : IState<IEnumerable<PlayerAbility>, P
     private IEnumerable<PlayerAbility> PlayerAbilityActionRemove(PlayerAbilityActionRemove remove)
     {
         var playerAbility = PlayerAbilities[remove.Id];
+        Dispatcher.Dispatch(Singleton<Boot>.Instance.GameStore.abilitySimulationState,
+            new AbilityActionRemove { Id = playerAbility.Ability.Guid });
         PlayerAbilities.Remove(remove.Id);
 
         return new[] {playerAbility};
