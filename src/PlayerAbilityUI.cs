@@ -94,11 +94,12 @@ public class PlayerAbilityUI : MonoBehaviour {
     private void OnTurnCountChanged(int turnCount) {
         // The text changes after turnCountChangedDelay on Lane1, then the timeline blocks Lane1
         // and UI. The text shows turns left, for example 4 - 1 = "3".
+        var ability = playerAbility;
         Singleton<Boot>.Instance.VisualSystem.AddNonBlocking(
             CommandLibrary.Commands.Sequence(
                 CommandLibrary.Commands.WaitForSeconds(turnCountChangedDelay),
                 CommandLibrary.Commands.Do(() => {
-                    turnCountText.text = (playerAbility.NoOfTurnsAbility - turnCount).ToString();
+                    turnCountText.text = (ability.NoOfTurnsAbility - turnCount).ToString();
                 })
             ),
             CommandPlayback.Lane.Lane1
