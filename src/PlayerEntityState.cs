@@ -230,6 +230,27 @@ public class PlayerEntityState : IState<IEnumerable<PlayerEntity>, PlayerEntity,
 
         var playerObject = GameStore.GetPlayerObject(playerActionUpdatePlayerScript.PlayerScriptId);
         playerEntity.PlayerObject = playerObject;
+
+        if (playerEntity.AbilityLoadout != null) {
+            Dispatcher.Dispatch(Singleton<Boot>.Instance.GameStore.abilitySimulationState,
+                new AbilityActionRemove {Id = playerEntity.AbilityLoadout.Guid});
+        }
+
+        if (playerEntity.Abilities != null) {
+            var oldAbilitiesActionRemove = new PlayerAbilitiesActionRemove {
+                PlayerAbilityActionRemoves = playerEntity.Abilities.Select(ability => new PlayerAbilityActionRemove {Id = ability.Id})
+            };
+
+            var oldRemovedAbilities = Dispatcher
+                .Dispatch(Singleton<Boot>.Instance.GameStore.playerAbilityState, oldAbilitiesActionRemove);
+
+            // Remove corresponding visual PlayerAbility
+            foreach (var removedAbility in oldRemovedAbilities) {
+                Singleton<Boot>.Instance.GameStore.playerAbilityVisualState
+                    .RemoveAll(ability => ability.Id == removedAbility.Id);
+            }
+        }
+
         InitPlayerAbilities(playerObject, playerEntity);
         InitAbilityLoadout(playerObject, playerEntity);
 
