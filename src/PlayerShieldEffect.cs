@@ -10,7 +10,7 @@ using UnityEngine;
 public class PlayerShieldEffect : NonTargetedEffect
 {
     [SerializeField]
-    private readonly ProgressionValueFloat shield = new ProgressionValueFloat();
+    private ProgressionValueFloat shield = new ProgressionValueFloat();
     [NotNull]
     [SerializeField]
     PlayerReference player;
