@@ -62,8 +62,8 @@ public class PoolManager : Singleton<PoolManager>
 				poolStack.Push(instantiatedObject);
 			}
 		}
-		// Add throws if a second item with the same prefab name reaches this line.
-		poolLookupTable.Add(item.prefab.name, item);
+		// A second item with the same prefab name replaces the first as the lookup entry.
+		poolLookupTable[item.prefab.name] = item;
 		this.loadCount++;
         return Observable.ReturnUnit();
     }
