@@ -88,15 +88,18 @@ public class ProtobufDataConverter
         // A dry run loads and converts everything but deletes and writes nothing.
         if (!dryRun)
         {
-            // File.Delete does nothing for a key whose file is absent.
-            savedataKeyList.ForEach(saveKey => File.Delete(Path.Combine(Application.persistentDataPath, saveKey + DataSerializationHelper.extension)));
+            string tempSaveFilePath = protobufSaveFilePath + ".tmp";
            
-            // OpenWrite does not truncate. The early return above guarantees the file is new, so
-            // no stale bytes remain.
-            using (var outputStream = File.OpenWrite(protobufSaveFilePath))
+            // File.Create truncates any leftover temporary file, so no stale bytes remain. The
+            // early return above guarantees the final file does not exist yet.
+            using (var outputStream = File.Create(tempSaveFilePath))
             {
                 playerSaveGame.WriteTo(outputStream);
             }
+            File.Move(tempSaveFilePath, protobufSaveFilePath);
+
+            // File.Delete does nothing for a key whose file is absent.
+            savedataKeyList.ForEach(saveKey => File.Delete(Path.Combine(Application.persistentDataPath, saveKey + DataSerializationHelper.extension)));
         }
     }
 }

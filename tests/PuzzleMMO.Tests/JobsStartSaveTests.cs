@@ -44,4 +44,27 @@ public class JobsStartSaveTests
         game.Restart();
         Assert.Equal(77, game.Held(game.Scene.Gold));
     }
+
+    /// <summary>Job 1: a migration whose new save cannot be written leaves the old per-key save in place.</summary>
+    [Fact]
+    public void AMigrationThatCannotWriteKeepsTheOldSave()
+    {
+        using var game = Game.Start();
+        DataSerializationHelper.Save(new PlayerTable { PlayerData = new PlayerData { Xp = 5, CurrentZoneName = "Meadow" } }, PlayerTable.SaveKey);
+        DataSerializationHelper.Save(new ItemInventory { Inventory = { new ItemInventoryEntry("item.gold", 42) } }, ItemInventory.SaveKey);
+        DataSerializationHelper.Save(new PetInventory(), PetInventory.SaveKey);
+        DataSerializationHelper.Save(new AchievementProgress(), AchievementProgress.SaveKey);
+        DataSerializationHelper.Save(new FtueProgress(), FtueProgress.SaveKey);
+        DataSerializationHelper.Save(new SpawnedChest(), SpawnedChest.SaveKey);
+        DataSerializationHelper.Save(new SpawnDictionary(), SpawnProgress.SaveKey);
+        DataSerializationHelper.Save(new RedeemedFreeItems(), RedeemedFreeItems.SaveKey);
+        DataSerializationHelper.Save(new CollectibleState(), CollectibleState.SaveKey);
+        var saveFile = Path.Combine(game.Folder, Database.SaveFileName);
+        File.Delete(saveFile);
+        Directory.CreateDirectory(saveFile); // the new save cannot be written there
+
+        Assert.ThrowsAny<System.Exception>(() => ProtobufDataConverter.CheckAndConvert());
+
+        Assert.True(File.Exists(Path.Combine(game.Folder, ItemInventory.SaveKey + DataSerializationHelper.extension)));
+    }
 }
