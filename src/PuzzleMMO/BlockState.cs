@@ -34,7 +34,7 @@ namespace PuzzleMMO {
                 } else {
                     var unprocessedBlock = actions.TakeWhile(act => !(act is BlockActionList)).ToList();
                     stateMachine.ProcessAction(unprocessedBlock);
-                    actions = actions.Except(unprocessedBlock).ToList();
+                    actions = actions.Skip(unprocessedBlock.Count).ToList();
                 }
             }
         }
