@@ -39,7 +39,7 @@ namespace PuzzleMMO {
             }
             
             blockContext.BoardVisual.SwapGemsAt(gemPositions);
-            actions = actions.Except(swapActs).ToList();
+            actions = actions.Except(actions.OfType<GemActionUpdatePosition>()).ToList();
             yield return ExecuteActions(actions, stateMachine);
         
             stateMachine.PopState();
