@@ -232,16 +232,18 @@ namespace PuzzleMMOServer
             var evolveId = Boot.Instance.ItemSystem.SoftCurrency1Id;
             if(InventoryService.HasEnough(evolveId, cost))
             {
+                var rollObjectId = data.PlayerObjectId;
                 if (player.EvolvedPlayerObject != null)
                 {
-                    // Switches to the evolved object before rolling, so the trait comes from the
-                    // evolved pool.
-                    data.PlayerObjectId = player.EvolvedPlayerObject.Guid;
+                    // Rolls from the evolved pool; the pet switches to the evolved object only
+                    // when a trait was rolled.
+                    rollObjectId = player.EvolvedPlayerObject.Guid;
                 }
 
-                var trait = RollForTrait(data.PlayerObjectId, 0);
+                var trait = RollForTrait(rollObjectId, 0);
                 if (trait != null)
                 {
+                    data.PlayerObjectId = rollObjectId;
                     // Only slot 0 is rolled. It replaces the first trait, or becomes the first
                     // when there are none.
                     if (data.Traits.Any())

@@ -115,4 +115,21 @@ public class RulesServerTests
         Assert.Equal(200, game.Qty(game.Scene.Gold));
         Assert.False(card.gameObject.activeSelf, "the bought card stayed open");
     }
+
+    [Fact]
+    public void ARollThatFindsNoTraitInTheEvolvedPoolLeavesThePetAsItWas()
+    {
+        using var game = Game.Start(g =>
+        {
+            var evolved = ScriptableObject.CreateInstance<PlayerObject>();
+            Fields.Set(evolved, "guid", "pet.sprout.evolved");
+            Fields.Set(g.Scene.Sprout, "evolvedPlayerObject", evolved);
+            ((List<ItemInventoryEntry>)Fields.Get(g.Scene.Database, "startingInventory"))[1].Qty = 5;
+        });
+        var pet = game.Boot.Database.PetInventory.PetDictionary.Values.Single();
+
+        Networking.GameServer.GetPlayerService().RequestRollTraitPet(pet.PetId).Subscribe(_ => { });
+
+        Assert.Equal(("pet.sprout", 0, 5), (pet.PlayerObjectId, pet.TimesRerolled, game.Qty(game.Scene.Essence)));
+    }
 }
