@@ -254,6 +254,15 @@ namespace PuzzleMMOServer
                                 new SavePlayerDataResponse(),
                                 ErrorCode.Success
                                 ));
+                    }, ex =>
+                    {
+                        Debug.LogError(ex);
+                        SendMessage(
+                            new NetworkMessage(
+                                message.CorrelationId,
+                                new ErrorMessageResponse(),
+                                ex is PuzzleException ? ((PuzzleException) ex).ErrorCode : ErrorCode.Failure
+                                ));
                     }).AddTo(compositeDisposable);
                      
                 }
