@@ -72,6 +72,7 @@ public class ScrollRectPooled : MonoBehaviour
 
         Vector2 positionBuffer = Vector2.zero;
         positionBuffer.y = this.contentSize.y - this.halfHeight;
+        float previousHalfHeight = 0f;
         for (int i = 0; i < this.scrollList.Count; i++)
         {
             if (this.scrollList[i].Prefab == null)
@@ -86,10 +87,11 @@ public class ScrollRectPooled : MonoBehaviour
             }
             else
             {
-                positionBuffer.y -= this.heightSpacing;
+                positionBuffer.y -= this.heightSpacing + previousHalfHeight - elementSize.y * 0.5f;
             }
             positionBuffer.y -= elementSize.y;
             this.scrollList[i].Position = positionBuffer;
+            previousHalfHeight = elementSize.y * 0.5f;
         }
 
         this.firstScrollDataIndex = 0;
@@ -165,9 +167,9 @@ public class ScrollRectPooled : MonoBehaviour
         }
 
         // Null scrolls to the top, where 1 is top in ScrollRect. Example: content 210, view 100,
-        // item centre -50, height 100: (-50+105-100+100)/110 = 0.5.
+        // item centre -50, height 100: (-50+105-100+50)/110 = 5/110.
         scrollRect.verticalNormalizedPosition = Mathf.Clamp01((data.Position.y + this.halfHeight - this.viewSize.y +
-            data.Prefab.transform.rectTransform().sizeDelta.y) / (this.contentSize.y - this.viewSize.y));
+            data.Prefab.transform.rectTransform().sizeDelta.y * 0.5f) / (this.contentSize.y - this.viewSize.y));
     }
 
     protected void OnDisable()
