@@ -139,9 +139,9 @@ public class ShopItemCollection : SerializedScriptableObject
                 {
                     if (redeemedFreeItems.ContainsKey(item.ItemId))
                     {
-                        // Compares the local DateTime.Now with the stored time as it arrived from
+                        // Compares the current UTC time with the stored time as it arrived from
                         // the server.
-                        var coolDownFinished = System.DateTime.Now.Subtract(redeemedFreeItems[item.ItemId]).TotalMinutes >= shopDataComponent.CoolDownMinutes;
+                        var coolDownFinished = System.DateTime.UtcNow.Subtract(redeemedFreeItems[item.ItemId]).TotalMinutes >= shopDataComponent.CoolDownMinutes;
                         if (!coolDownFinished)
                         {
                             continue;
