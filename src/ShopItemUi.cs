@@ -224,6 +224,11 @@ public class ShopItemUi : SerializedMonoBehaviour, IDragHandler, IEndDragHandler
         gameObject.SetActive(isShow);
     }
 
+    private void OnDestroy()
+    {
+        timerDisposable?.Dispose();
+    }
+
     [UsedImplicitly]
     public void OnConfirmButtonClicked()
     {
