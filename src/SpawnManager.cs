@@ -59,7 +59,7 @@ public class SpawnManager : Singleton<SpawnManager>
     /// </summary>
     public IObservable<Unit> SaveDatabase()
     {
-        if ( currentZone != string.Empty )
+        if ( currentZone != string.Empty && spawners != null )
         {
             // not sure if this search should be here, or doing it once
             if ( !spawnDictionary.TryGetValue( currentZone, out var zoneDictionary ) )

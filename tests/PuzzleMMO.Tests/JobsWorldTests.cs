@@ -172,4 +172,20 @@ public class JobsWorldTests
 
         Assert.Equal(herbs - 2, game.Held(game.Scene.Herb));
     }
+
+    /// <summary>Job 2: the back key pressed while a teleport is leaving the zone (its characters despawned, as LoadZone
+    /// does before the zone's scene unloads, which takes frames in Unity) still saves and quits.</summary>
+    [Fact]
+    public void QuittingWhileTheZoneUnloadsStillSaves()
+    {
+        using var game = StartInTheWorld(out var world);
+        game.Scene.ItemCollection.FindItem(game.Scene.Gold.ItemId).ItemQty.Value = 77;
+
+        Singleton<SpawnManager>.Instance.DespawnCharacters(world.Zone);
+        Host.PressKey(KeyCode.Escape);
+        game.Until(() => !Application.isPlaying, "the back key's quit did not finish");
+
+        game.Restart(g => WorldScene.Build(g.Scene));
+        Assert.Equal(77, game.Held(game.Scene.Gold));
+    }
 }
