@@ -405,7 +405,7 @@ public class SpawnPoint : MonoBehaviour
 						spawnManager.ChestCollection.SpawnEnemyChest(spawnManager.CurrentZone,
 						                                             GetChestSpawnPosition(),
 						                                             bossPlayerEntity,
-						                                             defeatCount.Value > 1 ? spawner.RewardObject : spawner.InitialRewardObject,
+						                                             defeatCount.Value > 0 ? spawner.RewardObject : spawner.InitialRewardObject,
 						                                             () => spawnManager.ChestCollection.SaveDatabase());
 					}
 				}

@@ -188,4 +188,24 @@ public class JobsWorldTests
         game.Restart(g => WorldScene.Build(g.Scene));
         Assert.Equal(77, game.Held(game.Scene.Gold));
     }
+
+    /// <summary>Job 10: a den that spawns its chest with the wave gives the respawned wave's chest the repeat reward.</summary>
+    [Fact]
+    public void ARespawnedWavesChestHoldsTheRepeatReward()
+    {
+        RewardObject again = null;
+        using var game = StartInTheWorld(out var world, g =>
+        {
+            again = g.Scene.Asset<RewardObject>("WolfLootAgain", "id", "reward.wolf-again", "rewardData",
+                new[] { Fields.New<RewardData>("itemObject", g.Scene.Xp, "qty", 10) });
+            g.Scene.WolfDen.With("spawnChest", true, "rewardObject", again, "respawnTimerMins", 0);
+        });
+        var chests = (Dictionary<string, Chest>)Fields.Get(game.Scene.SaveSystem.ChestCollection, "enemyChests");
+        Assert.Equal("reward.wolf", chests.Values.Single().RewardId);
+
+        EngageAndWin(game, world);
+        game.Until(() => chests.Count == 1, "the wave did not respawn with its chest");
+
+        Assert.Equal(again.Id, chests.Values.Single().RewardId);
+    }
 }
