@@ -74,7 +74,8 @@ public class SpawnPointBanner : MonoBehaviour
         }
 
         follow.Target = spawnPoint.SpawnPosition;
-        lod.Init(false);
+        if (lod)
+            lod.Init(false);
         // Clearing first means only this spawn point's lock changes update the banner.
         compositeDisposable.Clear();
 
