@@ -154,11 +154,11 @@ public class TimeFormatter
 
         if (timeSpan.Hours > 0) {
             // 2h 40m rounds up to 3h and shows "3h"; 2h 10m rounds to 2h 30m and shows "2h".
-            return string.Format("{0}h", timeSpan.RoundTo(TimeSpan.FromHours(0.5)).Hours);
+            return string.Format("{0}h", (long)timeSpan.RoundTo(TimeSpan.FromHours(0.5)).TotalHours);
         }
 
         if (timeSpan.Minutes > 0) {
-            return string.Format("{0}m", timeSpan.RoundTo(TimeSpan.FromMinutes(0.5)).Minutes);
+            return string.Format("{0}m", (long)timeSpan.RoundTo(TimeSpan.FromMinutes(0.5)).TotalMinutes);
         }
 
         if (timeSpan.Seconds > 0) {
