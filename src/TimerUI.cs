@@ -71,7 +71,7 @@ public class TimerUI : MonoBehaviour
             // The slider shows the remaining share of the total: 30 of 60 seconds gives 0.5.
             slider.value = seconds / totalDuration;
             if (invertSlider) {
-                slider.value = 1 / slider.value;
+                slider.value = 1 - slider.value;
             }
         }
     }
@@ -105,6 +105,9 @@ public class TimerUI : MonoBehaviour
                 // Uses the total from the last two-argument SetTimeLeftInSeconds call, which the
                 // one-argument overload leaves as it was.
                 slider.value = TimeLeft / totalDuration;
+                if (invertSlider) {
+                    slider.value = 1 - slider.value;
+                }
             }
 
             if (TimeLeft <= 0)
