@@ -237,7 +237,7 @@ public class ToolTip : MonoBehaviour
                                              arrowPos.y);
 
                 float yPos = this.isVerticalPositionFixed
-                                 ? this.dialog.rectTransform.position.y
+                                 ? this.dialog.rectTransform.anchoredPosition.y
                                  : newPos.y;
 
                 // The dialog center sits half its width right of the arrow point, pulled back by
@@ -273,7 +273,7 @@ public class ToolTip : MonoBehaviour
                                              arrowPos.y);
 
                 float yPos = this.isVerticalPositionFixed
-                                 ? this.dialog.rectTransform.position.y
+                                 ? this.dialog.rectTransform.anchoredPosition.y
                                  : newPos.y;
 
                 this.dialog.rectTransform.anchoredPosition =
