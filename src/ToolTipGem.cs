@@ -88,16 +88,15 @@ public class ToolTipGem : ToolTip
 
     private void SetupEffects()
     {
-        // The outer FirstOrDefault takes the first ability's result, so only that ability's
-        // effects are searched. The result is null when it has no such effect or there are no
-        // abilities.
+        // Each effect comes from the first ability that has one. It is null when no ability has
+        // such an effect or there are no abilities.
         chainGemEffect = enemyReference.Abilities.Select(ability => ability.AbilityScript.EffectScriptable
             .OfType<ChainGemEffect>()
-            .FirstOrDefault()).FirstOrDefault();
+            .FirstOrDefault()).FirstOrDefault(effect => effect != null);
 
         chainGemEffectAt = enemyReference.Abilities.Select(ability => ability.AbilityScript.EffectScriptable
             .OfType<ChainGemEffectAt>()
-            .FirstOrDefault()).FirstOrDefault();
+            .FirstOrDefault()).FirstOrDefault(effect => effect != null);
     }
 
     /// <summary>
