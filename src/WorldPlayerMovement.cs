@@ -366,14 +366,14 @@ public class WorldPlayerMovement : AbstractSimulation
                 CancelMove();
                 var destination = path.corners.Last();
                 targetPosition = destination;
-                SetPlayerAgentDestination(destination);
+                playerAgent.destination = destination;
                 StartCoroutine(DoMoveToTargetPosition(movementDistance));
             }
             else
             {
                 var destination = path.corners.Last();
                 targetPosition = destination;
-                SetPlayerAgentDestination(destination);
+                playerAgent.destination = destination;
             }
 
             gameEventPlayerMovementState.Raise(targetPosition.Value);

@@ -208,4 +208,14 @@ public class JobsWorldTests
 
         Assert.Equal(again.Id, chests.Values.Single().RewardId);
     }
+
+    /// <summary>Job 9: a tap 1.5 units from the player, closer than the agent's 2-unit retarget threshold, still walks there.</summary>
+    [Fact]
+    public void AShortTapWalksThePlayerThere()
+    {
+        using var game = StartInTheWorld(out var world);
+        var spot = world.PlayerCharacter.transform.position + new Vector3(1.5f, 0f, 0f);
+        world.Tap(spot);
+        game.Until(() => Vector3.Distance(world.PlayerCharacter.transform.position, spot) < 1.1f, "the short tap did not walk the player there");
+    }
 }
