@@ -55,26 +55,6 @@ public class WorldUI : MonoBehaviour
 
         if (canHandle && EasyTouch.IsFingerOverUIElement(gesture.fingerIndex))
         {
-            var player = characters.Get(GameData.Instance.GamePlayerId);
-
-            if (!player)
-            {
-                return;
-            }
-
-            var agent = player.GetComponent<NavMeshAgent>();
-
-            if (null == agent || !agent.isActiveAndEnabled)
-            {
-                return;
-            }
-
-            // Re-raises the agent's current destination, so the move event fires again without
-            // picking a new point.
-            SpawnMovementFX(agent.destination);
-
-            gameEventMovePlayerToPosition.Raise(agent.destination);
-            
             return;
         }
 
