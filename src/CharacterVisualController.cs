@@ -152,6 +152,11 @@ public class CharacterVisualController : MonoBehaviour
 
     private void UpdatePriority()
     {
+        if (!agent)
+        {
+            return;
+        }
+
         // Lower avoidance priority wins on the NavMesh, so battle (10) pushes through roamers
         // (50).
         if (characterVisual.CurrentUnitState == CharacterState.BattleIdle ||
@@ -352,7 +357,7 @@ public class CharacterVisualController : MonoBehaviour
     {
         // Unlike SetTarget, the position is not sampled to the NavMesh, and an existing target
         // still takes precedence.
-        if (agent.isActiveAndEnabled)
+        if (agent && agent.isActiveAndEnabled)
         {
             agent.SetDestination(targetPosition);
         }

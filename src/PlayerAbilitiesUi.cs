@@ -92,6 +92,7 @@ public class PlayerAbilitiesUi : MonoBehaviour {
     }
 
     private void OnTurnCountChanged(int turnCount, bool shouldAnimate) {
+        var ability = latestAbility;
         if(shouldAnimate) {
             // The text changes after turnCountChangedDelay without holding the UI lane. The
             // timeline then plays as a blocking command on that lane.
@@ -99,9 +100,8 @@ public class PlayerAbilitiesUi : MonoBehaviour {
                 CommandLibrary.Commands.Sequence(
                     CommandLibrary.Commands.WaitForSeconds(turnCountChangedDelay),
                     CommandLibrary.Commands.Do(() => {
-                        // latestAbility is read when the command runs, not when it is queued. The
-                        // text shows turns left, for example 5 - 3 = "2".
-                        turnCountText.text = (latestAbility.NoOfTurnsAbility - turnCount).ToString();
+                        // The text shows turns left, for example 5 - 3 = "2".
+                        turnCountText.text = (ability.NoOfTurnsAbility - turnCount).ToString();
                     })
                 ),
                 CommandPlayback.Lane.UI
@@ -114,7 +114,7 @@ public class PlayerAbilitiesUi : MonoBehaviour {
         } else {
             Singleton<Boot>.Instance.VisualSystem.AddNonBlocking(
                 CommandLibrary.Commands.Do(() => {
-                    turnCountText.text = (latestAbility.NoOfTurnsAbility - turnCount).ToString();
+                    turnCountText.text = (ability.NoOfTurnsAbility - turnCount).ToString();
                 }),
                 CommandPlayback.Lane.Lane1
             );

@@ -372,7 +372,7 @@ public class ToolTip : MonoBehaviour
                                              arrowPos.y);
 
                 float yPos = this.isVerticalPositionFixed
-                                 ? this.dialog.rectTransform.position.y
+                                 ? this.dialog.rectTransform.anchoredPosition.y
                                  : newPos.y;
 
                 this.dialog.rectTransform.anchoredPosition =
@@ -401,7 +401,7 @@ public class ToolTip : MonoBehaviour
                                              arrowPos.y);
 
                 float yPos = this.isVerticalPositionFixed
-                                 ? this.dialog.rectTransform.position.y
+                                 ? this.dialog.rectTransform.anchoredPosition.y
                                  : newPos.y;
 
                 this.dialog.rectTransform.anchoredPosition =
