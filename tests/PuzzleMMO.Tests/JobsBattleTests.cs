@@ -21,7 +21,7 @@ public class JobsBattleTests
         return false;
     }
 
-    /// <summary>Job 3: the board is dealt full and without a ready match, the mana is at 0, the passives are on.</summary>
+    /// <summary>The board is dealt full and without a ready match, the mana is at 0, the passives are on.</summary>
     [Fact]
     public void StartingABattleDealsABoardWithoutAMatch()
     {
@@ -36,7 +36,7 @@ public class JobsBattleTests
         Assert.Equal(30, game.Scene.Enemy.CurrentHealth);
     }
 
-    /// <summary>Job 4: a drag that makes no match swaps back and no turn passes; a drag that matches removes the gems,
+    /// <summary>A drag that makes no match swaps back and no turn passes; a drag that matches removes the gems,
     /// refills the board, damages the enemy and ends the turn.</summary>
     [Fact]
     public void ADragSwapsBackWithoutAMatchAndResolvesOne()
@@ -70,7 +70,7 @@ public class JobsBattleTests
     private static DamagePlayerEffect Damage(PlayerReference target, PlayerReference from, float power) =>
         Fields.New<DamagePlayerEffect>("player", target, "fromPlayer", from, "effectPower", Fields.New<ProgressionValueFloat>("baseValue", power));
 
-    /// <summary>Job 5: a tap on a tap-activated gem fires its effects and disables it.</summary>
+    /// <summary>A tap on a tap-activated gem fires its effects and disables it.</summary>
     [Fact]
     public void TappingAnActivatableGemFiresIt()
     {
@@ -91,7 +91,7 @@ public class JobsBattleTests
         Assert.Single(game.Actions.OfType<GemActionActivated>());
     }
 
-    /// <summary>Job 6: a click on a charged pet ability slot casts it: the mana is spent, the effect lands.</summary>
+    /// <summary>A click on a charged pet ability slot casts it: the mana is spent, the effect lands.</summary>
     [Fact]
     public void ClickingAChargedAbilityCastsIt()
     {
@@ -115,7 +115,7 @@ public class JobsBattleTests
         Assert.False(slot.CanCast);
     }
 
-    /// <summary>Job 7: a click on a battle item's slot uses it on the board: its effect lands and one is consumed.</summary>
+    /// <summary>A click on a battle item's slot uses it on the board: its effect lands and one is consumed.</summary>
     [Fact]
     public void ClickingABattleItemUsesAndConsumesIt()
     {
@@ -134,7 +134,7 @@ public class JobsBattleTests
         Assert.Equal(0, potion.ItemQty.Value);
     }
 
-    /// <summary>Job 20: the board's views play the move back (each gem's view at its cell), and the message box shows and answers.</summary>
+    /// <summary>The board's views play the move back (each gem's view at its cell), and the message box shows and answers.</summary>
     [Fact]
     public void TheBoardViewsPlayTheMoveBackAndTheMessageBoxAnswers()
     {

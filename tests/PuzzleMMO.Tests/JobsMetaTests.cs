@@ -24,7 +24,7 @@ public class JobsMetaTests
         return offer;
     }
 
-    /// <summary>Job 13: the crafting screen lists the recipe; its button crafts, and a second click without the inputs is refused.</summary>
+    /// <summary>The crafting screen lists the recipe; its button crafts, and a second click without the inputs is refused.</summary>
     [Fact]
     public void CraftingFromTheScreenSpendsTheInputsAndIsRefusedWithout()
     {
@@ -53,7 +53,7 @@ public class JobsMetaTests
         Assert.Single(errors);
     }
 
-    /// <summary>Job 12: the inventory screen lists what is held; a missing key is bought with gems from the insufficient-resource popup.</summary>
+    /// <summary>The inventory screen lists what is held; a missing key is bought with gems from the insufficient-resource popup.</summary>
     [Fact]
     public void TheInventoryListsItemsAndConvertsGemsForAMissingKey()
     {
@@ -79,7 +79,7 @@ public class JobsMetaTests
         Assert.Equal((2, 4), (game.Held(game.Scene.Key), game.Held(game.Scene.GemCurrency)));
     }
 
-    /// <summary>Job 14: the shop lists its offers by category; a free key is redeemed once per cooldown, a pouch is bought
+    /// <summary>The shop lists its offers by category; a free key is redeemed once per cooldown, a pouch is bought
     /// with gems, and a cash offer stays unpaid.</summary>
     [Fact]
     public void TheShopRedeemsAFreeItemSellsForGemsAndLeavesCashUnpaid()
@@ -112,7 +112,7 @@ public class JobsMetaTests
         Assert.Equal("error.redeemed", errors.Single().ErrorTitleId);
     }
 
-    /// <summary>Job 16: a won battle completes the win achievement; its row's claim pays the reward.</summary>
+    /// <summary>A won battle completes the win achievement; its row's claim pays the reward.</summary>
     [Fact]
     public void WinningABattleCompletesAnAchievementWhoseRowClaimsTheReward()
     {
@@ -133,7 +133,7 @@ public class JobsMetaTests
         Assert.Equal(110, game.Held(game.Scene.Gold));
     }
 
-    /// <summary>Job 17: a tutorial step completes once its condition holds (a battle won), and the next start keeps it done.</summary>
+    /// <summary>A tutorial step completes once its condition holds (a battle won), and the next start keeps it done.</summary>
     [Fact]
     public void ATutorialStepCompletesWhenItsConditionHoldsAndStaysDone()
     {
@@ -153,7 +153,7 @@ public class JobsMetaTests
         Assert.Equal(FtueStatusEnum.COMPLETED, game.Store.FtueCollection.Ftues.Single().Status);
     }
 
-    /// <summary>Job 18: a completed achievement lights its badge; with free keys redeemed, a pause schedules their reminder.</summary>
+    /// <summary>A completed achievement lights its badge; with free keys redeemed, a pause schedules their reminder.</summary>
     [Fact]
     public void BadgesCountWhatIsNewAndAPauseSchedulesTheFreeKeysReminder()
     {
@@ -173,7 +173,7 @@ public class JobsMetaTests
         Assert.InRange(reminder.triggerDateTime, System.DateTime.Now.AddMinutes(59), System.DateTime.Now.AddMinutes(61));
     }
 
-    /// <summary>Job 19: the start tries the Google Play sign-in, which is refused, and loads on; its button stays off.</summary>
+    /// <summary>The start tries the Google Play sign-in, which is refused, and loads on; its button stays off.</summary>
     [Fact]
     public void TheStartTriesGooglePlaySignInAndLoadsWhenRefused()
     {
@@ -193,7 +193,7 @@ public class JobsMetaTests
         }
     }
 
-    /// <summary>Job 21: F9 hands ScreenCapture the first screenshot file name not yet in the working folder.</summary>
+    /// <summary>F9 hands ScreenCapture the first screenshot file name not yet in the working folder.</summary>
     [Fact]
     public void F9TakesAScreenshotUnderTheFirstFreeName()
     {
@@ -218,7 +218,7 @@ public class JobsMetaTests
         Assert.Contains("Screenshot: screenshot2.png", log.ToString());
     }
 
-    /// <summary>Job 15: releasing the equipped pet leaves its mana's slot and ability to the pet that remains.</summary>
+    /// <summary>Releasing the equipped pet leaves its mana's slot and ability to the pet that remains.</summary>
     [Fact]
     public void ReleasingTheEquippedPetEquipsTheOtherPetOfItsMana()
     {

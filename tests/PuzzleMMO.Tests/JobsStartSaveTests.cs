@@ -6,7 +6,7 @@ using Xunit;
 
 public class JobsStartSaveTests
 {
-    /// <summary>Job 1: an old per-key save is migrated into the protobuf save at the start, and loaded.</summary>
+    /// <summary>An old per-key save is migrated into the protobuf save at the start, and loaded.</summary>
     [Fact]
     public void StartMigratesAnOldSaveAndLoadsIt()
     {
@@ -30,7 +30,7 @@ public class JobsStartSaveTests
         Assert.Single(game.Scene.PetCollection.Pets);
     }
 
-    /// <summary>Job 2: the back key quits, which saves; the next start in the same folder loads what was saved.</summary>
+    /// <summary>The back key quits, which saves; the next start in the same folder loads what was saved.</summary>
     [Fact]
     public void QuitSavesAndTheNextStartLoadsIt()
     {
@@ -45,7 +45,7 @@ public class JobsStartSaveTests
         Assert.Equal(77, game.Held(game.Scene.Gold));
     }
 
-    /// <summary>Job 1: a migration whose new save cannot be written leaves the old per-key save in place.</summary>
+    /// <summary>A migration whose new save cannot be written leaves the old per-key save in place.</summary>
     [Fact]
     public void AMigrationThatCannotWriteKeepsTheOldSave()
     {

@@ -34,7 +34,7 @@ public class JobsWorldTests
         game.Until(() => world.IsInWorld && game.Actions.OfType<BlockEndGame>().Any(), "the won battle did not return to the world", 1200);
     }
 
-    /// <summary>Job 9: the zone loads with its den's wolf; a tap walks the player; a tap on the wolf engages it; once it is
+    /// <summary>The zone loads with its den's wolf; a tap walks the player; a tap on the wolf engages it; once it is
     /// beaten, the teleporter's icon moves the player to the next zone.</summary>
     [Fact]
     public void TheWorldSpawnsWalksEngagesAndTeleports()
@@ -62,7 +62,7 @@ public class JobsWorldTests
         game.Until(() => world.Zone == zone && world.IsInWorld, "the teleporter did not take the player to " + zone);
     }
 
-    /// <summary>Job 8: a won battle shows the results and returns to the world: the den counts the defeat, the equipped
+    /// <summary>A won battle shows the results and returns to the world: the den counts the defeat, the equipped
     /// pet gets the wolf's xp.</summary>
     [Fact]
     public void WinningAnEngagedBattleShowsTheResultsAndAwardsPetXp()
@@ -75,7 +75,7 @@ public class JobsWorldTests
         Assert.Equal(10, game.Scene.PetCollection.Pets.Single().ProgressionPoints);
     }
 
-    /// <summary>Job 10: the defeat leaves a chest; a tap on it with a key walks there and opens it, and its claim pays the loot.</summary>
+    /// <summary>The defeat leaves a chest; a tap on it with a key walks there and opens it, and its claim pays the loot.</summary>
     [Fact]
     public void TheDefeatLeavesAChestThatAKeyOpensAndItsClaimPays()
     {
@@ -95,7 +95,7 @@ public class JobsWorldTests
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChestSpawn>());
     }
 
-    /// <summary>Job 11: the zone's herbs spawn in their area; a tap on one walks there and collects it.</summary>
+    /// <summary>The zone's herbs spawn in their area; a tap on one walks there and collects it.</summary>
     [Fact]
     public void TheZonesCollectiblesSpawnAndATapCollectsOne()
     {
@@ -110,7 +110,7 @@ public class JobsWorldTests
         Assert.Equal(herbs + 1, game.Held(game.Scene.Herb));
     }
 
-    /// <summary>Job 15: the wolf's pet, left in the den by the win, is tamed with a herb; it is equipped and follows,
+    /// <summary>The wolf's pet, left in the den by the win, is tamed with a herb; it is equipped and follows,
     /// levels up for gold, evolves with a rolled trait for essence, and is released for essence.</summary>
     [Fact]
     public void APetIsTamedEquippedLevelledEvolvedAndReleased()
@@ -148,7 +148,7 @@ public class JobsWorldTests
         Assert.Equal(essence + 7, game.Held(game.Scene.Essence));
     }
 
-    /// <summary>Job 15: a feed spends the taming food count the screen asks for, not one.</summary>
+    /// <summary>A feed spends the taming food count the screen asks for, not one.</summary>
     [Fact]
     public void AFeedSpendsTheRequiredFoodCount()
     {
@@ -173,7 +173,7 @@ public class JobsWorldTests
         Assert.Equal(herbs - 2, game.Held(game.Scene.Herb));
     }
 
-    /// <summary>Job 2: the back key pressed while a teleport is leaving the zone (its characters despawned, as LoadZone
+    /// <summary>The back key pressed while a teleport is leaving the zone (its characters despawned, as LoadZone
     /// does before the zone's scene unloads, which takes frames in Unity) still saves and quits.</summary>
     [Fact]
     public void QuittingWhileTheZoneUnloadsStillSaves()
@@ -189,7 +189,7 @@ public class JobsWorldTests
         Assert.Equal(77, game.Held(game.Scene.Gold));
     }
 
-    /// <summary>Job 10: a den that spawns its chest with the wave gives the respawned wave's chest the repeat reward.</summary>
+    /// <summary>A den that spawns its chest with the wave gives the respawned wave's chest the repeat reward.</summary>
     [Fact]
     public void ARespawnedWavesChestHoldsTheRepeatReward()
     {
@@ -209,7 +209,7 @@ public class JobsWorldTests
         Assert.Equal(again.Id, chests.Values.Single().RewardId);
     }
 
-    /// <summary>Job 9: a tap 1.5 units from the player, closer than the agent's 2-unit retarget threshold, still walks there.</summary>
+    /// <summary>A tap 1.5 units from the player, closer than the agent's 2-unit retarget threshold, still walks there.</summary>
     [Fact]
     public void AShortTapWalksThePlayerThere()
     {
