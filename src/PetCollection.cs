@@ -313,8 +313,7 @@ public class PetCollection : SerializedScriptableObject
   {
     if (petEntity is null) return 0;
     var progressionData = Boot.Instance.PetProgressionSystem.GetProgressionDataForPet(petEntity.PlayerObject);
-    var playerLevel = petEntity.Level;
-    return progressionData.PetFoodRequired.GetValue(playerLevel);
+    return progressionData.PetFoodRequired.GetValue(petEntity.Level);
   }
 
   public bool CanEvolve(PlayerEntity petEntity)

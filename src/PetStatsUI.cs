@@ -110,7 +110,7 @@ public class PetStatsUI : MonoBehaviour
             potion2Value = healGem.MatchEffects.OfType<HealPlayerEffect>().FirstOrDefault()?.EffectPower.GetValue(1) ?? 0f;
         }
 
-        float character3CurrentMaxHealth = playerReference.CurrentMaxHealth;
+        float playerCurrentMaxHealth = playerReference.CurrentMaxHealth;
         
         if (passivePowers[0] > 0)
         {
@@ -120,7 +120,7 @@ public class PetStatsUI : MonoBehaviour
 
         if (passivePowers[1] > 0)
         {
-            prevPower2 = power2 + character3CurrentMaxHealth - passivePowers[1];
+            prevPower2 = power2 + playerCurrentMaxHealth - passivePowers[1];
         }
 
         if (passivePowers[2] > 0)
@@ -131,7 +131,7 @@ public class PetStatsUI : MonoBehaviour
         // The totals are stored only after the changes above are computed from the old values;
         // doing it earlier would make every change 0.
         passivePowers[0] = power1 + potion1Value;
-        passivePowers[1] = power2 + character3CurrentMaxHealth ;
+        passivePowers[1] = power2 + playerCurrentMaxHealth ;
         passivePowers[2] = power3 + potion2Value;
         
         passives[0].InitTotal(attackGemBuffTrait, passivePowers[0], prevPower1);

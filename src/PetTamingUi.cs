@@ -205,19 +205,19 @@ public class PetTamingUi : MonoBehaviour
     /// resistance 2 = 37.5. A resistance of 0 with a positive numerator gives infinity, which
     /// clamps to 100.
     /// </summary>
-    private float GetCatchResistance(ItemScriptableObject itemObject)
+    private float GetCatchChance(ItemScriptableObject itemObject)
     {
         var catchEffectiveness = itemObject.GetComponent<TamingDataComponent>().CatchEffectiveness;
 
         var petProgressionData = Boot.Instance.PetProgressionSystem.GetProgressionDataForPet(enemyReference.Reference.Value.PlayerObject); 
-        var nonTouchableChance = petProgressionData.CatchResistance.GetValue(enemyReference.Level);
+        var catchResistance = petProgressionData.CatchResistance.GetValue(enemyReference.Level);
         var potionModifier = 1.0f;
 
         //Check if current pet that we are going to fight with has a potion modifier. 
         if(enemyReference.Reference.Value.ConsumableItemPreference.ContainsKey(itemObject))
             potionModifier = enemyReference.Reference.Value.ConsumableItemPreference[itemObject];
         //chance to catch monster
-        var finalCatchChance = catchEffectiveness * potionModifier  / nonTouchableChance;
+        var finalCatchChance = catchEffectiveness * potionModifier  / catchResistance;
         return Mathf.Clamp(finalCatchChance, 0, 100);
     }
 
@@ -274,7 +274,7 @@ public class PetTamingUi : MonoBehaviour
         StopAllCoroutines();
         StartCoroutine(DoShowTamingFood());
         
-        var chance = GetCatchResistance(ownedItem.ItemObject);
+        var chance = GetCatchChance(ownedItem.ItemObject);
         // The roll is 0..99 and passes when it is <= chance, so a chance of 37.5 passes on 38 of
         // 100 rolls and a chance of 0 still passes on a roll of 0.
         var random = Random.Range(0, 100);

@@ -96,8 +96,8 @@ public class PlayerAbilitySimulationState : IState<IEnumerable<PlayerAbility>, P
                 return PlayerAbilityActionSetTurn(playerAbilityActionSetTurn);
             case PlayerAbilityActionActivatePassive playerAbilityActionActivatePassive:
                 return PlayerAbilityActionActivatePassive(playerAbilityActionActivatePassive);
-            case PlayerAbilityActionCreate action2:
-                return PlayerAbilityActionCreate(action2);
+            case PlayerAbilityActionCreate playerAbilityActionCreate:
+                return PlayerAbilityActionCreate(playerAbilityActionCreate);
             case PlayerAbilitiesActionCreate playerAbilitiesActionCreate:
                 return PlayerAbilitiesActionCreate(playerAbilitiesActionCreate);
             case PlayerAbilityActionRemove playerAbilityActionRemove:
