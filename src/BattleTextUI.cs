@@ -19,8 +19,7 @@ public class BattleTextUI : MonoBehaviour
     {
         gameObject.SetActive(true);
 
-        const int zero = 0;
-        var absoluteDamage = damage < zero ? -damage : damage;
+        var absoluteDamage = damage < 0 ? -damage : damage;
         value.text = absoluteDamage.ToString();
 
         onShowBattleText.Invoke();

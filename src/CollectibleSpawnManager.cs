@@ -260,9 +260,7 @@ public class CollectibleSpawnManager : Singleton<CollectibleSpawnManager>
         {
             var chosenSpawnArea = filteredSpawnAreas.FirstOrDefault();
             // Returns an index into spawnAreas because that index is stored as AreaId.
-            var index = spawnAreas.FindIndex(area => null != area && area == chosenSpawnArea);
-            
-            return index;
+            return spawnAreas.FindIndex(area => null != area && area == chosenSpawnArea);
         }
 
         return -1;

@@ -269,9 +269,7 @@ public class GemSimulationState : IState<IEnumerable<IGemSimulation>, IGemSimula
 			DisabledGems.Add(gemActionScriptUpdateEnable.GemScriptId);
 		}
 
-		var result = GemUpdateEnabled(gemActionScriptUpdateEnable);
-
-		return result;
+		return GemUpdateEnabled(gemActionScriptUpdateEnable);
 	}
 
 	private IEnumerable<IGemSimulation> GemUpdateEnabled(GemActionScriptUpdateEnable gemActionScriptUpdateEnable)

@@ -374,7 +374,7 @@ public static class MppProtobufExtensions
             return new PlayerWorldInfo();
 
         var playerData = from.PlayerData;
-        var dataPacket = new PlayerWorldInfo()
+        return new PlayerWorldInfo()
         {
             CurrentZoneName = playerData.CurrentZoneName,
             LastLogin = TimeExtensions.ToTimestamp(System.DateTime.FromFileTimeUtc(playerData.LastLogin)),
@@ -383,8 +383,6 @@ public static class MppProtobufExtensions
             Position = from.PlayerData.Position.ToProtobufV3(),
             Xp = (uint)playerData.Xp
         };
-
-        return dataPacket;
     }
 
     public static PlayerFtueProgressInfo Convert(this PuzzleMMOServer.FtueProgress from)
@@ -405,7 +403,7 @@ public static class MppProtobufExtensions
                     Type = "FtueScriptableObject",
                     Value = entry.FtueId
                 },
-                Status = (FtueData.Types.FtueStatus)(int)(entry.Status == 0 ? 0 : 1),
+                Status = (FtueData.Types.FtueStatus)(entry.Status == 0 ? 0 : 1),
             })
             .ToList();
             

@@ -179,22 +179,16 @@ public class PetCollection : SerializedScriptableObject
       var playerEntity = PlayerEntityFactory.CreatePlayerEntity(petData.PetId, playerObject, petData.Level, false);
       playerEntity.ProgressionPoints = petData.ProgressionPoints;
       var traits = petData.Traits.Select(petDataTrait =>
-                                         {
-                                           var trait = new Trait(Boot.Instance.TraitSystem
-                                                                     .GetTrait(petDataTrait.TraitId),
-                                                                 petDataTrait.TraitRating,
-                                                                 playerEntity);
-                                           return trait;
-                                         })
+                                         new Trait(Boot.Instance.TraitSystem
+                                                       .GetTrait(petDataTrait.TraitId),
+                                                   petDataTrait.TraitRating,
+                                                   playerEntity))
                           .ToList();
       var baseTraits = petData.BaseTraits.Select(petDataTrait =>
-                                                 {
-                                                   var trait = new Trait(Boot.Instance.TraitSystem
-                                                                             .GetTrait(petDataTrait.TraitId),
-                                                                         petDataTrait.TraitRating,
-                                                                         playerEntity);
-                                                   return trait;
-                                                 })
+                                                 new Trait(Boot.Instance.TraitSystem
+                                                               .GetTrait(petDataTrait.TraitId),
+                                                           petDataTrait.TraitRating,
+                                                           playerEntity))
                                .ToList();
       Dispatcher.Dispatch(Boot.Instance.GameStore.playerEntityState,
                           new PlayerActionUpdateTraits
@@ -470,23 +464,17 @@ public class PetCollection : SerializedScriptableObject
                    petDataDictionary[response.PetData.PetId] = petData;
                    var traits = petData.Traits
                                        .Select(petDataTrait =>
-                                               {
-                                                 var trait = new Trait(Boot.Instance.TraitSystem
-                                                                           .GetTrait(petDataTrait.TraitId),
-                                                                       petDataTrait.TraitRating,
-                                                                       petEntity);
-                                                 return trait;
-                                               })
+                                               new Trait(Boot.Instance.TraitSystem
+                                                             .GetTrait(petDataTrait.TraitId),
+                                                         petDataTrait.TraitRating,
+                                                         petEntity))
                                        .ToList();
                    var baseTraits = petData.BaseTraits
                                            .Select(petDataTrait =>
-                                                   {
-                                                     var trait = new Trait(Boot.Instance.TraitSystem
-                                                                               .GetTrait(petDataTrait.TraitId),
-                                                                           petDataTrait.TraitRating,
-                                                                           petEntity);
-                                                     return trait;
-                                                   })
+                                                   new Trait(Boot.Instance.TraitSystem
+                                                                 .GetTrait(petDataTrait.TraitId),
+                                                             petDataTrait.TraitRating,
+                                                             petEntity))
                                            .ToList();
                    Dispatcher.Dispatch(Boot.Instance.GameStore.playerEntityState,
                                        new PlayerActionUpdateTraits

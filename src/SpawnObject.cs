@@ -41,7 +41,6 @@ public class SpawnObject : SpawnObjectBase
             return null;
         }
 
-        var playerObject = spawnList.Last().EnemyScript;
-        return playerObject;
+        return spawnList.Last().EnemyScript;
     }
 }

@@ -21,7 +21,7 @@ public class TeleportIconManager : MonoBehaviour
         // checking for null is needed for moving teleporters.
         if (teleporter && !lookupTable.ContainsKey(teleporter))
         {
-            var newIcon = ((Transform) PoolManager.Spawn(zoneIconPrefab.transform, this.transform))
+            var newIcon = PoolManager.Spawn(zoneIconPrefab.transform, this.transform)
                 .GetComponent<TeleportIcon>();
             
             newIcon.SetTeleportArea(teleporter,OnTeleport);

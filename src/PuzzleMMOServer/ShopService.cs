@@ -10,12 +10,11 @@ namespace PuzzleMMOServer
     {
         public static Dictionary<string, List<string>> GetShopData()
         {
-            var dict = Singleton<Boot>.Instance.Database.ShopItemList.ShopItems.GroupBy(
+            return Singleton<Boot>.Instance.Database.ShopItemList.ShopItems.GroupBy(
                 item => item.GetTag().TagName, 
                 item => item.ItemId,
                 (key, f) => new { Key = key, Category = f })
                 .ToDictionary(item => item.Key, item => item.Category.ToList());
-            return dict;
         }
 
         public static Dictionary<string, DateTime> GetRedeemedFreeItems()
