@@ -35,8 +35,8 @@ public class Board : MonoBehaviour
     public int Width => boardConfig.Width;
     public int Height => boardConfig.Height;
     public int TotalHeight => boardConfig.TotalHeight;
-    public int VisualWidth => 8;
-    public int VisualHeight => 7;
+    public int VisualWidth => BoardConfig.VisualWidth;
+    public int VisualHeight => BoardConfig.VisualHeight;
     public int TotalTurns => totalTurns;
     /// <summary>
     /// Always true during FTUE, whatever the config says.
@@ -1442,7 +1442,7 @@ public class Board : MonoBehaviour
             foreach (var entry in matchedGems)
             {
                 // OnMatch gets the gem's stored position, since its cell is already empty.
-                OnMatch(entry.Value, entry.Key, 1);
+                OnMatch(entry.Value, entry.Key, GameStore.PlayerLevel);
             }
 
             stateMachine.PopState();
@@ -1675,7 +1675,7 @@ public class Board : MonoBehaviour
             
             var boardState = Boot.Instance.GameStore.gemSimulationState;
             var boardConfig = board.boardConfig;
-            var playerLevel = 1;
+            var playerLevel = GameStore.PlayerLevel;
             var holeGems = new List<Tuple<GemScriptableObject, int, Vector2Int, GemCreationDirection>>();
 
             // Apply generating new gem

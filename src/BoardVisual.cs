@@ -195,8 +195,8 @@ public class BoardVisual : MonoBehaviour
                 CommandPlayback.Lane.Any,
                 CommandPlayback.Lane.Any);
 
-        var columnCount = 8;
-        var rowCount = 7;
+        var columnCount = BoardConfig.VisualWidth;
+        var rowCount = BoardConfig.VisualHeight;
 
         // Resize background
         float width = columnCount * 0.5f;
@@ -376,8 +376,8 @@ public class BoardVisual : MonoBehaviour
     /// </summary>
     public static Vector2 GridPosToBoardPos(Vector2Int gridPos)
     {
-        var nbColumnBackground = 8;
-        var nbRowsBackground = 7;
+        var nbColumnBackground = BoardConfig.VisualWidth;
+        var nbRowsBackground = BoardConfig.VisualHeight;
 
         var board = Boot.Instance.GameStore.board;
         int columnOffsetGenerated = (int) Math.Ceiling((nbColumnBackground - board.Width) / 2f);
@@ -393,8 +393,8 @@ public class BoardVisual : MonoBehaviour
     /// </summary>
     public static Vector2 GridPosToBoardPos(Vector2 gridPos)
     {
-        var nbColumnBackground = 8;
-        var nbRowsBackground = 7;
+        var nbColumnBackground = BoardConfig.VisualWidth;
+        var nbRowsBackground = BoardConfig.VisualHeight;
 
         var board = Boot.Instance.GameStore.board;
         int columnOffsetGenerated = (int) Math.Ceiling((nbColumnBackground - board.Width) / 2f);

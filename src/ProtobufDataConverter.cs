@@ -54,7 +54,7 @@ public class ProtobufDataConverter
         // VersionCode 1 tags this save layout.
         PlayerSaveGame playerSaveGame = new PlayerSaveGame
         {
-            VersionCode = 1
+            VersionCode = MppProtobufExtensions.DATA_VERSION
         };
 
         CollectibleState collectibleState = DataSerializationHelper.Load<CollectibleState>("CollectibleStateDB");

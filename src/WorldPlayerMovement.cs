@@ -444,7 +444,7 @@ public class WorldPlayerMovement : AbstractSimulation
     /// </summary>
     private void OnReachAttackPosition()
     {
-        gameEventBattleStarted.Raise(0);
+        gameEventBattleStarted.Raise((int)BattleType.Puzzle);
         gameEventHideNameplates.Raise();
     }
     
@@ -453,7 +453,7 @@ public class WorldPlayerMovement : AbstractSimulation
     /// </summary>
     private void OnReachCapturePosition()
     {
-        gameEventBattleStarted.Raise(1);
+        gameEventBattleStarted.Raise((int)BattleType.PetCapture);
         gameEventGameStarted.Raise();
         gameEventHideNameplates.Raise();
     }
