@@ -94,10 +94,7 @@ public class CollectibleSpawnManager : Singleton<CollectibleSpawnManager>
         if (null != zoneCollectibles)
         {
             // Save copies the list first, so despawning and dropping the cache can happen at once.
-            zoneCollectibles.Save(spawnedCollectibles.GetList())
-                .Subscribe(_ =>
-                {
-                });
+            zoneCollectibles.Save(spawnedCollectibles.GetList()).Subscribe();
             spawnedCollectibles.Clear();
             zoneCollectibles = null;
         }
