@@ -30,7 +30,7 @@ public class AbilityBarUI : MonoBehaviour
             .Subscribe(evt =>
             {
                 OnLoadoutRemove(evt.Index, evt.OldValue);
-                OnLoadoutChanged(evt.Index, evt.NewValue);
+                OnLoadoutAdd(evt.Index, evt.NewValue);
             }).AddTo(compositeDisposable);
         
         abilityLoadoutData.AbilityLoadout.ObserveAdd()
@@ -52,8 +52,9 @@ public class AbilityBarUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Add, remove and replace events map by mana onto slot index, as RefreshLoadout does. Null entries and
-    /// manas without a slot are ignored.
+    /// Add, remove and replace events map by mana onto slot index, as RefreshLoadout does. A
+    /// replace removes the old entry and adds the new one. Null entries and manas without a slot
+    /// are ignored.
     /// </summary>
     void OnLoadoutAdd(int index, AbilitySimulation abilitySimulation)
     {
@@ -97,28 +98,6 @@ public class AbilityBarUI : MonoBehaviour
         if (index > 0)
         {
             abilitiesDummy[index - 1].SetActive(true);
-        }
-    }
-
-    void OnLoadoutChanged(int index, AbilitySimulation abilitySimulation)
-    {
-        if (abilitySimulation == null)
-        {
-            return;
-        }
-
-        // The slot is found by mana; a mana without a slot is ignored.
-        index = SlotIndexFor(abilitySimulation);
-        if (index < 0)
-        {
-            return;
-        }
-        
-        abilities[index].SetAbility(abilitySimulation);
-        abilities[index].gameObject.SetActive(true);        
-        if (index > 0)
-        {
-            abilitiesDummy[index - 1].SetActive(false);
         }
     }
 

@@ -219,7 +219,8 @@ public class PetCollection : SerializedScriptableObject
     }
 
     // Second pass: any slot that is empty or holds a pet no longer in Pets takes the first pet of
-    // that mana in Pets order and marks it equipped. As a result, every mana that has at least one pet ends up with an equipped pet.
+    // that mana in Pets order and marks it equipped. As a result, every mana that has at least one
+    // pet ends up with an equipped pet.
     foreach (var manaPlayerRef in equippedPets)
     {
       if (manaPlayerRef.Value.Reference.Value != null && Pets.Contains(manaPlayerRef.Value.Reference.Value)) continue;

@@ -175,11 +175,11 @@ public class PlayerEntityState : IState<IEnumerable<PlayerEntity>, PlayerEntity,
     }
 
 
-    private static IEnumerable<PlayerEntity> PlayerActionDestroy(PlayerActionDestroy playerActionDestroy) {
-        var playerEntity = PlayerEntities[playerActionDestroy.Id];
-        PlayerEntities.Remove(playerActionDestroy.Id);
-        PlayerVisualEntities.Remove(playerActionDestroy.Id);
-
+    /// <summary>
+    /// Removes the entity's ability loadout, its player abilities and their visuals from the game
+    /// store.
+    /// </summary>
+    private static void RemoveAbilities(PlayerEntity playerEntity) {
         if (playerEntity.AbilityLoadout != null) {
             Dispatcher.Dispatch(Singleton<Boot>.Instance.GameStore.abilitySimulationState,
                 new AbilityActionRemove {Id = playerEntity.AbilityLoadout.Guid});
@@ -200,6 +200,14 @@ public class PlayerEntityState : IState<IEnumerable<PlayerEntity>, PlayerEntity,
                     .RemoveAll(ability => ability.Id == removedAbility.Id);
             }
         }
+    }
+
+    private static IEnumerable<PlayerEntity> PlayerActionDestroy(PlayerActionDestroy playerActionDestroy) {
+        var playerEntity = PlayerEntities[playerActionDestroy.Id];
+        PlayerEntities.Remove(playerActionDestroy.Id);
+        PlayerVisualEntities.Remove(playerActionDestroy.Id);
+
+        RemoveAbilities(playerEntity);
 
         ResetReferenceForDeletedEntity(playerEntity);
         
@@ -231,25 +239,7 @@ public class PlayerEntityState : IState<IEnumerable<PlayerEntity>, PlayerEntity,
         var playerObject = GameStore.GetPlayerObject(playerActionUpdatePlayerScript.PlayerScriptId);
         playerEntity.PlayerObject = playerObject;
 
-        if (playerEntity.AbilityLoadout != null) {
-            Dispatcher.Dispatch(Singleton<Boot>.Instance.GameStore.abilitySimulationState,
-                new AbilityActionRemove {Id = playerEntity.AbilityLoadout.Guid});
-        }
-
-        if (playerEntity.Abilities != null) {
-            var oldAbilitiesActionRemove = new PlayerAbilitiesActionRemove {
-                PlayerAbilityActionRemoves = playerEntity.Abilities.Select(ability => new PlayerAbilityActionRemove {Id = ability.Id})
-            };
-
-            var oldRemovedAbilities = Dispatcher
-                .Dispatch(Singleton<Boot>.Instance.GameStore.playerAbilityState, oldAbilitiesActionRemove);
-
-            // Remove corresponding visual PlayerAbility
-            foreach (var removedAbility in oldRemovedAbilities) {
-                Singleton<Boot>.Instance.GameStore.playerAbilityVisualState
-                    .RemoveAll(ability => ability.Id == removedAbility.Id);
-            }
-        }
+        RemoveAbilities(playerEntity);
 
         InitPlayerAbilities(playerObject, playerEntity);
         InitAbilityLoadout(playerObject, playerEntity);
