@@ -6,22 +6,25 @@ using Xunit;
 
 public class JobsStartSaveTests
 {
+    /// <summary>A save in the old per-key format: 5 xp in the Meadow and 42 gold, the rest empty.</summary>
+    private static void SaveAnOldPerKeySave()
+    {
+        DataSerializationHelper.Save(new PlayerTable { PlayerData = new PlayerData { Xp = 5, CurrentZoneName = "Meadow" } }, PlayerTable.SaveKey);
+        DataSerializationHelper.Save(new ItemInventory { Inventory = { new ItemInventoryEntry("item.gold", 42) } }, ItemInventory.SaveKey);
+        DataSerializationHelper.Save(new PetInventory(), PetInventory.SaveKey);
+        DataSerializationHelper.Save(new AchievementProgress(), AchievementProgress.SaveKey);
+        DataSerializationHelper.Save(new FtueProgress(), FtueProgress.SaveKey);
+        DataSerializationHelper.Save(new SpawnedChest(), SpawnedChest.SaveKey);
+        DataSerializationHelper.Save(new SpawnDictionary(), SpawnProgress.SaveKey);
+        DataSerializationHelper.Save(new RedeemedFreeItems(), RedeemedFreeItems.SaveKey);
+        DataSerializationHelper.Save(new CollectibleState(), CollectibleState.SaveKey);
+    }
+
     /// <summary>An old per-key save is migrated into the protobuf save at the start, and loaded.</summary>
     [Fact]
     public void StartMigratesAnOldSaveAndLoadsIt()
     {
-        using var game = Game.Start(_ =>
-        {
-            DataSerializationHelper.Save(new PlayerTable { PlayerData = new PlayerData { Xp = 5, CurrentZoneName = "Meadow" } }, PlayerTable.SaveKey);
-            DataSerializationHelper.Save(new ItemInventory { Inventory = { new ItemInventoryEntry("item.gold", 42) } }, ItemInventory.SaveKey);
-            DataSerializationHelper.Save(new PetInventory(), PetInventory.SaveKey);
-            DataSerializationHelper.Save(new AchievementProgress(), AchievementProgress.SaveKey);
-            DataSerializationHelper.Save(new FtueProgress(), FtueProgress.SaveKey);
-            DataSerializationHelper.Save(new SpawnedChest(), SpawnedChest.SaveKey);
-            DataSerializationHelper.Save(new SpawnDictionary(), SpawnProgress.SaveKey);
-            DataSerializationHelper.Save(new RedeemedFreeItems(), RedeemedFreeItems.SaveKey);
-            DataSerializationHelper.Save(new CollectibleState(), CollectibleState.SaveKey);
-        });
+        using var game = Game.Start(_ => SaveAnOldPerKeySave());
 
         Assert.Equal(42, game.Held(game.Scene.Gold));
         Assert.False(File.Exists(Path.Combine(game.Folder, ItemInventory.SaveKey + DataSerializationHelper.extension)));
@@ -50,15 +53,7 @@ public class JobsStartSaveTests
     public void AMigrationThatCannotWriteKeepsTheOldSave()
     {
         using var game = Game.Start();
-        DataSerializationHelper.Save(new PlayerTable { PlayerData = new PlayerData { Xp = 5, CurrentZoneName = "Meadow" } }, PlayerTable.SaveKey);
-        DataSerializationHelper.Save(new ItemInventory { Inventory = { new ItemInventoryEntry("item.gold", 42) } }, ItemInventory.SaveKey);
-        DataSerializationHelper.Save(new PetInventory(), PetInventory.SaveKey);
-        DataSerializationHelper.Save(new AchievementProgress(), AchievementProgress.SaveKey);
-        DataSerializationHelper.Save(new FtueProgress(), FtueProgress.SaveKey);
-        DataSerializationHelper.Save(new SpawnedChest(), SpawnedChest.SaveKey);
-        DataSerializationHelper.Save(new SpawnDictionary(), SpawnProgress.SaveKey);
-        DataSerializationHelper.Save(new RedeemedFreeItems(), RedeemedFreeItems.SaveKey);
-        DataSerializationHelper.Save(new CollectibleState(), CollectibleState.SaveKey);
+        SaveAnOldPerKeySave();
         var saveFile = Path.Combine(game.Folder, Database.SaveFileName);
         File.Delete(saveFile);
         Directory.CreateDirectory(saveFile); // the new save cannot be written there

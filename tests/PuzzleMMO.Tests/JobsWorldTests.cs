@@ -110,6 +110,22 @@ public class JobsWorldTests
         Assert.Equal(herbs + 1, game.Held(game.Scene.Herb));
     }
 
+    /// <summary>Builds the taming screen, shown when a capture battle starts; wins against the den's wolf and taps the
+    /// pet it leaves, which opens the screen.</summary>
+    private static PetTamingUi OpenTheTamingOfTheWolfsPet(Game game, WorldScene world, int requiredFoodCount)
+    {
+        var taming = game.Inactive<PetTamingUi>("tamingItem", game.Scene.Herb, "requiredFoodCount", requiredFoodCount, "enemyReference", game.Scene.Enemy, "playerReference", game.Scene.Player,
+            "starsToBannerTexts", Enumerable.Repeat("", 6).ToList(), "starsToGlowsOpacity", Enumerable.Repeat(100, 6).ToList(),
+            "starsToSmallBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(), "starsToBigBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(),
+            "animationCurve", new AnimationCurve(), "starsDirectors", new UnityEngine.Playables.PlayableDirector[0]);
+        game.Scene.Event<GameEventInt>("BattleStart").Event.AddListener(type => taming.gameObject.SetActive(type == (int)BattleType.PetCapture));
+        EngageAndWin(game, world);
+
+        world.Tap(game.Store.characters.Get(world.SpawnPoint.SpawnPointEnemies.Single().PlayerId).transform.position);
+        game.Until(() => taming.isActiveAndEnabled, "the tap on the pet did not start its taming");
+        return taming;
+    }
+
     /// <summary>The wolf's pet, left in the den by the win, is tamed with a herb; it is equipped and follows,
     /// levels up for gold, evolves with a rolled trait for essence, and is released for essence.</summary>
     [Fact]
@@ -121,16 +137,9 @@ public class JobsWorldTests
             g.Scene.WolfDen.With("shouldSpawnPet", true, "spawnedPetLevel", 1, "IsAlwaysPetCaptureSuccess", true);
             ((List<NetworkMessages.ItemInventoryEntry>)Fields.Get(g.Scene.Database, "startingInventory"))[1].Qty = 5;
         });
-        var taming = game.Inactive<PetTamingUi>("tamingItem", game.Scene.Herb, "enemyReference", game.Scene.Enemy, "playerReference", game.Scene.Player,
-            "starsToBannerTexts", Enumerable.Repeat("", 6).ToList(), "starsToGlowsOpacity", Enumerable.Repeat(100, 6).ToList(),
-            "starsToSmallBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(), "starsToBigBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(),
-            "animationCurve", new AnimationCurve(), "starsDirectors", new UnityEngine.Playables.PlayableDirector[0]);
-        game.Scene.Event<GameEventInt>("BattleStart").Event.AddListener(type => taming.gameObject.SetActive(type == (int)BattleType.PetCapture));
-        EngageAndWin(game, world);
+        var taming = OpenTheTamingOfTheWolfsPet(game, world, 1);
         var pets = game.Scene.PetCollection;
 
-        world.Tap(game.Store.characters.Get(world.SpawnPoint.SpawnPointEnemies.Single().PlayerId).transform.position);
-        game.Until(() => taming.isActiveAndEnabled, "the tap on the pet did not start its taming");
         taming.OnFeedButtonClicked();
         game.Until(() => pets.Pets.Count == 2, "the feed did not tame the pet");
         var tamed = pets.Pets.Single(p => p.PlayerObject == game.Scene.Sprout && !pets.IsEquipped(p));
@@ -157,15 +166,7 @@ public class JobsWorldTests
             g.Scene.WolfDen.With("shouldSpawnPet", true, "spawnedPetLevel", 1, "IsAlwaysPetCaptureSuccess", true);
             ((List<NetworkMessages.ItemInventoryEntry>)Fields.Get(g.Scene.Database, "startingInventory"))[1].Qty = 5;
         });
-        var taming = game.Inactive<PetTamingUi>("tamingItem", game.Scene.Herb, "requiredFoodCount", 2, "enemyReference", game.Scene.Enemy, "playerReference", game.Scene.Player,
-            "starsToBannerTexts", Enumerable.Repeat("", 6).ToList(), "starsToGlowsOpacity", Enumerable.Repeat(100, 6).ToList(),
-            "starsToSmallBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(), "starsToBigBannerColors", Enumerable.Repeat(new Color32(), 6).ToList(),
-            "animationCurve", new AnimationCurve(), "starsDirectors", new UnityEngine.Playables.PlayableDirector[0]);
-        game.Scene.Event<GameEventInt>("BattleStart").Event.AddListener(type => taming.gameObject.SetActive(type == (int)BattleType.PetCapture));
-        EngageAndWin(game, world);
-
-        world.Tap(game.Store.characters.Get(world.SpawnPoint.SpawnPointEnemies.Single().PlayerId).transform.position);
-        game.Until(() => taming.isActiveAndEnabled, "the tap on the pet did not start its taming");
+        var taming = OpenTheTamingOfTheWolfsPet(game, world, 2);
         var herbs = game.Held(game.Scene.Herb);
         taming.OnFeedButtonClicked();
         Host.Frames(2);

@@ -95,22 +95,26 @@ public class RulesCombatTests
         Assert.Equal(0, board.TotalTurns);
     }
 
+    /// <summary>A targeted battle item that removes the gem it lands on; one is held and in the battle loadout.</summary>
+    private static ItemScriptableObject AddAPick(Game g)
+    {
+        var pick = g.Scene.Asset<ItemScriptableObject>("Pick", "itemId", "item.pick", "itemName", "Pick", "components",
+            new BaseItemComponentScriptable[]
+            {
+                Fields.New<ItemEffectComponent>("itemEffects", new BaseEffectScriptable[] { Fields.New<RemoveGemAt>() },
+                    "sourcePlayer", g.Scene.Player, "targetPlayer", g.Scene.Enemy)
+            });
+        Rules.Field<List<ItemScriptableObject>>(g.Boot.ItemSystem, "itemsInGame").Add(pick);
+        Rules.Field<List<ItemScriptableObject>>(g.Scene.ItemCollection, "battleLoadout").Add(pick);
+        Rules.Field<List<ItemInventoryEntry>>(g.Scene.Database, "startingInventory").Add(new ItemInventoryEntry(pick.ItemId, 1));
+        return pick;
+    }
+
     [Fact]
     public void ATargetedItemWaitsForItsCellAndIsConsumedOnlyWhenItLands()
     {
         ItemScriptableObject pick = null;
-        using var game = Game.Start(g =>
-        {
-            pick = g.Scene.Asset<ItemScriptableObject>("Pick", "itemId", "item.pick", "itemName", "Pick", "components",
-                new BaseItemComponentScriptable[]
-                {
-                    Fields.New<ItemEffectComponent>("itemEffects", new BaseEffectScriptable[] { Fields.New<RemoveGemAt>() },
-                        "sourcePlayer", g.Scene.Player, "targetPlayer", g.Scene.Enemy)
-                });
-            Rules.Field<List<ItemScriptableObject>>(g.Boot.ItemSystem, "itemsInGame").Add(pick);
-            Rules.Field<List<ItemScriptableObject>>(g.Scene.ItemCollection, "battleLoadout").Add(pick);
-            Rules.Field<List<ItemInventoryEntry>>(g.Scene.Database, "startingInventory").Add(new ItemInventoryEntry(pick.ItemId, 1));
-        });
+        using var game = Game.Start(g => pick = AddAPick(g));
         game.StartBattle();
         game.Lay(Rules.Base);
         var item = game.Scene.ItemCollection.BattleItems.Values.Single(held => held.ItemObject == pick);
@@ -178,18 +182,7 @@ public class RulesCombatTests
     public void ATargetedItemCancelledByUsingItAgainIsNotAppliedByTheNextPick()
     {
         ItemScriptableObject pick = null;
-        using var game = Game.Start(g =>
-        {
-            pick = g.Scene.Asset<ItemScriptableObject>("Pick", "itemId", "item.pick", "itemName", "Pick", "components",
-                new BaseItemComponentScriptable[]
-                {
-                    Fields.New<ItemEffectComponent>("itemEffects", new BaseEffectScriptable[] { Fields.New<RemoveGemAt>() },
-                        "sourcePlayer", g.Scene.Player, "targetPlayer", g.Scene.Enemy)
-                });
-            Rules.Field<List<ItemScriptableObject>>(g.Boot.ItemSystem, "itemsInGame").Add(pick);
-            Rules.Field<List<ItemScriptableObject>>(g.Scene.ItemCollection, "battleLoadout").Add(pick);
-            Rules.Field<List<ItemInventoryEntry>>(g.Scene.Database, "startingInventory").Add(new ItemInventoryEntry(pick.ItemId, 1));
-        });
+        using var game = Game.Start(g => pick = AddAPick(g));
         game.StartBattle();
         game.Lay(Rules.Base);
         var item = game.Scene.ItemCollection.BattleItems.Values.Single(held => held.ItemObject == pick);
