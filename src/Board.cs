@@ -588,9 +588,9 @@ public class Board : MonoBehaviour
         if (gridSize == 0)
         {
             minX = position.x;
-            maxX = position.x;
+            maxX = position.x + 1;
             minY = position.y;
-            maxY = position.y;
+            maxY = position.y + 1;
         }
         else if (gridSize > 0)
         {

@@ -130,6 +130,19 @@ public class RulesBoardTests
     }
 
     [Fact]
+    public void AnAreaOfSizeZeroHitsTheOneCellItIsAimedAt()
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        game.Lay(Rules.Base);
+        var before = game.Ids();
+
+        Fields.New<DamageGemsInAreaEffect>("gridSize", 0).ApplyAbilityEffect(new Vector2Int(3, 3), 1);
+
+        Assert.Equal(new[] { before[new Vector2Int(3, 3)] }, before.Values.Except(game.Ids().Values));
+    }
+
+    [Fact]
     public void ADeadlockedBoardWithLineSlotsButNoSquareSlotIsShuffledWithoutThrowing()
     {
         using var game = Game.Start();
