@@ -134,7 +134,7 @@ public class CreateGemEffect : NonTargetedEffect {
             List<Vector2Int> positionsAvailable = GetGemsInRow(gemToBeReplaced, rowNum);
             // Each candidate is removed once drawn, so the loop also ends when the list runs out.
             while (positionsAvailable.Count > 0 && positions.Count < noOfFreeSpots && positions.Count < noOfGems.GetValue(level)) {
-                int index = UnityEngine.Random.Range(0, positionsAvailable.Count - 1);
+                int index = UnityEngine.Random.Range(0, positionsAvailable.Count);
                 Vector2Int position = positionsAvailable[index];
                 positionsAvailable.RemoveAt(index);
                 if (CanCreateGetGemAt(position)) {
@@ -227,7 +227,7 @@ public class CreateGemEffect : NonTargetedEffect {
             List<Vector2Int> positionsInCol = GetGemsInColumn(gemToBeReplaced, colNum);
             // Each candidate is removed once drawn, so the loop also ends when the list runs out.
             while (positionsInCol.Count > 0 && positions.Count < noOfFreeSpots && positions.Count < noOfGems.GetValue(level)) {
-                int index = UnityEngine.Random.Range(0, positionsInCol.Count - 1);
+                int index = UnityEngine.Random.Range(0, positionsInCol.Count);
                 Vector2Int position = positionsInCol[index];
                 positionsInCol.RemoveAt(index);
                 if (CanCreateGetGemAt(position)) {
@@ -264,7 +264,7 @@ public class CreateGemEffect : NonTargetedEffect {
             else {
                 List<Vector2Int> positionsWithGemType = GetGemsInBoard(gemToBeReplaced);
                 while (positionsWithGemType.Count > 0 && positions.Count < noOfFreeSpots && positions.Count < noOfGems.GetValue(level)) {
-                    int index = UnityEngine.Random.Range(0, positionsWithGemType.Count - 1);
+                    int index = UnityEngine.Random.Range(0, positionsWithGemType.Count);
                     Vector2Int position = positionsWithGemType[index];
                     positionsWithGemType.RemoveAt(index);
                     if (CanCreateGetGemAt(position)) {

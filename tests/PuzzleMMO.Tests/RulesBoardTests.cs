@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -140,6 +142,33 @@ public class RulesBoardTests
         Fields.New<DamageGemsInAreaEffect>("gridSize", 0).ApplyAbilityEffect(new Vector2Int(3, 3), 1);
 
         Assert.Equal(new[] { before[new Vector2Int(3, 3)] }, before.Values.Except(game.Ids().Values));
+    }
+
+    /// <summary>A placement on the yellows of row 0, of column 3 or of the board, one gem at a time, also
+    /// draws the last yellow in its list.</summary>
+    [Theory]
+    [InlineData("Row", false, "7,0")]
+    [InlineData("Column", false, "3,6")]
+    [InlineData("Board", true, "7,6")]
+    public void APlacementOnAGemTypeCanDrawItsLastCell(string positionType, bool isRandom, string last)
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        game.Lay(Rules.Base);
+        var placement = Fields.New<CreateGemEffect>("gem", game.Scene.Gems[0], "gemToBeReplaced", game.Scene.Gems[3],
+            "noOfGems", Fields.New<ProgressionValueInt>("baseValue", 1), "isRandom", isRandom, "rowNo", 0, "colNo", 3,
+            "positionType", Enum.Parse(typeof(CreateGemEffect).GetNestedType("PositionType", BindingFlags.NonPublic), positionType));
+        var queued = Rules.Field<List<Tuple<GemScriptableObject, int, Vector2Int, GemCreationDirection>>>(game.Store.board, "prevFrameCreatedGem");
+        var drawn = new HashSet<Vector2Int>();
+
+        for (int i = 0; i < 100; i++)
+        {
+            placement.ApplyAbilityEffect(1);
+            drawn.UnionWith(queued.Select(created => created.Item3));
+            queued.Clear();
+        }
+
+        Assert.Contains(Rules.Cell(last), drawn);
     }
 
     [Fact]
