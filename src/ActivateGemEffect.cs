@@ -16,7 +16,8 @@ public class ActivateGemEffect : NonTargetedEffect
     [SerializeField] bool removeAfterActivate;
 
     /// <summary>
-    /// Scans the whole board for gems of this asset and activates them in one call.
+    /// Scans the whole board for gems of this asset and activates them in one call. Only with
+    /// removeAfterActivate are they disabled too.
     /// </summary>
     public override void ApplyAbilityEffect(int level, EffectModifiers modifiers = null)
     {
@@ -34,7 +35,17 @@ public class ActivateGemEffect : NonTargetedEffect
             }
         }
 
-        Board.ActivateAndDisableGems(allPositions);
+        if (removeAfterActivate)
+        {
+            Board.ActivateAndDisableGems(allPositions);
+            return;
+        }
+
+        foreach (var position in allPositions)
+        {
+            var gem = Boot.Instance.GameStore.gemSimulationState[position.x, position.y];
+            gem?.Activated(gem.CalculateModifiers());
+        }
     }
 
     /// <summary>

@@ -144,6 +144,22 @@ public class RulesBoardTests
         Assert.Equal(new[] { before[new Vector2Int(3, 3)] }, before.Values.Except(game.Ids().Values));
     }
 
+    /// <summary>Reds activated without removeAfterActivate run their effects and stay enabled.</summary>
+    [Fact]
+    public void GemsActivatedWithoutRemovalStayEnabled()
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        game.Lay(Rules.Base);
+        var reds = game.Store.gemSimulationState.GemSimulations.Values
+            .Where(gem => gem.GemScript == game.Scene.Gems[0] && gem.Position.y < game.Store.BoardConfig.Height).ToList();
+
+        Fields.New<ActivateGemEffect>("gemToActivate", game.Scene.Gems[0]).ApplyAbilityEffect(1);
+
+        Assert.All(reds, red => Assert.True(red.IsEnabled));
+        Assert.Equal(game.Scene.Enemy.MaxHealth - 2 * reds.Count, game.Scene.Enemy.CurrentHealth);
+    }
+
     /// <summary>A placement on the yellows of row 0, of column 3 or of the board, one gem at a time, also
     /// draws the last yellow in its list.</summary>
     [Theory]
