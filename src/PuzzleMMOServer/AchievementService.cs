@@ -51,7 +51,7 @@ namespace PuzzleMMOServer
                 }
             }
             else if(achievement.Status == AchievementStatusEnum.STARTED && achievementScriptableObject.HasExpiry 
-                &&  (achievement.ExpiryTime - achievement.StartTime <= 0))
+                &&  (achievement.ExpiryTime - unix.ToFileTimeUtc() <= 0))
             {
                 achievement.Status = AchievementStatusEnum.EXPIRED;
             }

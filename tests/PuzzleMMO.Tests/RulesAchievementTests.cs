@@ -91,6 +91,24 @@ public class RulesAchievementTests
     }
 
     [Fact]
+    public void AStartedDailyWhoseDayIsOverExpiresOnItsNextUpdate()
+    {
+        using var game = Game.Start(g =>
+        {
+            Add(g, "test.daily", true);
+            g.Boot.AchievementSystem.maxDailies = 1;
+        });
+        var data = Server(game, "test.daily");
+        data.StartTime = DateTime.UtcNow.AddDays(-1).ToFileTimeUtc();
+        data.ExpiryTime = DateTime.UtcNow.Date.ToFileTimeUtc();
+
+        game.Store.AchievementCollection.UpdateAchievementProgress(Client(game, "test.daily"));
+
+        Assert.Equal(AchievementStatusEnum.EXPIRED, Server(game, "test.daily").Status);
+        Assert.Equal(AchievementStatusEnum.EXPIRED, Client(game, "test.daily").StatusProperty.Value);
+    }
+
+    [Fact]
     public void ADailyWhoseDayIsOverIsLockedWhenTheResetIsToldAndAnotherIsDrawn()
     {
         using var game = Game.Start(g =>
