@@ -54,13 +54,13 @@ public class VisualController : MonoBehaviour
     {
         Singleton<Boot>.Instance.GameStore.VisualController = this;
         blockStateMachine = new BlockStateMachine(new BlockContext(boardVisual, this));
-        // Every dispatched action passes through LogAction, which either buffers it or plays it at
-        // once.
-        Dispatcher.ActionEvent.AddListener(LogAction);
     }
 
     void OnEnable()
     {
+        // Every dispatched action passes through LogAction, which either buffers it or plays it at
+        // once. OnDisable removes it again.
+        Dispatcher.ActionEvent.AddListener(LogAction);
         // Starts the playback loop. Disabling stops it through StopAllCoroutines.
         StartCoroutine(ProcessQueuedActions());
     }

@@ -134,6 +134,32 @@ public class JobsBattleTests
         Assert.Equal(0, potion.ItemQty.Value);
     }
 
+    /// <summary>The battle's visuals, hidden and shown again, still play the next move and give the board back.</summary>
+    [Fact]
+    public void VisualsHiddenAndShownAgainPlayTheNextMove()
+    {
+        using var game = Game.Start();
+        Fields.Set(game.Scene.Wolf.Health, "baseValue", 500);
+        game.StartBattle();
+        game.Battle.VisualController.gameObject.SetActive(false);
+        game.Battle.VisualController.gameObject.SetActive(true);
+
+        var (from, to) = game.HintedSwap();
+        game.Battle.Drag(from, to);
+        Host.Frame();
+
+        game.Idle();
+        AssertEachCellsViewShowsItsGem(game);
+    }
+
+    private static void AssertEachCellsViewShowsItsGem(Game game)
+    {
+        var views = game.Battle.BoardVisual.GetComponentsInChildren<GemView>().Where(view => view.GemVisual.Position.y < 7).ToList();
+        Assert.Equal(8 * 7, views.Count);
+        Assert.All(views, view => Assert.Equal(game.Gem(view.GemVisual.Position).Id, view.GemVisual.Id));
+        Assert.All(views, view => Assert.Equal(BoardVisual.GridPosToBoardPos(view.GemVisual.Position), (Vector2)view.transform.localPosition));
+    }
+
     /// <summary>The board's views play the move back (each gem's view at its cell), and the message box shows and answers.</summary>
     [Fact]
     public void TheBoardViewsPlayTheMoveBackAndTheMessageBoxAnswers()
@@ -146,10 +172,7 @@ public class JobsBattleTests
         Host.Frame();
         game.Idle();
 
-        var views = game.Battle.BoardVisual.GetComponentsInChildren<GemView>().Where(view => view.GemVisual.Position.y < 7).ToList();
-        Assert.Equal(8 * 7, views.Count);
-        Assert.All(views, view => Assert.Equal(game.Gem(view.GemVisual.Position).Id, view.GemVisual.Id));
-        Assert.All(views, view => Assert.Equal(BoardVisual.GridPosToBoardPos(view.GemVisual.Position), (Vector2)view.transform.localPosition));
+        AssertEachCellsViewShowsItsGem(game);
 
         var box = game.Build<UIMessageBox>();
         var answered = false;
