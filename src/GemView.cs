@@ -349,13 +349,15 @@ public class GemView : MonoBehaviour
     {
         if (gemTag == GemTag.BurningHigh)
         {
-            // Assumes the matching add already spawned intenseBurningFx. The field itself is not
-            // cleared here.
+            // Assumes the matching add already spawned intenseBurningFx. The field is cleared so the
+            // next add spawns a new one, and Kill does not despawn this one again.
             HideBurning(intenseBurningFx.gameObject);
+            intenseBurningFx = null;
         }
         else if (gemTag == GemTag.BurningNormal)
         {
             HideBurning(burningFx.gameObject);
+            burningFx = null;
         }
         else if (gemTag == GemTag.Highlighted)
         {

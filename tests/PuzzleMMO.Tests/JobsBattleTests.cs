@@ -152,6 +152,28 @@ public class JobsBattleTests
         AssertEachCellsViewShowsItsGem(game);
     }
 
+    /// <summary>A gem that burns, stops and burns again shows its fire again.</summary>
+    [Fact]
+    public void AGemThatBurnsAgainShowsItsFireAgain()
+    {
+        using var game = Game.Start(g =>
+        {
+            var fire = g.Prefab<FxGem>();
+            foreach (var gem in g.Scene.Gems) Fields.Set(gem.GemPrefab.GetComponent<GemView>(), "burningFxPrefab", fire.gameObject);
+        });
+        game.StartBattle();
+        var view = game.Battle.BoardVisual.GetComponentsInChildren<GemView>().First();
+
+        foreach (var burns in new[] { true, false, true })
+        {
+            if (burns) view.GemVisual.AddGemTag(GemTag.BurningNormal);
+            else view.GemVisual.RemoveGemTag(GemTag.BurningNormal);
+            game.Idle();
+        }
+
+        Assert.True(((FxGem)Fields.Get(view, "burningFx")).gameObject.activeInHierarchy);
+    }
+
     private static void AssertEachCellsViewShowsItsGem(Game game)
     {
         var views = game.Battle.BoardVisual.GetComponentsInChildren<GemView>().Where(view => view.GemVisual.Position.y < 7).ToList();
