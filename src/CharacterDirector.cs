@@ -36,9 +36,10 @@ public class CharacterDirector : MonoBehaviour
 
     public void Play(TimelineAsset playableAsset, DirectorWrapMode wrapMode = DirectorWrapMode.Hold, Action onComplete = null)
     {
-        // Replaces any earlier completion callback, so only the last one set runs.
-        this.onTimelineComplete = onComplete;
+        // The callback is stored after Play, as in the lane overload: a timeline that Play stops
+        // runs its own callback, not this one.
         this.director.Play(playableAsset, wrapMode);
+        this.onTimelineComplete = onComplete;
     }
 
     public void Play(TimelineAsset playableAsset, CommandPlayback.Lane executingLane, CommandPlayback.Lane blockingLane, CommandPlayback.Lane characterLane,DirectorWrapMode wrapMode = DirectorWrapMode.Hold, Action onComplete = null, Action onChanged = null, Action onPlay = null)
