@@ -81,7 +81,7 @@ public class NotificationCollection : SerializedScriptableObject
             // Only keep the pet ids that don't exist in the pet collection.
             // Iterate over all pet ids in the filtered list and clear their notification.
             petUnlockables.GetKeys()
-                .Where(petId => petCollection.Pets.All(playerEntity => playerEntity.PlayerId != petId))
+                .Where(petId => petCollection.Pets.All(playerEntity => playerEntity.PlayerObjectId != petId))
                 .ToList().ForEach(petUnlockables.ClearNotification);
                 
             // Remove any unlockable inventory items that don't exist in the item collection...
@@ -233,7 +233,7 @@ public class NotificationCollection : SerializedScriptableObject
                 petUnlockables.AddToCollection(petCollected.PetId);
                 OnNotify.Invoke(NotificationBadgeTopic.NEW_PET);
 
-                var collectedPet = petCollection.GetPetPlayerObject(petCollected.PetId);
+                var collectedPet = PlayerSystem.GetPlayerObject(petCollected.PetId);
                 // Unity's bool check is false for a missing or destroyed object. Then only the
                 // general pet badge is raised.
                 if (collectedPet)
@@ -298,6 +298,12 @@ public class NotificationCollection : SerializedScriptableObject
                 return inventoryUnlockables.UnreadUnlockableCount;
             case NotificationBadgeTopic.NEW_PET:
                 return petUnlockables.UnreadUnlockableCount;
+            case NotificationBadgeTopic.NEW_PET_MANA_BLUE:
+            case NotificationBadgeTopic.NEW_PET_MANA_GREEN:
+            case NotificationBadgeTopic.NEW_PET_MANA_RED:
+                // The unread pets whose mana has this topic.
+                return petUnlockables.GetKeys().Count(petId => petUnlockables.ShowNotification(petId)
+                    && manaPetTopics[PlayerSystem.GetPlayerObject(petId).abilityLoadout.Mana] == topic);
             case NotificationBadgeTopic.AVAILABLE_DAILIES:
                 var dailyCount = 0;
                 foreach (var daily in achievementCollection.Dailies)

@@ -173,6 +173,29 @@ public class JobsMetaTests
         Assert.InRange(reminder.triggerDateTime, System.DateTime.Now.AddMinutes(59), System.DateTime.Now.AddMinutes(61));
     }
 
+    /// <summary>An awarded pet lights the badge of its mana's new-pet topic, which still shows after the next start.</summary>
+    [Fact]
+    public void AnAwardedPetLightsItsManasBadgeAcrossARestart()
+    {
+        using var game = Game.Start();
+        static TMPro.TextMeshProUGUI Amount(Game game)
+        {
+            var notifications = Rules.Field<NotificationCollection>(game.Scene.SaveSystem, "notificationCollection");
+            Rules.Field<Dictionary<ManaScriptableObject, NotificationBadgeTopic>>(notifications, "manaPetTopics")[game.Scene.Sprout.abilityLoadout.Mana] =
+                NotificationBadgeTopic.NEW_PET_MANA_RED;
+            return (TMPro.TextMeshProUGUI)Fields.Get(game.Build<NotificationBadgeUI>("topics", NotificationBadgeTopic.NEW_PET_MANA_RED), "amount");
+        }
+        var amount = Amount(game);
+
+        Dispatcher.Dispatch(game.Store.notificationSimulationState, new NotificationAwardPet { PetId = game.Scene.Sprout.Guid });
+        Assert.Equal("1", amount.text);
+
+        Application.Quit();
+        game.Until(() => !Application.isPlaying, "the quit's save did not finish");
+        game.Restart();
+        Assert.Equal("1", Amount(game).text);
+    }
+
     /// <summary>The start tries the Google Play sign-in, which is refused, and loads on; its button stays off.</summary>
     [Fact]
     public void TheStartTriesGooglePlaySignInAndLoadsWhenRefused()
