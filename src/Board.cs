@@ -663,9 +663,9 @@ public class Board : MonoBehaviour
                 {
                     var pos = new Vector2Int(x, y);
                     gemsRequiredRemove.Add(pos);
-                    // The gem at position.x is the clicked one; it is removed without being
+                    // The gem at position is the clicked one; it is removed without being
                     // activated.
-                    if (x != position.x) // Check if it is not the same row (damage on one clicked gem)
+                    if (pos != position) // Check if it is not the clicked gem
                     {
                         activatedGems.Add(pos);
                     }
@@ -712,7 +712,7 @@ public class Board : MonoBehaviour
                 {
                     var pos = new Vector2Int(x, y);
                     gemsRequiredRemove.Add(pos);
-                    if (y != position.y) // Check if it is not the same row (damage on one clicked gem)
+                    if (pos != position) // Check if it is not the clicked gem
                     {
                         activatedGems.Add(pos);
                     }

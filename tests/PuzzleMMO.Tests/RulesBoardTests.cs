@@ -131,6 +131,20 @@ public class RulesBoardTests
         Assert.Equal(0, chained.GemHealth);
     }
 
+    /// <summary>A hit on columns 4 and 5 removes their 14 visible gems and activates all but the clicked one
+    /// (2 damage each), the one beside it in column 5 too.</summary>
+    [Fact]
+    public void AColumnHitActivatesEveryGemItRemovesButTheClickedOne()
+    {
+        using var game = Game.Start();
+        game.StartBattle();
+        game.Lay(Rules.Base);
+
+        Fields.New<DamageGemsInColumnsEffect>("destroyAdjacentOffset", new List<int> { 1 }).ApplyAbilityEffect(new Vector2Int(4, 5), 1);
+
+        Assert.Equal(game.Scene.Enemy.MaxHealth - 2 * 13, game.Scene.Enemy.CurrentHealth);
+    }
+
     [Fact]
     public void AnAreaOfSizeZeroHitsTheOneCellItIsAimedAt()
     {
