@@ -138,17 +138,12 @@ public class JobsBattleTests
     [Fact]
     public void VisualsHiddenAndShownAgainPlayTheNextMove()
     {
-        using var game = Game.Start();
-        Fields.Set(game.Scene.Wolf.Health, "baseValue", 500);
-        game.StartBattle();
-        game.Battle.VisualController.gameObject.SetActive(false);
-        game.Battle.VisualController.gameObject.SetActive(true);
+        using var game = PlayTheHintedMove(g =>
+        {
+            g.Battle.VisualController.gameObject.SetActive(false);
+            g.Battle.VisualController.gameObject.SetActive(true);
+        });
 
-        var (from, to) = game.HintedSwap();
-        game.Battle.Drag(from, to);
-        Host.Frame();
-
-        game.Idle();
         AssertEachCellsViewShowsItsGem(game);
     }
 
@@ -174,6 +169,21 @@ public class JobsBattleTests
         Assert.True(((FxGem)Fields.Get(view, "burningFx")).gameObject.activeInHierarchy);
     }
 
+    /// <summary>A battle against a wolf that one move cannot kill; after beforeTheMove, the hinted swap is dragged
+    /// and played out.</summary>
+    private static Game PlayTheHintedMove(System.Action<Game> beforeTheMove = null)
+    {
+        var game = Game.Start();
+        Fields.Set(game.Scene.Wolf.Health, "baseValue", 500);
+        game.StartBattle();
+        beforeTheMove?.Invoke(game);
+        var (from, to) = game.HintedSwap();
+        game.Battle.Drag(from, to);
+        Host.Frame();
+        game.Idle();
+        return game;
+    }
+
     private static void AssertEachCellsViewShowsItsGem(Game game)
     {
         var views = game.Battle.BoardVisual.GetComponentsInChildren<GemView>().Where(view => view.GemVisual.Position.y < 7).ToList();
@@ -186,13 +196,7 @@ public class JobsBattleTests
     [Fact]
     public void TheBoardViewsPlayTheMoveBackAndTheMessageBoxAnswers()
     {
-        using var game = Game.Start();
-        Fields.Set(game.Scene.Wolf.Health, "baseValue", 500);
-        game.StartBattle();
-        var (from, to) = game.HintedSwap();
-        game.Battle.Drag(from, to);
-        Host.Frame();
-        game.Idle();
+        using var game = PlayTheHintedMove();
 
         AssertEachCellsViewShowsItsGem(game);
 

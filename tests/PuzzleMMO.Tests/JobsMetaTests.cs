@@ -178,14 +178,14 @@ public class JobsMetaTests
     public void AnAwardedPetLightsItsManasBadgeAcrossARestart()
     {
         using var game = Game.Start();
-        static TMPro.TextMeshProUGUI Amount(Game game)
+        static TMPro.TextMeshProUGUI ShowTheBadgeOfSproutsMana(Game game)
         {
             var notifications = Rules.Field<NotificationCollection>(game.Scene.SaveSystem, "notificationCollection");
             Rules.Field<Dictionary<ManaScriptableObject, NotificationBadgeTopic>>(notifications, "manaPetTopics")[game.Scene.Sprout.abilityLoadout.Mana] =
                 NotificationBadgeTopic.NEW_PET_MANA_RED;
             return (TMPro.TextMeshProUGUI)Fields.Get(game.Build<NotificationBadgeUI>("topics", NotificationBadgeTopic.NEW_PET_MANA_RED), "amount");
         }
-        var amount = Amount(game);
+        var amount = ShowTheBadgeOfSproutsMana(game);
 
         Dispatcher.Dispatch(game.Store.notificationSimulationState, new NotificationAwardPet { PetId = game.Scene.Sprout.Guid });
         Assert.Equal("1", amount.text);
@@ -193,7 +193,7 @@ public class JobsMetaTests
         Application.Quit();
         game.Until(() => !Application.isPlaying, "the quit's save did not finish");
         game.Restart();
-        Assert.Equal("1", Amount(game).text);
+        Assert.Equal("1", ShowTheBadgeOfSproutsMana(game).text);
     }
 
     /// <summary>The start tries the Google Play sign-in, which is refused, and loads on; its button stays off.</summary>
